@@ -1,0 +1,18 @@
+namespace SeasonContracts
+{
+    public enum PlatForm
+    {
+        /// <summary>
+        /// Members are numbered from zero in order, so reordering changes stored values.
+        /// </summary>
+        Win,
+        WinRT,
+        WP,
+        Desktop,
+        Android,
+        iOS,
+        Old,
+        MacOS,
+        Linux
+    }
+}
