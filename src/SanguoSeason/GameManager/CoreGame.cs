@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using SanguoSeason.GameScreens;
 using SeasonContracts;
 using SanguoSeason.Tools;
-using SeasonNetworking;
-using SeasonNetworking.ClientNetwork;
 
 
 using Microsoft.Xna.Framework.Graphics.PackedVector;

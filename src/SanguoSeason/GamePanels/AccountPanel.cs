@@ -6,7 +6,6 @@ namespace SanguoSeason.GamePanels
     using SanguoSeason;
     using SanguoSeason.GameManager;
     using SanguoSeason.GameScreens;
-    using Newtonsoft.Json;
     using Microsoft.Xna.Framework.Graphics;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SanguoSeason.GameObjects.GameData;
-using XNAInterfaceControlLib.Manager;
 using SanguoSeason.GameManager;
 
 namespace SanguoSeason.GamePanels

@@ -7,9 +7,7 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GamePanels.ContentPanels;
 using SanguoSeason.GameScreens;
-using XNAInterfaceControlLib.Manager;
 using SanguoSeason.GameObjects.GameData;
-using SanguoSeason.GameObjects.FightObjects;
 
 namespace SanguoSeason.GamePanels
 {

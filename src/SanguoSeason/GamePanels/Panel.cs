@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameDataManager;
-using SanguoSeason.GameObjects.GameEventManager;
-using SanguoSeason.GameObjects.GameWorldManager;
 using SanguoSeason.GameScreens;
 
 namespace SanguoSeason.GamePanels

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SanguoSeason.GameData;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GameScreens;

@@ -9,7 +9,6 @@ using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
 using SanguoSeason.GameManager;
 using System.Xml.Serialization;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Graphics;
 

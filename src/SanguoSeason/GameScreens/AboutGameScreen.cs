@@ -3,17 +3,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using SanguoSeason.GamePanels;
-using SanguoSeason.ScenarioLib;
-using SanguoSeason.SessionLib;
-using SanguoSeason.MusicLib;
-using SanguoSeason.VideoMedias;
 using SeasonContracts;
-using SanguoSeason.DataLib;
-using SanguoSeason.Sprites;
 using SanguoSeason.Tools;
 using Microsoft.Xna.Framework.Graphics;
 using SanguoSeason.GameManager;
-using SeasonContracts.API;
 
 
 namespace SanguoSeason.GameScreens

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SanguoSeason.GameManager;
 using SanguoSeason.Tools;
-using SanguoSeason.WebService.WsGameContract;
 using SanguoSeason.GamePanels;
 using Microsoft.Xna.Framework;
 using SanguoSeason.GameObjects.GameDataManager;

@@ -8,7 +8,6 @@ using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GamePanels;
 using SanguoSeason.Tools;
-using Season;
 using SeasonContracts;
 
 namespace SanguoSeason.GameScreens

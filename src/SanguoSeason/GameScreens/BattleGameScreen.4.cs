@@ -5,19 +5,13 @@ namespace SanguoSeason.GameScreens
     using System.Linq;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using Mono.Xna.Xact;
-    using Mono.Xna.Xact.Resources;
     using SanguoSeason;
     using SanguoSeason.GameObjects;
     using SanguoSeason.GameObjects.GameData;
     using SanguoSeason.GameObjects.GameDataExpand;
     using SanguoSeason.GamePanels;
-    using SanguoSeason.Service;
     using SanguoSeason.Tools;
-    using GALDARA.ContractTerm;
     using SeasonContracts;
-    using SanguoSeason.GameViews;
-    using SanguoSeason.GameControls;
     internal partial class BattleGameScreen : MenuBaseScreen
     {
         public void SetAvatarsList(string selected)

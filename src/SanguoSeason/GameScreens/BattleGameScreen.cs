@@ -7,11 +7,8 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GamePanels;
-using SanguoSeason.GamePanels.BattlePanels;
 using SanguoSeason.GamePanels.ContentPanels;
 using SeasonContracts;
-using SeasonContracts.Command;
-using SanguoSeason.Utilities;
 using SanguoSeason.Tools;
 
 

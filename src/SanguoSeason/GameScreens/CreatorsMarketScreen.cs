@@ -8,7 +8,6 @@ using SanguoSeason.GamePanels;
 using SanguoSeason.GamePanels.ContentPanels;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameManager;
-using SanguoSeason.GamePanels.EventPanel;
 using SeasonContracts;
 
 namespace SanguoSeason.GameScreens

@@ -7,15 +7,11 @@ using Microsoft.Xna.Framework.Input.Touch;
 using SanguoSeason.GameManager;
 using SanguoSeason.GamePanels;
 using SeasonContracts;
-using SanguoSeason.Actor;
-using SeasonCloudContracts;
 using SanguoSeason.Tools;
-using Android.Content;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GamePanels.ContentPanels;
-using SanguoSeason.GameManager.Resources;
 
 
 namespace SanguoSeason.GameScreens

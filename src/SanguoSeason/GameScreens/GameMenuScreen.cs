@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 using SanguoSeason.GamePanels;
@@ -11,7 +10,6 @@ using SanguoSeason.Tools;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameScreens;
 using System.Xml.Serialization;
-using SanguoSeason.Data;
 using System.Xml.Linq;
 
 namespace SanguoSeason.GameScreens

@@ -8,9 +8,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GamePanels;
-using SanguoSeason.GameScreens.TaoYuanJieYi;
-using SanguoSeason.SeasonServices;
-using SanguoSeason.SeasonWebPages;
 using SanguoSeason.Tools;
 using SeasonContracts;
 

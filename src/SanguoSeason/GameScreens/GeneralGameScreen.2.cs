@@ -4,12 +4,10 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
-using SanguoSeason.GameServicesEx;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;

@@ -1,13 +1,8 @@
 #region Using Statements
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using EventInput;
-using SeasonNetworking;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameData;

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using SanguoSeason.GameObjects.GameMap;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GamePanels.ContentPanels;
 using Microsoft.Xna.Framework.Graphics;
-using SeasonShared;
 using SanguoSeason.GameObjects.GameDataExpand;
-using SeasonCore;
 
 namespace SanguoSeason.GameScreens
 {

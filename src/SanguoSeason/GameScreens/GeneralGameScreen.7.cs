@@ -16,7 +16,6 @@ using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GameObjects.GameDataExpand;
 
-using SanguoSeason.Models;
 
 using XnaCache = Microsoft.Xna.Framework.Content;
 

@@ -8,10 +8,6 @@ namespace SanguoSeason.GameScreens {
 	using SanguoSeason.GameObjects;
 	using SanguoSeason.GamePanels;
 	using SanguoSeason.GamePanels.ContentPanels;
-	using SanguoSeason.GameScreens.General;
-	using SanguoSeason.GameServers;
-	using SanguoSeason.GameNetPlay;
-	using SanguoSeason.Models;
 	using SanguoSeason.Tools;
 	using SeasonContracts;
 

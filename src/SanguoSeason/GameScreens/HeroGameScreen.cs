@@ -15,7 +15,6 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameData;
 
 using XnaCache = Microsoft.Xna.Framework.Content;
-using SanguoSeason.Models;
 
 namespace SanguoSeason.GameScreens
 {

@@ -6,11 +6,9 @@ namespace SanguoSeason.GameScreens {
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework.Input;
 	using SeasonContracts;
-	using SanguoSeason.CommonDataContracts;
 	using SanguoSeason.GameManager;
 	using SanguoSeason.GamePanels;
 	using SanguoSeason.GamePanels.ContentPanels;
-	using SanguoSeason.GameScreens.MenuScreens;
 	using SanguoSeason.Tools;
 	
 	class SeasonGameScreen : MenuBaseScreen {

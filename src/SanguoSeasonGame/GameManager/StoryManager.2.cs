@@ -4,7 +4,6 @@ using SeasonContracts;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataManager;
-using SanguoSeason.GameManager.Pathfinding;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GamePanels.ContentPanels;
 using SanguoSeason.GameScreens;

@@ -7,7 +7,6 @@ using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameScreens;
-using SanguoSeason.GameSymbols;
 using SanguoSeason.Tools;
 using SanguoSeason;
 using SeasonContracts;
@@ -19,7 +18,7 @@ namespace SanguoSeasonGame.GameManager
     /// Story hooks keyed on fixed chapter, section and general-name strings; any rename of those
     /// strings in game data silently disables the matching branch here.
     /// </summary>
-    public static class StoryManager
+    public static partial class StoryManager
     {
         /// <summary>
         /// 触发沿途随机事件处理方法。

@@ -5,20 +5,16 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SanguoSeason;
-using SanguoSeason.GameContent;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
-using SanguoSeason.GameObjects.SanguoGame;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameScreens;
-using MiniUI;
 
 namespace SanguoSeasonGame.GameManager
 {

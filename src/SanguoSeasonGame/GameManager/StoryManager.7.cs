@@ -8,8 +8,6 @@ using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameScreens;
-using SanguoSeason.Gameplay;
-using SanguoSeason.Lib;
 using SanguoSeason.Tools;
 
 namespace SanguoSeasonGame.GameManager

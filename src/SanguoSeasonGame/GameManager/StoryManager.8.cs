@@ -8,9 +8,7 @@ using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GameManager;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameDataManager;
-using SanguoSeason.GameAlert;
 
-using JYPackage;
 
 namespace SanguoSeasonGame.GameManager
 {

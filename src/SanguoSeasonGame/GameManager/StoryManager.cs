@@ -12,7 +12,7 @@ namespace SanguoSeasonGame.GameManager
     /// Chains the opening story of a new game through the AI's SeasonEvent, with each stage
     /// subscribing the next when its panel exits.
     /// </summary>
-    public static class StoryManager
+    public static partial class StoryManager
     {
         /// <summary>
         /// Scenario games get the act and chapter title and then the narrator; other games get the

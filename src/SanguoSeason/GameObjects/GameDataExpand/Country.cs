@@ -7,7 +7,6 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.Tools;
-using SanguoSeason.GameObjects.GameEvents;
 using SeasonContracts;
 namespace SanguoSeason.GameObjects.GameDataExpand
 {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using SeasonContracts;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameData;
-using SanguoSeason.GameObjects.GameEvents;
 
 namespace SanguoSeason.GameObjects.GameDataExpand
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SanguoSeason.GameObjects.GameDataExpand;
-using SanguoSeason.UIElement;
 using SanguoSeason.GameManager;
 using SanguoSeason.GamePanels;
 using SanguoSeason.GameScreens;

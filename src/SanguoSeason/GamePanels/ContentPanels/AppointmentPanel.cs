@@ -5,15 +5,10 @@ using Microsoft.Xna.Framework;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameDataManager;
-using SanguoSeason.GameObjects.GameObject;
-using SanguoSeason.GameObjects.GameObject.Movement;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
-using SanguoSeason.GameObjects.GameObject.Compute.Compute;
 using SanguoSeason.GameScreens;
-using SanguoSeason.GameObjects.GameObject.Event;
 using SanguoSeason.GameScreens.CityView;
-using SanguoSeason.GameObjects.GameObject.Expand;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

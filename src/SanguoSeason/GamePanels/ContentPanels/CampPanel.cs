@@ -4,13 +4,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SanguoSeason.GameManager;
-using SanguoSeason.GameManager.CityViewNs;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
-using MagicalCityRuins.SpriteClasses;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

@@ -6,11 +6,8 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
-using SanguoSeason.GameObjects.GameObject;
-using SanguoSeason.GameObjects.GameObject.Movement;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
-using SanguoSeason.GameScreens.TreasuryView;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

@@ -9,19 +9,10 @@ using Microsoft.Xna.Framework.Input;
 using SanguoSeason.Tools;
 using SanguoSeason.GameObjects;
 using SanguoSeason.GameObjects.GameDataExpand;
-using SanguoSeason.GameObjects.Distribute;
-using SanguoSeason.GameScreens.MainGame;
-using SanguoSeason.RpcLib;
 using SanguoSeason.GameManager;
-using SanguoSeason.GameScreens.Select;
-using SanguoSeason.Net;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
 using SanguoSeason.GameObjects.GameData;
-using SanguoSeason.GameScreens.MainMenu;
-using SanguoSeason.Screens;
-using SanguoSeason.Screens.Overworld.Picture;
-using SanguoSeason.Core;
 #endregion
 
 namespace SanguoSeason.GamePanels.ContentPanels

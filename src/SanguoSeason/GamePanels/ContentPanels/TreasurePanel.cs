@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
-using SanguoSeason.GameObjects.BattleData;
 using Microsoft.Xna.Framework.Content;
 using SanguoSeason.GamePanels;
 

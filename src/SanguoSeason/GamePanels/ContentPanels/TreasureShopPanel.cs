@@ -8,7 +8,6 @@ using SanguoSeason.GameObjects;
 using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameData;
-using SanguoSeason.GameObjects.GameEngine;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
 

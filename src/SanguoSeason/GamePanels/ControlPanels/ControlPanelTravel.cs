@@ -4,7 +4,6 @@ using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
 using SanguoSeason.GamePanels.ContentPanels;
-using SanguoSeason.Graphics;
 using SanguoSeason.GameScreens;
 using System.Linq;
 using Microsoft.Xna.Framework;

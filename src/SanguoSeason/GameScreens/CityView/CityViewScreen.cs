@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Media;
 
 
 using SanguoSeason.GameObjects.GameData;
-using SanguoSeason.GameObjects.CardData;
 using SanguoSeason.GameManager;
 using SanguoSeason.Tools;
 using SanguoSeason.GamePanels.ControlPanels;
