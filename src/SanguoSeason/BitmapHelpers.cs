@@ -1,5 +1,4 @@
 using System.IO;
-using Android.Content;
 using Android.Graphics;
 
 namespace SanguoSeason

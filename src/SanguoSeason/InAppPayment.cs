@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Database;
-using Android.Net;
-using Android.Provider;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Xamarin.InAppBilling;
-using Xamarin.InAppBilling.Utilities;
 
 namespace SanguoSeason
 {

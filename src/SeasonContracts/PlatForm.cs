@@ -6,6 +6,7 @@ namespace SeasonContracts
         /// Members are numbered from zero in order, so reordering changes stored values.
         /// </summary>
         Win,
+        Windows = Win,
         WinRT,
         WP,
         Desktop,

@@ -83,7 +83,7 @@ namespace Seasons
         /// <param name="anaDay"></param>
         /// <param name="platforms"></param>
         /// <returns></returns>
-        public static string GetPlatformStatus(AnalyzeDay anaDay, string[] platforms)
+        public static string GetPlatformStatus(AnalyzeDay anaDay, params string[] platforms)
         {
             if (anaDay != null)
             {

@@ -17,7 +17,7 @@ namespace SanguoSeason.GameDataManager
         /// an empty list. Each pair must exist in CityLineList in either direction, or tempCl is
         /// null and the next check throws.
         /// </summary>
-        public static List<CityLine> GetTravelCityLineList(string[] cities)
+        public static List<CityLine> GetTravelCityLineList(params string[] cities)
         {
             List<CityLine> citiesLines = new List<CityLine>();
             for (int i = 0; i < cities.Length - 1; i++)

@@ -18,7 +18,7 @@ namespace SanguoSeason.GameManager
     /// </summary>
     public static class ActionManager
     {
-        public static SeasonPlay GetSeasonPlay(string city, string build, string person)
+        public static SeasonPlay GetSeasonPlay(string city, string build, string person = null)
         {
             SeasonPlay seasonPlay = null;
             // The current act and chapter must exist. FirstOrDefault returns null for a missing

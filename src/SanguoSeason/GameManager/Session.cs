@@ -56,6 +56,14 @@ namespace SanguoSeason.GameManager
         public static GameAI CurrentGameAI { get; set; }
 
         /// <summary>
+        /// The general editor open now (the general page), which takes a general picked from the system list.
+        /// </summary>
+        internal static GeneralGameScreen CurGeneralControl
+        {
+            get { return GeneralGameScreen.Current; }
+        }
+
+        /// <summary>
         /// With no current Setting the getter returns "" and the setter only updates ResolutionX/Y.
         /// The getter can then disagree with the numeric fields.
         /// </summary>
@@ -508,7 +516,7 @@ namespace SanguoSeason.GameManager
 
         public static int StartYear;
         public static int StartMonth;
-        private const float floatPerHour = 0.05f;
+        internal const float floatPerHour = 0.05f;
 
         static void Start()
         {
@@ -930,7 +938,7 @@ namespace SanguoSeason.GameManager
             }
         }
 
-        public static void ChangeDisplay(bool setScale)
+        public static void ChangeDisplay(bool setScale = false)
         {
             // On WP the full-screen setting and the whole scaling block are skipped, and only the
             // orientations and the input sizes are updated.

@@ -10,7 +10,7 @@ namespace SanguoSeason.GameObjects
     /// </summary>
     public class Dialogue
     {
-        public Dialogue(int index, string speaker, string content, string contentParams, int  speakIndex)
+        public Dialogue(int index, string speaker, string content, string contentParams = null, int  speakIndex = 0)
         {
             Index = index;
             Speaker = speaker;

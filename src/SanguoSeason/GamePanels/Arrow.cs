@@ -46,7 +46,7 @@ namespace SanguoSeason.GamePanels
         /// <param name="targetTravel"></param>
         /// <param name="time"></param>
         /// <param name="repeat"></param>
-        public Arrow(CityData fromCityData, Travel fromTravel, CityData targetCityData, Travel targetTravel, float time, int repeat)
+        public Arrow(CityData fromCityData, Travel fromTravel, CityData targetCityData, Travel targetTravel, float time, int repeat = 0)
         {
             FromCityData = fromCityData;
             FromTravel = fromTravel;

@@ -27,7 +27,7 @@ namespace SanguoSeason.GamePanels
         {
         }
 
-        public CharacterEffect(CharacterEffectType[] type, bool increase, Skill skill, float? time)
+        public CharacterEffect(CharacterEffectType[] type, bool increase, Skill skill, float? time = null)
         {
             this.Type = type;
             this.Increase = increase;

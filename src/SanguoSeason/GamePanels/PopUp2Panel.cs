@@ -36,7 +36,7 @@ namespace SanguoSeason.GamePanels
 
         Vector2 extPos = Vector2.Zero;
 
-        public PopUp2Panel(string[] message, string[] speaker, int? autoCloseInSeconds, string[] buttons)
+        public PopUp2Panel(string[] message, string[] speaker, int? autoCloseInSeconds = null, string[] buttons = null)
         {
             this.Message = message;
             this.Speaker = speaker;

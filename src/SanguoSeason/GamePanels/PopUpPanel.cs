@@ -35,6 +35,13 @@ namespace SanguoSeason.GamePanels
 
         float elapsedTime = 0;
 
+        bool autoDispose;
+
+        /// <summary>
+        /// Speaker of a line no one in particular says; shown as a civilian.
+        /// </summary>
+        public const string AI = "Civilian";
+
         static AnimatedTexture pressTexture;
 
 
@@ -55,7 +62,7 @@ namespace SanguoSeason.GamePanels
 
         /// <param name="buttons">按钮数组</param>
 
-        public PopUpPanel(GameManager.ShowScenePicType type, String[] messages, String[] speakers, int? autoCloseInSeconds, string[] buttons)
+        public PopUpPanel(GameManager.ShowScenePicType type, String[] messages, String[] speakers, int? autoCloseInSeconds = null, string[] buttons = null)
 
             : this(messages, speakers, type.ToString(), autoCloseInSeconds, buttons, true)
 
@@ -155,7 +162,7 @@ namespace SanguoSeason.GamePanels
 
         /// <param name="buttons">按钮数组</param>
 
-        public PopUpPanel(String[] message, String[] speaker, String scene,int? autoCloseInSeconds, string[] buttons,bool sound)
+        public PopUpPanel(String[] message, String[] speaker, String scene,int? autoCloseInSeconds = null, string[] buttons = null,bool sound = true, bool autoDispose = false)
 
         {
 
@@ -171,10 +178,12 @@ namespace SanguoSeason.GamePanels
 
             AutoCloseInSeconds = autoCloseInSeconds;
 
+            this.autoDispose = autoDispose;
+
 
 
             // A null auto-close means 8 seconds; it never stays null, so the auto-advance check in
-            // Update always runs, though elapsedTime is never increased by the shown code.
+            // Update always runs, though elapsedTime only counts for an autoDispose panel.
             if (AutoCloseInSeconds == null)
 
                 AutoCloseInSeconds = 8;
@@ -492,6 +501,8 @@ namespace SanguoSeason.GamePanels
                 aoe = 1.0f - exitTime * 2;
             }
 
+            if (autoDispose)
+                elapsedTime += gameTime;
             if (AutoCloseInSeconds != null && elapsedTime >= AutoCloseInSeconds)
 
             {

@@ -68,7 +68,7 @@ namespace SanguoSeason.GamePanels
         /// Chapter title card: fades in over 1 s, plays its sound halfway through, and closes on
         /// the first tap once fully shown.
         /// </summary>
-        public SeasonActPanel(String act, String chapter, int? autoCloseInSeconds,bool sound)
+        public SeasonActPanel(String act, String chapter, int? autoCloseInSeconds = null, bool sound = true)
 
         {
 

@@ -61,9 +61,8 @@ namespace SanguoSeason.GamePanels
         public SeasonTaskPanel()
         {
             aoe = 0;
-            // Pages and page buttons show only for GameType.Hero, while the list below is only
-            // filled for GameType.Story, so in Hero mode the list stays empty and no rows are
-            // drawn.
+            // Pages and page buttons show only for GameType.Hero; GameType.Story is the same
+            // value, so the list below is filled for hero games.
             isStoryMode = GameManager.Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero;
             if (GameManager.Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Story)
             {

@@ -61,7 +61,7 @@ namespace SanguoSeason.GamePanels
 				    this.StatusBanners.Add(new AnimatedTexture("MainGame\\TravelStatus", st, null, true, 5) { Visible = false, Paused = true });
 			    });
 		}
-        public TalkTexture(TalkMode talkMode, GeneralCharacter generalCharacter, string[] texts, float time)
+        public TalkTexture(TalkMode talkMode, GeneralCharacter generalCharacter, string[] texts, float time = 0)
             : this(texts)
         {
             this.TalkMode = talkMode;

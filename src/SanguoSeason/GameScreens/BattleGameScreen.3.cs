@@ -109,7 +109,7 @@ namespace SanguoSeason.GameScreens
         /// Loads and prunes the battle's saved extension file, installs it as Session.BattleExtend,
         /// starts the game data expansion on a background task and refreshes the detail view.
         /// </summary>
-        void EntryBattleDetail(GameData.Battle battle)
+        void EntryBattleDetail(GameObjects.GameData.Battle battle)
         {
             currentBattle = battle;
             battleSelect = false;
@@ -275,7 +275,7 @@ namespace SanguoSeason.GameScreens
                         battleGameDataExpandLite =
                             SummaryManager.LocalSummary.CreateBattleList.FirstOrDefault(
                                 ba => ba.English == ((ButtonTexture) sender).ID);
-                        currentBattle = new GameData.Battle()
+                        currentBattle = new GameObjects.GameData.Battle()
                         {
                             English = battleGameDataExpandLite.English,
                             Name = battleGameDataExpandLite.Title,
@@ -327,7 +327,7 @@ namespace SanguoSeason.GameScreens
                     battleGameDataExpandLite =
                         SummaryManager.LocalSummary.DownBattleList.FirstOrDefault(
                             ba => ba.English == ((ButtonTexture) sender).ID);
-                    currentBattle = new GameData.Battle()
+                    currentBattle = new GameObjects.GameData.Battle()
                     {
                         English = battleGameDataExpandLite.English,
                         Name = battleGameDataExpandLite.Title,
@@ -371,7 +371,7 @@ namespace SanguoSeason.GameScreens
         /// description panel to fit the resolution; 800*480, 960*640 and 1136*640 each have their
         /// own box, and any other resolution uses the large layout.
         /// </summary>
-        void RefreshBattleDetail(GameData.Battle battle)
+        void RefreshBattleDetail(GameObjects.GameData.Battle battle)
         {
             btStart.Visible = false;
             btBack.Visible = false;

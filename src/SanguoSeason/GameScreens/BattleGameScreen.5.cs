@@ -9,6 +9,7 @@ namespace SanguoSeason.GameScreens
     using SanguoSeason.GamePanels.ContentPanels;
     using SanguoSeason.Tools;
     using SeasonContracts;
+    using SeasonContracts.Service;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -310,6 +310,24 @@ namespace SanguoSeason.GameScreens
             this.PopUpPanel = pnl;
         }
 
+        /// <summary>
+        /// The "create battle" purchase prompt: accepting opens the season screen, where the
+        /// missing item is bought.
+        /// </summary>
+        private void OnPopUpPanelAccepted(object sender, EventArgs e)
+        {
+            ScreenManager.AddScreen(new SeasonGameScreen());
+            EnableTime = 0;
+        }
+
+        private void OnPopUpPanelCancelled(object sender, EventArgs e)
+        {
+            if (PopUpPanel != null)
+            {
+                PopUpPanel.isExiting = true;
+            }
+        }
+
         private void SaveCurrentGameDataExpand(bool exit)
         {
             string title = tbTitle.Text.NullToStringTrim();

@@ -79,7 +79,7 @@ namespace SanguoSeason.GameScreens
                 pageIndex = 1;
                 ProcessCurrentRanks();
             };
-            if (Session.Singleton.GameDataExpand.GameType == GameData.GameType.Hero)
+            if (Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero)
             {
                 btHero.Selected = true;
                 btBattle.Selected = false;
@@ -178,7 +178,7 @@ namespace SanguoSeason.GameScreens
             }
             if (gamerRank != null)
             {
-                if (Session.Singleton.GameDataExpand.GameType == GameData.GameType.Hero)
+                if (Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero)
                 {
                     // Union merges the player's own record into the server list, and Union drops
                     // an item only when it equals one already there, so the sort then places the
@@ -325,7 +325,7 @@ namespace SanguoSeason.GameScreens
                         var self = false;
                         // SelfRank is computed but not read. Highlighting uses the nickname match
                         // below instead.
-                        var SelfRank = ((Session.Singleton.GameDataExpand.GameType == GameData.GameType.Hero) ? ((pageIndex - 1) * 10 + i + 1) == currentIndex : false);
+                        var SelfRank = ((Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero) ? ((pageIndex - 1) * 10 + i + 1) == currentIndex : false);
                         if (heroRank.UserIdentity.UserName == Session.NickName)
                         {
                             self = true;
@@ -354,7 +354,7 @@ namespace SanguoSeason.GameScreens
                         if (i >= currentRanks.Count) break;
                         var heroRank = currentRanks[i];
                         var self = false;
-                        var SelfRank = ((Session.Singleton.GameDataExpand.GameType == GameData.GameType.Battle) ? ((pageIndex - 1) * 10 + i + 1) == currentIndex : false);
+                        var SelfRank = ((Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Battle) ? ((pageIndex - 1) * 10 + i + 1) == currentIndex : false);
                         if (heroRank.UserIdentity.UserName == Session.NickName)
                         {
                             self = true;

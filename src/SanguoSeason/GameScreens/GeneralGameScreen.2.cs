@@ -26,23 +26,21 @@ namespace SanguoSeason.GameScreens
             GamePay gamePay = null;
             // The purchase prompt is skipped for the "CreatorsSeason" product; otherwise it
             // appears only when ContainProduct reports the "CustomGen" item as not owned, and
-            // gamePay is then read for its Title and Product.
+            // gamePay is then read for its Title and ID.
             if (SeasonBase.Product != "CreatorsSeason" && !InAppPaymentBase.Current.ContainProduct("CustomGen", ref gamePay))
             {
                 var payPanel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao,
                     new string[] { String.Format("主公，开启此功能需要开启『{0}』项，是否现在前往？", gamePay.Title) },
                     new string[] { "Navy Commander" }, null, new string[] { "确定前往", "取消返回" }
                 );
-                // Accepting sets the exit resolution to "-Buy", stops the music and starts the
-                // screen's transition off before the payment begins; the payment callback returns
-                // to the previous menu.
+                // Accepting stops the music and starts the screen's transition off before the
+                // payment begins; the payment callback returns to the previous menu.
                 payPanel.Accepted += new EventHandler<EventArgs>((s0, e0) =>
                 {
-                    MenuManager.ExitToResolution = "-Buy";
                     GameManager.BGM.StopBGM();
-                    this.State = ScreenState.TransitionOff;
-                    InAppPaymentBase.Current.BeginPay("appstore0", gamePay.Product,
-                        (s1, e1) => { MenuManager.BackToPrev(s1, e1); }
+                    this.ScreenState = ScreenState.TransitionOff;
+                    InAppPaymentBase.Current.BeginPay("appstore0", gamePay.ID,
+                        (s1, e1) => { ExitScreen(); }
                     );
                 });
                 // Cancelling only closes the panel, so the screen stays loaded and usable.

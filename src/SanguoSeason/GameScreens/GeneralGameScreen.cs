@@ -256,5 +256,28 @@ namespace SanguoSeason.GameScreens {
 			GameManager.SummaryManager.InitCloudStatus(false);
 			InitValue();
 		}
+
+		/// <summary>
+		/// A general picked from the system list is edited: the user's own copy when there is one,
+		/// otherwise a new copy of the stock general.
+		/// </summary>
+		public void ChangeGeneral (GameObjects.GameData.General gen, GameObjects.GameDataExpand.GeneralData genData) {
+			ClearEvent ();
+			pageStatus = PageStatus.EditCustomGen;
+			if (gen == null) {
+				AddSystemGen (GameManager.Session.GameData.GeneralList.FirstOrDefault (g => g.English == genData.Name));
+				return;
+			}
+			if (SeasonBase.Product == "CreatorsSeason") {
+				seasonTitle = "人物";
+			} else {
+				seasonTitle = "编辑武将";
+			}
+			currentGen = gen;
+			currentGenData = genData;
+			preGen = currentGen.Clone ();
+			preGenData = currentGenData.Clone ();
+			InitValue ();
+		}
 	}
 }

@@ -7,6 +7,8 @@ namespace SanguoSeason.GameScreens
     public enum MainContentView
     {
         None,
+        // No content view open, as the map screen calls it.
+        Blank = None,
         ViewTreasure,
         ViewCredit,
         OneGeneral,

@@ -1119,7 +1119,7 @@ namespace SanguoSeason.GameScreens
             {
                 // Because && binds tighter than ||, a ZeroBegin game takes this branch for every
                 // city data entry, owned or not.
-                if (cd != null && !string.IsNullOrEmpty(cd.Owner) || Session.Singleton.GameDataExpand.GameType == GameObjects.GameDataManager.GameType.ZeroBegin)
+                if (cd != null && !string.IsNullOrEmpty(cd.Owner) || Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.ZeroBegin)
                 {
                     var city = cd.City;
                     if (city != null)

@@ -7,6 +7,11 @@ namespace SanguoSeason.GameScreens
         /// </summary>
         SelectCustomGen,
         SelectSystemGen,
-        EditCustomGen
+        EditCustomGen,
+        // The screen's other names for its first page, the custom generals' list.
+        MainPage = SelectCustomGen,
+        Active = SelectCustomGen,
+        Normal = SelectCustomGen,
+        Summary = SelectCustomGen
     }
 }

@@ -117,7 +117,7 @@ namespace SanguoSeason.GameScreens
 
             if (saveLoadMode == SaveLoadScreenMode.Save)
             {
-                if (Session.Singleton.GameDataExpand.GameType == PlayType.Normal)
+                if (Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero)
                 {
                     gamePlayMode = GamePlayMode.HeroMode;
                 }
@@ -130,7 +130,7 @@ namespace SanguoSeason.GameScreens
             {
                 if (Session.Singleton != null && Session.Singleton.GameDataExpand != null)
                 {
-                    gamePlayMode = Session.Singleton.GameDataExpand.GameType == PlayType.Normal ? GamePlayMode.HeroMode : GamePlayMode.BattleMode;
+                    gamePlayMode = Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.Hero ? GamePlayMode.HeroMode : GamePlayMode.BattleMode;
                 }
                 else
                 {

@@ -5,7 +5,7 @@ namespace SanguoSeason.GameScreens
         /// <summary>
         /// Phases are numbered in declaration order, so new phases shift every later value.
         /// </summary>
-        Start,
+        None,
         Starting,
         CaptainTalk,
         CaptainTalking,

@@ -8,6 +8,8 @@ namespace SanguoSeason.GameScreens
         TransitionOn,
         Active,
         TransitionOff,
-        Hidden
+        Hidden,
+        // Not drawn, so it covers nothing beneath it.
+        Unload = Hidden
     }
 }

@@ -58,7 +58,7 @@ namespace SanguoSeasonGame.GameManager
                 lock (Session.Singleton.GameDataExpand.CountryList)
                 {
                     Session.Singleton.GameDataExpand.CountryList.Remove(
-                        Session.Singleton.GameDataExpand.CountryList.FirstOrDefault(c => c.Name == "Yuan Shao"));
+                        Session.Singleton.GameDataExpand.CountryList.FirstOrDefault(c => c.Emperor == "Yuan Shao"));
                 }
 
                 // Each PopUpPanel takes a line array and a speaker array that pair up by index.
@@ -107,7 +107,7 @@ namespace SanguoSeasonGame.GameManager
                 // A city named "Xuchang" must exist in Session.GameData.CityList. Otherwise
                 // FirstOrDefault returns null and reading Position throws.
                 MainGameScreen.Current.SetScreenPos(
-                    Session.GameData.CityList.FirstOrDefault(cl => cl.Name == "Xuchang").Position);
+                    Session.GameData.CityList.FirstOrDefault(cl => cl.English == "Xuchang").Position);
                 // This scene has 8 lines and 8 speakers.
                 var dialogKongRong = new PopUpPanel(ShowScenePicType.WuJiangQingLing, new[]
                     {
@@ -132,7 +132,7 @@ namespace SanguoSeasonGame.GameManager
                         // and its garrison stay in step.
                         var city = Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Luoyang");
                         city.Owner = "Cao Cao";
-                        city.GeneralDataList.ForEach(gd => gd.Owner = "Cao Cao");
+                        city.GeneralDataList.ForEach(gd => gd.Emperor = "Cao Cao");
                         // Kong Rong is placed in Xuchang with an empty owner, so he serves no
                         // country after his scene.
                         GeneralManager.SetGeneralsCityData(new[] { "Kong Rong" }, "Xuchang", "");
@@ -140,7 +140,7 @@ namespace SanguoSeasonGame.GameManager
                         // The same rule applies here: "Xiaopei" must exist in CityList for
                         // Position to be read.
                         MainGameScreen.Current.SetScreenPos(
-                            Session.GameData.CityList.FirstOrDefault(cl => cl.Name == "Xiaopei").Position);
+                            Session.GameData.CityList.FirstOrDefault(cl => cl.English == "Xiaopei").Position);
                         Session.CurrentGameAI.SeasonEvent += (sender2, e2) =>
                             {
                                 // This scene has 8 lines and 8 speakers.
@@ -220,7 +220,7 @@ namespace SanguoSeasonGame.GameManager
                                                 // The same rule applies here: "Jingzhou" must exist
                                                 // in CityList.
                                                 MainGameScreen.Current.SetScreenPos(
-                                                    Session.GameData.CityList.FirstOrDefault(cl => cl.Name == "Jingzhou").Position);
+                                                    Session.GameData.CityList.FirstOrDefault(cl => cl.English == "Jingzhou").Position);
                                                 Session.CurrentGameAI.SeasonEvent += OnCaoArmyMarchSouthSeasonEvent;
                                                 // This follows the same order as above: the
                                                 // march-south handler is attached first, then the

@@ -11,6 +11,7 @@ using SanguoSeason.Tools;
 using SanguoSeason;
 using SeasonContracts;
 using GameAI = SanguoSeason.GameManager.GameAI;
+using GameDataManager = SanguoSeason.GameObjects.GameDataManager;
 
 namespace SanguoSeasonGame.GameManager
 {

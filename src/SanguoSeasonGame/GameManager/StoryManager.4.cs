@@ -14,7 +14,7 @@ namespace SanguoSeasonGame.GameManager
     public static partial class StoryManager
     {
 
-        public static void StartStory1()
+        public static void StartStory1(string eventID)
         {
             // Each story stage subscribes to SeasonEvent and then sets SeasonEventTime to 2. The
             // next stage is subscribed only when the previous pop-up is accepted, so the three
@@ -91,7 +91,7 @@ namespace SanguoSeasonGame.GameManager
             Session.CurrentGameAI.SeasonEventTime = 2;
         }
 
-        public static void StartStory2()
+        public static void StartStory2(string eventID)
         {
             ActionManager.ExitCityBuildView();
             ActionManager.ExitCityView();
@@ -134,7 +134,7 @@ namespace SanguoSeasonGame.GameManager
             
         }
 
-        public static void StartStory3()
+        public static void StartStory3(string eventID)
         {
             var screen1 = new PopUpPanel(ShowScenePicType.YingGeYanWu, new string[] {
                 "汝等是何人？",
@@ -180,7 +180,7 @@ namespace SanguoSeasonGame.GameManager
             ActionManager.PerformPopUpPanel(screen1);
         }
 
-        public static void StartStory4()
+        public static void StartStory4(string eventID)
         {
             var GeneralDatas = Session.Singleton.GameDataExpand.GeneralDataList.Where(ge => ge.Name == "Cao Cao").ToList();
             // GeneralDatas[0] requires Cao Cao to exist in GeneralDataList. The move is done by
@@ -202,7 +202,7 @@ namespace SanguoSeasonGame.GameManager
 
         }
 
-        public static void StartStory5()
+        public static void StartStory5(string eventID)
         {
             var generalnames = new string[] { "Lu Bu", "Li Ru", "Hua Xiong" };
             var generalToTravels = Session.Singleton.GameDataExpand.GeneralDataList.Where(ge => generalnames.Contains(ge.Name)).ToList();
@@ -236,7 +236,7 @@ namespace SanguoSeasonGame.GameManager
             ActionManager.PerformPopUpPanel(screen7);
         }
 
-        public static void StartStory6()
+        public static void StartStory6(string eventID)
         {
             string gename = "Sun Jian";
             var generalToTravels = Session.Singleton.GameDataExpand.GeneralDataList.Where(ge => ge.Name == gename).ToList();
@@ -252,7 +252,7 @@ namespace SanguoSeasonGame.GameManager
             }
         }
 
-        public static void StartStory7()
+        public static void StartStory7(string eventID)
         {
             Session.Singleton.GameDataExpand.CurrentSection = "等待战争结束";
             var screen7 = new PopUpPanel(ShowScenePicType.YingZhanDiJun, new string[] {
@@ -309,7 +309,7 @@ namespace SanguoSeasonGame.GameManager
             task7.Start();
         }
 
-        public static void StartStory8()
+        public static void StartStory8(string eventID)
         {
             Session.Singleton.GameDataExpand.CurrentSection = "等待战争结束";
             var screen8 = new PopUpPanel(ShowScenePicType.QianLiChuanShu, new string[] {

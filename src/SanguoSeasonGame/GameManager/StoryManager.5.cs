@@ -172,9 +172,9 @@ namespace SanguoSeasonGame.GameManager
             });
             g_ErJiangBingXing1.Accepted += (sender1, e1) =>
             {
-                // The camera is moved to the city named exactly "Chang An". If no city has that
-                // name, FirstOrDefault returns null and the .City access throws.
-                MainGameScreen.Current.SetScreenPos(Session.Singleton.GameDataExpand.CityDataList.Where(cd => cd.City.Name == "Chang An").FirstOrDefault().City.Position);
+                // The camera is moved to Changan. If no city has that name, FirstOrDefault returns
+                // null and the .City access throws.
+                MainGameScreen.Current.SetScreenPos(Session.Singleton.GameDataExpand.CityDataList.Where(cd => cd.Name == "Changan").FirstOrDefault().City.Position);
 
                 SeasonTask task96 = new SeasonTask(() =>
                 {
@@ -319,8 +319,8 @@ namespace SanguoSeasonGame.GameManager
                             // belongs to the other task's closure.
                             Travel travel114 = GameAI.StartOneTravel(traveller113Generals, "Xiapi", 1000, 1000, false, eventID);
                             travel114.OnTravelArrivedEventId = "回师下邳";
-                            // DontFight makes the withdrawal to Xiapi pass through without combat.
-                            travel114.DontFight = true;
+                            // EntryNotOwnCity makes the withdrawal to Xiapi pass through without combat.
+                            travel114.EntryNotOwnCity = true;
                             travel114.Speed = 45;
                         }));
 

@@ -83,7 +83,7 @@ namespace SanguoSeasonGame.GameManager
                                                 "请选择要显示的语言，可以在游戏配置中再次更改。"};
                                             // One speaker name per message; the array has five
                                             // entries, which covers both message sets.
-                                            var panel1 = new PopUpPanel(ShowScenePicType.DengGaoWangYuan, msg, new[]{ "Xu Shao", "Xu Shao", "Xu Shao", "Xu Shao", "Xu Shao" }, options: ops);
+                                            var panel1 = new PopUpPanel(ShowScenePicType.DengGaoWangYuan, msg, new[]{ "Xu Shao", "Xu Shao", "Xu Shao", "Xu Shao", "Xu Shao" }, buttons: ops);
                                             // Accepting the first option selects Simplified;
                                             // content is saved and reloaded only when the language
                                             // actually changes.

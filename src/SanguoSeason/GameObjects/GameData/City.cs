@@ -63,6 +63,12 @@ namespace SanguoSeason.GameObjects.GameData
         [DataMember]
         public bool Boatyard { get; set; }
 
+        /// <summary>
+        /// 是否被占领
+        /// </summary>
+        [DataMember]
+        public bool Occupied { get; set; }
+
         ///<summary>
         ///城市位置
         ///</summary>

@@ -202,6 +202,15 @@ namespace SanguoSeason.GameObjects.GameData
         public string Brothers { get; set; }
 
         /// <summary>
+        /// Invalid and Clanless records are left out of the list of generals to edit.
+        /// </summary>
+        [DataMember]
+        public bool Invalid { get; set; }
+
+        [DataMember]
+        public bool Clanless { get; set; }
+
+        /// <summary>
         /// Integer division: Politics 70 and Intellect 80 give 150 / 20 - 5 = 2, and totals under
         /// 100 go negative.
         /// </summary>

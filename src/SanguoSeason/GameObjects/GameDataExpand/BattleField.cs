@@ -174,7 +174,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         /// attachTravel must not be null. For a City battle defendCitydata must not be null;
         /// otherwise defendTravel must not be null.
         /// </summary>
-        public BattleField(Travel attachTravel, BattleFieldType battleFieldType, CityData defendCitydata, Travel defendTravel, BattleViewType battleViewType, string battleName)
+        public BattleField(Travel attachTravel, BattleFieldType battleFieldType, CityData defendCitydata, Travel defendTravel, BattleViewType battleViewType, string battleName = null)
         {
             if (!string.IsNullOrEmpty(battleName))
                 BattleName = battleName;

@@ -110,6 +110,12 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         }
 
         /// <summary>
+        /// 归属说明。
+        /// </summary>
+        [DataMember]
+        public string OwnerText { get; set; }
+
+        /// <summary>
         /// 太守。
         /// </summary>
         [DataMember]

@@ -379,7 +379,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         {
         }
 
-        public Travel(TravelCategory travelCategory, TravelMode travelMode, CityData fromCity, Travel fromTravel, CityData targetCity, Travel targetTravel, Vector2 targetPosition, int money, int provender, List<GeneralData> generalDataList, string caption, string subCaption, string brainMan)
+        public Travel(TravelCategory travelCategory, TravelMode travelMode, CityData fromCity, Travel fromTravel, CityData targetCity, Travel targetTravel, Vector2 targetPosition, int money, int provender, List<GeneralData> generalDataList, string caption = null, string subCaption = null, string brainMan = null)
         {
             this.TravelCategory = travelCategory;
             TravelMode = travelMode;
@@ -783,6 +783,20 @@ namespace SanguoSeason.GameObjects.GameDataExpand
             this.TravelState = GameObjects.GameDataExpand.TravelState.Residence;
         }
 
+        /// <summary>
+        /// Takes the army's talk bubble off the map, for an army that is removed.
+        /// </summary>
+        public void Dispose()
+        {
+            if (SanguoSeason.GameScreens.MainGameScreen.Current != null)
+            {
+                lock (SanguoSeason.GameScreens.MainGameScreen.Current.TalkTextureList)
+                {
+                    SanguoSeason.GameScreens.MainGameScreen.Current.TalkTextureList.RemoveAll(ta => ta.Travel == this);
+                }
+            }
+        }
+
         public void MoveOnTravel(object sender, EventArgs e)
         {
             // One step along the route. Backing up counts Index down toward the start of Channel,
@@ -818,7 +832,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
 
         }
 
-        public TreasureOwner(string name, int amount,int generalExperience)
+        public TreasureOwner(string name, int amount,int generalExperience = 0)
         {
             Name = name;
             Amount = amount;

@@ -46,6 +46,25 @@ namespace SanguoSeason.GameObjects.GameDataManager
             "", "Is a good time", "", "Less money less grain", "", "Everybody is not loyal", "" };      
 
         /// <summary>
+        /// Words of the command buttons in city buildings.
+        /// </summary>
+        private static readonly Dictionary<string, string> CityCommandWords = new Dictionary<string, string>
+        {
+            { "Chat", "交谈" },
+            { "BuyWeapon", "购买兵器" },
+            { "SoldWeapon", "出售兵器" },
+            { "BuyTreasure", "购买宝物" },
+            { "SoldTreasure", "出售宝物" },
+            { "GoBoat", "出航" },
+            { "Distribute", "分配兵马" },
+            { "StoryCard", "典故" },
+            { "BackToStreet", "返回街道" },
+            { "ViewInfo", "查看信息" },
+            { "Employee", "招揽人才" },
+            { "GoBack", "离开" }
+        };
+
+        /// <summary>
         /// Returns the display name of a city key; outside English it tries the expanded city data
         /// first, then the base city list, then the general name conversion.
         /// </summary>
@@ -85,6 +104,17 @@ namespace SanguoSeason.GameObjects.GameDataManager
         
 
 
+
+        /// <summary>
+        /// The words of a command button in a city building; any other name is returned as it is.
+        /// </summary>
+        public static string ConvertCityCommand(this string command)
+        {
+            string words;
+            if (!Session.IsEnglish && CityCommandWords.TryGetValue(command, out words))
+                return words;
+            return command;
+        }
 
         /// <summary>
         /// Splits a troop total evenly among the owner's generals of one soldier type, skipped for
@@ -294,7 +324,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
 
         }
 
-        public static CityData GetCityData(string cityName)
+        public static CityData GetCityData(this string cityName)
         {
             return Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == cityName);
         }
@@ -349,7 +379,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
             return Session.Singleton.GameDataExpand.Country.OwnCityList.Any(cd => cd.Name == city);
         }
 
-        public static bool InOwnCountry(string city, string owner)
+        public static bool InOwnCountry(this string city, string owner)
         {
             return InOwnCountry(city, owner, false);
         }

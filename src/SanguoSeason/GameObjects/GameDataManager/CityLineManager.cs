@@ -68,7 +68,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
             return SumDistance(list.ToArray());
         }
 
-        public static int SumDistance(CityLine[] list)
+        public static int SumDistance(this CityLine[] list)
         {
             if (list == null)
                 return 0;

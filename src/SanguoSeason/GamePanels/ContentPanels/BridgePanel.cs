@@ -8,6 +8,7 @@ using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
+using SanguoSeason.GamePanels.ControlPanels;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

@@ -28,7 +28,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
         #region Private variables
 
         /// <summary> 大都市内建筑的类型 </summary>
-        protected CityBuildType cityBuildType;
+        protected BuildingType cityBuildType;
 
         /// <summary> 大都市内建筑的主菜单 </summary>
         protected CityViewType mainViewType;
@@ -123,7 +123,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
         /// </summary>
         public CityContentPanel(Building build,CityData cd):base()
         {
-            cityBuildType = (CityBuildType)Enum.Parse(typeof(CityBuildType), build.Name, true);
+            cityBuildType = (BuildingType)Enum.Parse(typeof(BuildingType), build.Name, true);
             arb = new List<ButtonTexture>();
             cityData = cd;
             CurrentBuild = build;

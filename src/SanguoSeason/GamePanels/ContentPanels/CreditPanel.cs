@@ -179,7 +179,7 @@ namespace SanguoSeason.GamePanels.ContentPanels {
                 // Budget is raised before saving so the new slot already holds the added silver;
                 // if the save does not succeed it is taken back out below.
                 Session.Singleton.GameDataExpand.Country.Budget += nowNumber;//先增加，方便保存
-                string gameName = Session.Singleton.GameDataExpand.GameType == GameType.General ? "英雄" : "战役";
+                string gameName = Session.Singleton.GameDataExpand.GameType == GameObjects.GameData.GameType.General ? "英雄" : "战役";
                 index = Session.GetLastEmptySaveIndex();
                 // A result of 1 or less is treated as no free slot. The save goes to index - 1,
                 // but the player is told slot number index. For example, index 4 saves to 3 and

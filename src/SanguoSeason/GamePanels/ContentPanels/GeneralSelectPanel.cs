@@ -126,7 +126,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 btd.ID = g.Name;
                 btd.OnButtonPress += (sender, e) =>
                 {
-                    GeneralPanel gp = new GeneralPanel(GameDataManager.GeneralManager.GetGeneralData(((ButtonTexture)sender).ID));
+                    GeneralPanel gp = new GeneralPanel(GameObjects.GameDataManager.GeneralManager.GetGeneralData(((ButtonTexture)sender).ID));
                     gp.tranTime = 0.5f;
 
                     if (CityViewScreen.Current != null)
@@ -171,7 +171,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 btdi.ID = g.Name;
                 btdi.OnButtonPress += (sender, e) =>
                 {
-                    GeneralPanel gp = new GeneralPanel(GameDataManager.GeneralManager.GetGeneralData(((ButtonTexture)sender).ID));
+                    GeneralPanel gp = new GeneralPanel(GameObjects.GameDataManager.GeneralManager.GetGeneralData(((ButtonTexture)sender).ID));
 
                     gp.GeneralDisplay = GeneralDisplay.Weapon;
                     gp.tranTime = 0.5f;
@@ -351,7 +351,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 {
                     // Avatar alpha is tranTime / 0.5, so it reaches full opacity when the 0.5
                     // transition completes. The text colours below use the same scale.
-                    CacheManager.DrawGeneralAvatar(GameDataManager.CountryManager.GetGeneralAvatar(bt.ID, Session.Singleton.GameDataExpand), bt.Position + new Vector2(13, 6) + new Vector2(-3, -3), tranTime / 0.5f, 0.72f);
+                    CacheManager.DrawGeneralAvatar(GameObjects.GameDataManager.CountryManager.GetGeneralAvatar(bt.ID, Session.Singleton.GameDataExpand), bt.Position + new Vector2(13, 6) + new Vector2(-3, -3), tranTime / 0.5f, 0.72f);
                 }
 
                 GeneralData g = GetGen(bt.ID);
@@ -365,7 +365,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
                     CacheManager.DrawString(CoreGame.Current.LightAncient, "智力", bt.Position + new Vector2(288, 10), SeasonColor.DarkBlue * (tranTime / 0.5f), false, false);
                     CacheManager.DrawString(CoreGame.Current.LightAncient, g.General.Intellect.ToString(), bt.Position + new Vector2(348, 10), SeasonColor.DarkRed * (tranTime / 0.5f), false, false);
 
-                    CacheManager.DrawString(CoreGame.Current.LightAncient, GameDataManager.GeneralManager.ConvertGeneralDegree(g.DegreeType.ToString()), bt.Position + new Vector2(78, 45), SeasonColor.DarkBlue * (tranTime / 0.5f), false, false);
+                    CacheManager.DrawString(CoreGame.Current.LightAncient, GameObjects.GameDataManager.GeneralManager.ConvertGeneralDegree(g.DegreeType.ToString()), bt.Position + new Vector2(78, 45), SeasonColor.DarkBlue * (tranTime / 0.5f), false, false);
 
                     CacheManager.DrawString(CoreGame.Current.LightAncient, "政治", bt.Position + new Vector2(188, 45), SeasonColor.DarkBlue * (tranTime / 0.5f), false, false);
                     CacheManager.DrawString(CoreGame.Current.LightAncient, g.General.Politics.ToString(), bt.Position + new Vector2(248, 45), SeasonColor.DarkRed * (tranTime / 0.5f), false, false);

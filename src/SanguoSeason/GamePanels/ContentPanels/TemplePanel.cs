@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using SanguoSeason.GameScreens.CityView;
 using System.Linq;
 using SanguoSeason.Tools;
+using SanguoSeason.GamePanels.ControlPanels;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

@@ -10,6 +10,7 @@ using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
+using SanguoSeason.GamePanels.ControlPanels;
 
 namespace SanguoSeason.GamePanels.ContentPanels
 {

@@ -58,9 +58,9 @@ namespace SanguoSeason.GamePanels.ControlPanels
 		};
 
 		public ButtonTexture btNowAt;
-		private static ButtonTexture btMenuScroll;
-		private static ButtonTexture btTaskGuide;
-		private static ButtonTexture btChat;
+		private ButtonTexture btMenuScroll;
+		private ButtonTexture btTaskGuide;
+		private ButtonTexture btChat;
 		private ButtonTexture btPlus;
 
 		private string grid;
@@ -540,7 +540,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
 			}
 		}
 
-		public override void Update (Vector2 pos, float elapsedTime)
+		public override void Update (Vector2 basePos, float elapsedTime)
 		{
 			if (!this.Visible || !this.Enable) {
 				return;

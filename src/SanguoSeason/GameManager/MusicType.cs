@@ -1,0 +1,13 @@
+namespace SanguoSeason.GameManager
+{
+    /// <summary>
+    /// Music lists of Session.PlayMusic.
+    /// </summary>
+    public enum MusicType
+    {
+        Start,
+        Map,
+        City,
+        Battle
+    }
+}

@@ -1,0 +1,14 @@
+namespace SanguoSeason.GameObjects.GameDataExpand
+{
+    /// <summary>
+    /// What General2 is to General1.
+    /// </summary>
+    public enum GeneralRelationType
+    {
+        Father,
+        Mother,
+        Husband,
+        Wife,
+        BrotherOrSister
+    }
+}

@@ -1,0 +1,9 @@
+namespace SanguoSeason.GameObjects.GameDataExpand
+{
+    public enum StatusType
+    {
+        Good,
+        Common,
+        Bad
+    }
+}

@@ -1,0 +1,4 @@
+namespace SanguoSeason.GamePanels
+{
+    public delegate void ButtonPressEventHandler(object sender, ButtonPressEventArgs e);
+}

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using SanguoSeason.GameManager;
+using SanguoSeason.GameObjects;
+using SanguoSeason.GameObjects.GameData;
+using SanguoSeason.GameObjects.GameDataExpand;
+using SanguoSeason.GameScreens;
+using SanguoSeason.GameScreens.CityView;
+using SanguoSeason.GamePanels.ControlPanels;
+
+namespace SanguoSeason.GamePanels.ContentPanels
+{
+    /// <summary>
+    /// College of a city, where the scholars gather. It has only the common commands of the shared city panel: chat, the
+    /// officers present (view info, employ) and back to the street.
+    /// </summary>
+    public class CollegePanel : CityContentPanel
+    {
+        public CollegePanel(Building build, CityData cd) : base(build, cd)
+        {
+        }
+
+        public override void LoadContent()
+        {
+            this.cityViewType = this.mainViewType = CityViewType.College;
+            this.buttonCommands = new string[] { "Chat", "BackToStreet", "ViewInfo", "Employee", "GoBack" };
+
+            if (Session.IsEnglish)
+            {
+                this.entryDialogue = new Dialogue(0, "Civilian",
+                    "Hi! This general, how is everything going recently? The world, the military forces of the time!", "", 0);
+
+                this.generalDialogue = new Dialogue(0, "Asker",
+                    "A bad workman always blames his tools. A bird in the hand is worth than two in the bush.", "", 0);
+
+                this.dialogueList = new List<Dialogue> {
+                    new Dialogue(0, "Civilian", "Domains under heaven, after a long period of division, tends to unite; after a long period of union, tends to divide.", "", 0),
+                    new Dialogue(1, "Answer", "That's right.", "", 1)
+                };
+
+                this.dialogueList2 = new List<Dialogue>
+                {
+                    new Dialogue(0, "Asker", "A faithful friend is hard to find. A friend in need is a friend indeed.", "", 0),
+                    new Dialogue(1, "Answer", "A friend is easier lost than found. A friend is never known till a man has need.", "", 1)
+                };
+            }
+            else
+            {
+                this.entryDialogue = new Dialogue(0, "Civilian", "明公，近来一切可好啊？读书明理，方可安邦定国。", "", 0);
+
+                this.generalDialogue = new Dialogue(0, "Asker", "明公，今当光复中原，兴复汉室，以平天下之乱，解黎民之难！", "", 0);
+
+                this.dialogueList = new List<Dialogue> {
+                    new Dialogue(0, "Civilian", "{0}可愿闻为学之道乎？", "Answer", 0),
+                    new Dialogue(1, "Answer", "愿闻其详。", "", 1),
+                    new Dialogue(2, "Civilian", "博学之，审问之，慎思之，明辨之，笃行之。", "", 0),
+                    new Dialogue(3, "Civilian", "学而不思则罔，思而不学则殆，惟明公察之。", "", 0),
+                    new Dialogue(4, "Answer", "谨受教！", "", 1)
+                };
+
+                this.dialogueList2 = new List<Dialogue>
+                {
+                    new Dialogue(0, "Asker", "臣闻怀远柔服，非德不集；克难平乱，非兵不济。", "", 0),
+                    new Dialogue(1, "Answer", "{0}所言甚是啊！", "Asker", 1)
+                };
+            }
+
+            base.LoadContent();
+        }
+
+        protected override void ChangeViewState(object sender, ButtonPressEventArgs e)
+        {
+            if (!ChangeViewStateBase(sender, e))
+            {
+                if (this.cityViewType == this.mainViewType)
+                {
+                    this.diMainList["Chat"].Visible = this.diMainList["BackToStreet"].Visible = true;
+                }
+            }
+            base.ChangeViewState(sender, e);
+        }
+
+        public override void HandleInput()
+        {
+            HandleInputBase();
+        }
+
+        public override void Draw()
+        {
+            DrawPre();
+            DrawBase();
+            DrawAfter();
+        }
+
+        public override void Exit()
+        {
+            // With fade-out the panel stays until the transition ends; the screen's OnExit
+            // handler then clears its reference.
+            if (this.EnableFadeOut)
+            {
+                this.screenState = ScreenState.TransitionOff;
+                return;
+            }
+
+            base.Exit();
+            CityViewScreen.Current.collegePanel = null;
+        }
+    }
+}

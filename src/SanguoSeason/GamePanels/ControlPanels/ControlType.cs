@@ -1,0 +1,12 @@
+namespace SanguoSeason.GamePanels.ControlPanels
+{
+    public enum ControlType
+    {
+        Common,
+        City,
+        Travel,
+        Info,
+        Map,
+        Blank
+    }
+}

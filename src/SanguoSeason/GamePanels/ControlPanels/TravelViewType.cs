@@ -1,0 +1,11 @@
+namespace SanguoSeason.GamePanels.ControlPanels
+{
+    public enum TravelViewType
+    {
+        All,
+        Human,
+        Army,
+        Strategy,
+        Travel
+    }
+}

@@ -1,0 +1,9 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum GeneralDisplay
+    {
+        Basic,
+        Weapon,
+        Desc
+    }
+}

@@ -1,0 +1,9 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum ListPageMode
+    {
+        Default,
+        Two,
+        Three
+    }
+}

@@ -1,0 +1,12 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum MoveType
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+        StopLeft,
+        StopRight
+    }
+}

@@ -1,0 +1,9 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum SelectPanelDisplay
+    {
+        Force,
+        Distribute,
+        City
+    }
+}

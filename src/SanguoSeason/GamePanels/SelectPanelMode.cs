@@ -1,0 +1,10 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum SelectPanelMode
+    {
+        Classic,
+        One,
+        Multiple,
+        SingleSelect
+    }
+}

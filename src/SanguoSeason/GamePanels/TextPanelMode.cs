@@ -1,0 +1,8 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum TextPanelMode
+    {
+        None,
+        LineByLine
+    }
+}

@@ -1,0 +1,6 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum TreasurePanelDisplay
+    {
+    }
+}

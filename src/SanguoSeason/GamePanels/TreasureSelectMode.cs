@@ -1,0 +1,9 @@
+namespace SanguoSeason.GamePanels
+{
+    public enum TreasureSelectMode
+    {
+        Multi,
+        Single,
+        One
+    }
+}

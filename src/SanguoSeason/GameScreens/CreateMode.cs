@@ -1,0 +1,9 @@
+namespace SanguoSeason.GameScreens
+{
+    public enum CreateMode
+    {
+        None,
+        Story,
+        Person
+    }
+}

@@ -1,0 +1,9 @@
+namespace SanguoSeason.GameScreens
+{
+    public enum LearnMode
+    {
+        None,
+        Create,
+        Live
+    }
+}

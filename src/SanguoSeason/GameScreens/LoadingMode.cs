@@ -1,0 +1,9 @@
+namespace SanguoSeason.GameScreens
+{
+    public enum LoadingMode
+    {
+        None,
+        AutoClose,
+        FlyAway
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+
+namespace SanguoSeason.Tools
+{
+    /// <summary>
+    /// The game's MD5 hash algorithm, computed by the framework's MD5.
+    /// </summary>
+    public class MD5 : System.Security.Cryptography.HashAlgorithm
+    {
+        private readonly System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
+
+        public MD5()
+        {
+            HashSizeValue = 128;
+        }
+
+        public override void Initialize()
+        {
+            md5.Initialize();
+        }
+
+        protected override void HashCore(byte[] array, int ibStart, int cbSize)
+        {
+            md5.TransformBlock(array, ibStart, cbSize, null, 0);
+        }
+
+        protected override byte[] HashFinal()
+        {
+            md5.TransformFinalBlock(Array.Empty<byte>(), 0, 0);
+            return md5.Hash;
+        }
+    }
+}
