@@ -170,7 +170,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
 
 				// The first argument tells cities from armies; an empty owner marks an unowned
 				// army or city.
-				CityDataManager.CalculateRemarks(false, string.IsNullOrEmpty(viewTravel.Owner), viewTravel.Morale, out dangerous, out abundance);
+				CityDataManager.CalculateRemarks(false, string.IsNullOrEmpty(viewTravel.Owner), viewTravel.Morale, ref dangerous, ref abundance);
 			}
 			else
 			{
@@ -194,7 +194,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
 					ChineseNumberUtil.ConvertToChinese(viewCity.AllBattleSoldier), vecBackBase + new Vector2(175, 115),
 					SeasonColor.DarkBlue * alpha);
 
-				CityDataManager.CalculateRemarks(true, string.IsNullOrEmpty(viewCity.Owner), viewCity.Credit, out dangerous, out abundance);
+				CityDataManager.CalculateRemarks(true, string.IsNullOrEmpty(viewCity.Owner), viewCity.Credit, ref dangerous, ref abundance);
 			}
 
 
