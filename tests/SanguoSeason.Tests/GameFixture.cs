@@ -1,0 +1,153 @@
+extern alias server;
+
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using SanguoSeason.GameManager;
+using SanguoSeason.GamePanels;
+using SanguoSeason.GameScreens;
+using SanguoSeason.Tools;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SanguoSeason.Tests
+{
+    /// <summary>
+    /// One running game for the whole test run: Game1 as Program starts it, a temporary user
+    /// folder, and the server stand-in on a free port. The game lives on its own thread (its GL
+    /// context belongs to that thread); tests hand work to it with Run.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        readonly Thread thread;
+        public readonly string UserDir;
+        public readonly server::SeasonServer.Server Server;
+        public Game1 Game;
+
+        public GameFixture()
+        {
+            UserDir = Path.Combine(Path.GetTempPath(), "sanguo-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(UserDir);
+            Environment.SetEnvironmentVariable("SANGUOSEASON_USERDIR", UserDir);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = new server::SeasonServer.Server(Path.Combine(UserDir, "server"));
+            Server.Start(port);
+            WebTools.WebSite = "http://127.0.0.1:" + port;
+
+            thread = new Thread(() => { foreach (var a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+            thread.Start();
+            Run(() => { Game = new Game1(); Game.RunOneFrame(); });
+            Until(() => Session.InitReady && SummaryManager.LocalSummary != null, 1200);
+        }
+
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                queue.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null)
+                throw new Exception("on the game thread", error);
+        }
+
+        public T Run<T>(Func<T> func)
+        {
+            T result = default(T);
+            Run(() => { result = func(); });
+            return result;
+        }
+
+        /// <summary>Runs n frames of the game.</summary>
+        public void Frames(int n)
+        {
+            Run(() => { for (int i = 0; i < n; i++) Game.RunOneFrame(); });
+            Assert.True(string.IsNullOrEmpty(CoreGame.Current.err), CoreGame.Current.err);
+        }
+
+        /// <summary>Runs frames until the condition holds (checked on the game thread).</summary>
+        public void Until(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (Run(condition))
+                    return;
+                Frames(1);
+                Thread.Sleep(5);
+            }
+            Assert.Fail("condition not reached in " + maxFrames + " frames");
+        }
+
+        public GameScreen Top
+        {
+            get { return Run(() => CoreGame.Current.ScreenManager.Screens.Last()); }
+        }
+
+        public T Screen<T>() where T : GameScreen
+        {
+            return Run(() => CoreGame.Current.ScreenManager.Screens.OfType<T>().LastOrDefault());
+        }
+
+        /// <summary>A private or public field of a screen or panel, as the code names it.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>Presses a button of a screen or panel (its OnButtonPress), then runs a frame.</summary>
+        public void Press(object owner, string button)
+        {
+            Run(() => Field<ButtonTexture>(owner, button).PressButton());
+            Frames(1);
+        }
+
+        /// <summary>
+        /// A tap at layout coordinates on the top screen: the input of one frame as ScreenManager
+        /// passes it on, without the mouse.
+        /// </summary>
+        public void Tap(int x, int y)
+        {
+            Run(() =>
+            {
+                var screens = CoreGame.Current.ScreenManager.Screens;
+                var top = screens.Last();
+                InputManager.PoX = x;
+                InputManager.PoY = y;
+                InputManager.IsPressed = true;
+                top.HandleInput(CoreGame.Current.ScreenManager, 0.016f);
+                top.Update(0.016f, false, false);
+                InputManager.IsPressed = false;
+            });
+            Frames(1);
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            queue.CompleteAdding();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
