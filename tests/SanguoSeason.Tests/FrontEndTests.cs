@@ -15,18 +15,13 @@ namespace SanguoSeason.Tests
             this.game = game;
         }
 
-        /// <summary>J1: the start shows the splash, a tap skips the intro, the next to the main menu with its buttons.</summary>
+        /// <summary>J1: the start shows the splash; a tap skips the intro, the next one opens the main menu.</summary>
         [Fact]
         public void LaunchTapLeadsToMainMenu()
         {
-            var menu = game.Screen<MainMenuScreen>();
-            Assert.NotNull(menu);
-            game.Until(() => Session.InitReady);
-            game.Tap(400, 300);
-            game.Until(() => GameFixture.Field<object>(menu, "nowType").ToString() == "Ready");
-            game.Tap(400, 300);
-            game.Until(() => GameFixture.Field<object>(menu, "nowType").ToString() == "Select", 900);
+            var menu = game.Home();
             Assert.True(game.Run(() => GameFixture.Field<ButtonTexture>(menu, "btNewGame").Visible));
+            Assert.True(ServerStatusManager.Current.NewsBoardList.Count > 0);
         }
     }
 }

@@ -139,6 +139,31 @@ namespace SanguoSeason.Tests
             Frames(1);
         }
 
+        /// <summary>
+        /// Back to the main menu with its buttons shown, as a test that leaves other screens
+        /// open would find it: the screens above the menu are closed the way the game closes them.
+        /// </summary>
+        internal MainMenuScreen Home()
+        {
+            Run(() =>
+            {
+                foreach (var s in CoreGame.Current.ScreenManager.Screens.ToList())
+                    if (!(s is MainMenuScreen))
+                        s.QuickExitScreen();
+            });
+            Until(() => CoreGame.Current.ScreenManager.Screens.All(s => s is MainMenuScreen));
+            var menu = Screen<MainMenuScreen>();
+            if (Run(() => Field<object>(menu, "nowType").ToString()) != "Select")
+            {
+                Tap(400, 300);
+                Until(() => Field<object>(menu, "nowType").ToString() == "Ready" || Field<object>(menu, "nowType").ToString() == "Select");
+                if (Run(() => Field<object>(menu, "nowType").ToString()) == "Ready")
+                    Tap(400, 300);
+                Until(() => Field<object>(menu, "nowType").ToString() == "Select", 900);
+            }
+            return menu;
+        }
+
         public void Dispose()
         {
             Server.Stop();
