@@ -4,6 +4,8 @@ namespace SanguoSeason
     {
         public static void Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "CreatorsSeason")
+                SeasonBase.Product = args[0];
             using (var game = new Game1())
                 game.Run();
         }

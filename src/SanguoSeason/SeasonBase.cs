@@ -62,13 +62,16 @@ namespace SanguoSeason
         }
 
         /// <summary>
-        /// Developer settings of ProcessManager, off in the game.
+        /// Developer settings of ProcessManager, off in the game: $SANGUOSEASON_PROCESSGAMEDATA=1
+        /// rebuilds the .jso game data from its XML, $SANGUOSEASON_ASSETSPNG=1 premultiplies the
+        /// source textures, both in the folder $SANGUOSEASON_SOLUTIONDIR (the one that holds
+        /// SanguoSeason and SanguoSeason.Content, with its closing separator).
         /// </summary>
-        public bool ProcessGameData { get; set; }
+        public bool ProcessGameData { get; set; } = Environment.GetEnvironmentVariable("SANGUOSEASON_PROCESSGAMEDATA") == "1";
 
-        public bool AssetsPng { get; set; }
+        public bool AssetsPng { get; set; } = Environment.GetEnvironmentVariable("SANGUOSEASON_ASSETSPNG") == "1";
 
-        public string SolutionDir { get; set; } = "";
+        public string SolutionDir { get; set; } = Environment.GetEnvironmentVariable("SANGUOSEASON_SOLUTIONDIR") ?? "";
 
         public string ApplicationUrl { get; set; } = AppContext.BaseDirectory;
 
@@ -379,8 +382,12 @@ namespace SanguoSeason
             return File.ReadAllBytes(DevPath(path));
         }
 
+        /// <summary>
+        /// The folder is made on demand (ProcessManager also writes into the Windows build's bin\Win\Content).
+        /// </summary>
         public void WriteAllText(string path, string text)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(DevPath(path))));
             File.WriteAllText(DevPath(path), text);
         }
 

@@ -113,11 +113,11 @@ namespace SanguoSeason.GameManager
                 }
             };
             // Walks from the top down, so a screen removed by QuickExitScreen does not shift the
-            // ones still to visit. MainMenuScreen and NewGameScreen are kept.
+            // ones still to visit. MainMenuScreen, NewGameScreen and CreatorsMenuScreen are kept.
             for (int i = CoreGame.Current.ScreenManager.Screens.Count - 1; i >= 0; i--)
             {
                 var screen = CoreGame.Current.ScreenManager.Screens[i];
-                if (!(screen is MainMenuScreen) && !(screen is NewGameScreen))
+                if (!(screen is MainMenuScreen) && !(screen is NewGameScreen) && !(screen is CreatorsMenuScreen))
                     screen.QuickExitScreen();
             }
 

@@ -175,7 +175,7 @@ namespace SanguoSeason.GameManager
 			{
 				// On failure the error text is kept in err, which switches Update and Draw into
 				// their unguarded paths.
-				var tex = new MainMenuScreen();
+				GameScreen tex = SeasonBase.Product == "CreatorsSeason" ? new CreatorsMenuScreen() : new MainMenuScreen();
 
 				this.ScreenManager.AddScreen(tex);
 			}
