@@ -325,8 +325,15 @@ namespace SanguoSeason
             return Directory.GetFiles(UserFolder, pattern).Select(Path.GetFileName).ToArray();
         }
 
+        /// <summary>
+        /// null when there is no such file (a save whose screenshot was never written).
+        /// </summary>
         public Texture2D LoadUserTexture(string name)
         {
+            if (!UserFileExist(name)[0])
+            {
+                return null;
+            }
             using (Stream stream = LoadUserFileStream(name))
             {
                 return Texture2D.FromStream(Season.GraphicsDevice, stream);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -37,7 +38,8 @@ namespace SanguoSeason.GameManager
         };
 
         /// <summary>
-        /// Breaks the text into lines of perLine cells; line breaks already in the text are kept.
+        /// Breaks the text into lines of perLine cells, joined by "\r\n" (SeasonChatPanel counts its
+        /// lines by them); line breaks already in the text are kept.
         /// </summary>
         public static string SplitLineString(this string text, int perLine)
         {
@@ -70,7 +72,7 @@ namespace SanguoSeason.GameManager
         /// </summary>
         public static string[] SplitMultiLineString(string text, int perLine)
         {
-            return SplitLineString(text, perLine).Split('\n');
+            return SplitLineString(text, perLine).Split(new[] { "\r\n" }, StringSplitOptions.None);
         }
 
         /// <summary>
@@ -145,7 +147,7 @@ namespace SanguoSeason.GameManager
                         lastLineWidth += 2 * latinWidth;
                         return result.Append("..").ToString();
                     }
-                    result.Append('\n');
+                    result.Append("\r\n");
                     lineCount++;
                     lastLineWidth = 0;
                     if (c == '\n')
