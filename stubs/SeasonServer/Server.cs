@@ -542,7 +542,7 @@ namespace SeasonServer
                     updated.Downloads = entry.Downloads;
                     StoreMarketFiles(updated, payload);
                     updated.DataFileLite.CreateTime = entry.DataFileLite.CreateTime;
-                    updated.DataFileLite.ServerTime = Now();
+                    updated.DataFileLite.RefreshTime = updated.DataFileLite.ServerTime = Now();
                     State.Markets[State.Markets.IndexOf(entry)] = updated;
                     return MarketList(request, user, null);
                 case "Del":

@@ -2,6 +2,7 @@ extern alias server;
 
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -10,6 +11,7 @@ using System.Reflection;
 using System.Threading;
 using SanguoSeason.GameManager;
 using SanguoSeason.GamePanels;
+using SanguoSeason.GamePanels.ControlPanels;
 using SanguoSeason.GameScreens;
 using SanguoSeason.Tools;
 using Xunit;
@@ -162,6 +164,49 @@ namespace SanguoSeason.Tests
                 Until(() => Field<object>(menu, "nowType").ToString() == "Select", 900);
             }
             return menu;
+        }
+
+        /// <summary>An official battle started from the menus with the given lord, up to the campaign map.</summary>
+        public void StartBattle(string battleName, string lord)
+        {
+            var menu = Home();
+            Press(menu, "btNewGame");
+            Press(Screen<NewGameScreen>(), "btBattle");
+            var battle = Screen<BattleGameScreen>();
+            Run(() => battle.OpenOfficialBattle(battleName));
+            Until(() => Field<List<ButtonTexture>>(battle, "btAvatarSelectList").Any(b => b.ID == lord));
+            Run(() =>
+            {
+                var bt = Field<List<ButtonTexture>>(battle, "btAvatarSelectList").First(b => b.ID == lord);
+                if (!bt.Selected)
+                    bt.PressButton();
+            });
+            Press(battle, "btStart");
+            Until(() => MainGameScreen.Current != null && ControlPanel.Current != null
+                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+        }
+
+        /// <summary>Taps through the fly-over, the guide and the greeting until the map is quiet.</summary>
+        public void Settle()
+        {
+            for (int k = 0; k < 40; k++)
+            {
+                if (Run(() => !Session.Singleton.GameDataExpand.IsTutorialMode && Session.Singleton.GameDataExpand.HasTutorial
+                    && !Session.CurrentGameAI.HasSeasonEvent && MainGameScreen.Current.SeasonGuidePanel == null
+                    && MainGameScreen.Current.PopUpPanel == null && MainGameScreen.Current.EntryTime > 2.1f))
+                    return;
+                Frames(70);
+                Tap(300, 300);
+            }
+            Assert.Fail("the map stays busy");
+        }
+
+        /// <summary>Ends the running game and goes back to the main menu.</summary>
+        public void Leave()
+        {
+            Run(() => ActionManager.ExitGame());
+            Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+            Home();
         }
 
         public void Dispose()

@@ -4,6 +4,7 @@ namespace SanguoSeason.GamePanels
     {
         Multi,
         Single,
-        One
+        // The single-choice mode as the treasure select panel names it.
+        One = Single
     }
 }

@@ -336,10 +336,13 @@ namespace SanguoSeason.GameScreens
                         Month = int.Parse(battleGameDataExpandLite.Month),
                         Comment = battleGameDataExpandLite.Desc.NullToString("暂无描述")
                     };
-                    // battleEdit is set before EntryBattleDetail so the expansion starts in edit
-                    // mode; the same flag is set again further down together with the page fields.
+                    // battleEdit (battleOne) is set before EntryBattleDetail so the expansion is read
+                    // from the user's files; the same flag is set again further down together with
+                    // the page fields.
                     if (SeasonBase.Product == "CreatorsSeason") // 开放剧本修改
                         battleEdit = true;
+                    else
+                        battleOne = true;
 
                     EntryBattleDetail(currentBattle);
                     Session.BattleExtend = battleGameDataExtend;

@@ -1258,18 +1258,22 @@ namespace SanguoSeason.GameScreens
                         this.tbCityName.Update(gameTime);
                         this.tbSatrap.Update();
 
-                        // The sliders read the city values through locals.
+                        // The sliders read the city values through locals and write them back.
                         int i = currentCityData.Soldier;
                         this.nstSoldiers.Update(this.backPos, ref i);
+                        currentCityData.Soldier = i;
 
                         int j = currentCityData.Credit;
                         this.nstCredit.Update(this.backPos, ref j);
+                        currentCityData.Credit = j;
 
                         int k = currentCityData.Money;
                         this.nstMoney.Update(this.backPos, ref k);
+                        currentCityData.Money = k;
 
                         int l = currentCityData.Provender;
                         this.nstProvender.Update(this.backPos, ref l);
+                        currentCityData.Provender = l;
                     }
                     else if (pageStatus == CustomPageStatus.SelectFlag)
                     {

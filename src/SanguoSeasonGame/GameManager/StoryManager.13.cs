@@ -64,7 +64,8 @@ namespace SanguoSeasonGame.GameManager
             { "StartCaoCaoAttackOnXuchang", StartCaoCaoAttackOnXuchang },
             { "StartWarlordsAdvance", StartWarlordsAdvance },
             { "StartBeatYuanShaoWin", StartBeatYuanShaoWin },
-            { "GuideTrial", eventID => GuideTrial() },
+            // 试玩结束的对话框显示在大地图上，先离开城池
+            { "GuideTrial", eventID => { ActionManager.ExitCityBuildView(); ActionManager.ExitCityView(); GuideTrial(); } },
         };
 
         /// <summary>

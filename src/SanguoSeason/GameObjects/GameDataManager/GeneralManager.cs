@@ -64,12 +64,12 @@ namespace SanguoSeason.GameObjects.GameDataManager
         }
 
         /// <summary>
-        /// The city the general stays in, "" when none.
+        /// The shown name of the city the general stays in, "" when none.
         /// </summary>
         public static string GetGeneralAtCityData(string name)
         {
             var general = GetGeneralData(name);
-            return general != null ? general.AtCity : "";
+            return general != null && general.AtCityData != null ? general.AtCityData.ViewName : "";
         }
 
         /// <summary>

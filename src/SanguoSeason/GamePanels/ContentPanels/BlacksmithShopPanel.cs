@@ -230,6 +230,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
                                         // through ChangeViewState rebuilds treasureOwnerList, so
                                         // the grid shows the stock as it is after the purchase.
                                         viewTreasureOwner = null;
+                                        this.message = "";
                                         this.cityViewType = CityViewType.BuyWeapon;
                                         ChangeViewState(null, null);
                                     }

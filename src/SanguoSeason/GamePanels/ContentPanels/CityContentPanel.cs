@@ -452,7 +452,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
         /// <summary> 处理主菜单 </summary>
         protected void HandleMainList()
         {
-            bool cCheckInputPress = InputManager.IsPressed;
+            bool cCheckInputPress = InputManager.IsPressed && entryTime > 0.5f;
             // Pager buttons are looked up by index, so the order in which LoadContent adds them
             // matters: index 6 is the second "Left" and index 7 is the second "Right". Inserting
             // or removing a button earlier in that list changes which buttons page the officers.

@@ -1,0 +1,680 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using SanguoSeason.GameManager;
+using SanguoSeason.GameObjects;
+using SanguoSeason.GameObjects.GameData;
+using SanguoSeason.GameObjects.GameDataExpand;
+using SanguoSeason.GameObjects.GameDataManager;
+using SanguoSeason.GamePanels;
+using SanguoSeason.GamePanels.ContentPanels;
+using SanguoSeason.GamePanels.ControlPanels;
+using SanguoSeason.GameScreens;
+using SanguoSeason.GameScreens.CityView;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace SanguoSeason.Tests
+{
+    /// <summary>
+    /// The city and its buildings (J29), battles (J31) and the error panel (J38), in the hero
+    /// campaign (Liu Bei at Pingyuan) and the free battle "HegemonyWarlords" (Liu Bei at Xuzhou).
+    /// </summary>
+    [Collection("Game")]
+    public class CityTests
+    {
+        readonly GameFixture game;
+        readonly ITestOutputHelper output;
+
+        public CityTests(GameFixture game, ITestOutputHelper output)
+        {
+            this.game = game;
+            this.output = output;
+        }
+
+        #region campaign
+
+        void Log(string s) { File.AppendAllText("/tmp/city/progress.log", DateTime.Now.ToString("HH:mm:ss ") + s + "\n"); }
+
+        static GameDataExpand Data
+        {
+            get { return Session.Singleton.GameDataExpand; }
+        }
+
+        static CityData City(string name)
+        {
+            return Data.CityDataList.First(c => c.Name == name);
+        }
+
+        static GeneralData General(string name)
+        {
+            return Data.GeneralDataList.First(g => g.Name == name);
+        }
+
+        static CityViewScreen View
+        {
+            get { return CityViewScreen.Current; }
+        }
+
+        bool Running(string battleName)
+        {
+            return game.Run(() => MainGameScreen.Current != null && CoreGame.Current.ScreenManager.Screens.Contains(MainGameScreen.Current)
+                && Data != null && Data.BattleName == battleName && string.IsNullOrEmpty(CoreGame.Current.err)
+                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is BattleFieldScreen));
+        }
+
+        void WaitGame()
+        {
+            game.Until(() => MainGameScreen.Current != null && ControlPanel.Current != null
+                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+        }
+
+        /// <summary>A tap on a popup once it takes taps: on its accept or cancel button, or inside it when it has none.</summary>
+        void Answer(PopUpPanel popup, bool accept = true)
+        {
+            game.Until(() => GameFixture.Field<float>(popup, "entryTime") >= 1f);
+            var at = game.Run(() => GameFixture.Field<Vector2>(popup, "Position") + (popup.btAccept == null
+                || popup.MessageIndex < GameFixture.Field<string[]>(popup, "Message").Length - 1 ? new Vector2(100, 100)
+                : (accept ? popup.btAccept : popup.btCancel).Position + new Vector2(10, 10)));
+            game.Tap((int)at.X, (int)at.Y);
+            System.Threading.Thread.Sleep(350);
+        }
+
+        /// <summary>
+        /// Act 1 of the hero campaign from the main menu, through the opening (fly-over, the act,
+        /// Xu Shao's welcome and the language choice) into Liu Bei's city, Pingyuan.
+        /// </summary>
+        void HeroInPingyuan()
+        {
+            if (Running(game.Run(() => Data == null ? null : Data.BattleName)) && game.Run(() => Data.GameType == GameType.Hero && View != null))
+            {
+                LeaveBuilding();
+                return;
+            }
+            var menu = game.Home();
+            game.Press(menu, "btNewGame");
+            game.Press(game.Screen<NewGameScreen>(), "btHero");
+            var hero = game.Screen<HeroGameScreen>();
+            game.Run(() => GameFixture.Field<List<ButtonTexture>>(hero, "btActs")[0].PressButton());
+            game.Press(hero, "btStart");
+            WaitGame();
+            for (int i = 0; i < 60 && game.Run(() => View == null || MainGameScreen.Current.PopUpPanel != null); i++)
+            {
+                game.Frames(30);
+                var pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
+                if (pop != null)
+                    Answer(pop);
+                else
+                    game.Tap(400, 250);
+            }
+            game.Until(() => View != null && View.EntryTime > 0.6f && !Session.CurrentGameAI.HasSeasonEvent);
+            Assert.Equal("Pingyuan", game.Run(() => View.viewCityData.Name));
+        }
+
+        /// <summary>
+        /// The free battle as Liu Bei, past its guide, then the city menu "Entry" on Xuzhou, where
+        /// he lives. A campaign already running there is reused.
+        /// </summary>
+        void FreeBattleInXuzhou()
+        {
+            if (!Running("HegemonyWarlords"))
+            {
+                var menu = game.Home();
+                game.Press(menu, "btNewGame");
+                game.Press(game.Screen<NewGameScreen>(), "btBattle");
+                var battle = game.Screen<BattleGameScreen>();
+                game.Run(() => battle.OpenOfficialBattle("HegemonyWarlords"));
+                game.Until(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").Any(b => b.ID == "Liu Bei"), 600);
+                game.Run(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").First(b => b.ID == "Liu Bei").PressButton());
+                game.Press(battle, "btStart");
+                WaitGame();
+                Log("started");
+                game.Until(() => MainGameScreen.Current.SeasonGuidePanel != null, 900);
+                Log("guide");
+                while (game.Run(() => MainGameScreen.Current.SeasonGuidePanel != null))
+                {
+                    Log("guide tap");
+                    game.Frames(70);
+                    game.Tap(400, 240);
+                }
+                game.Until(() => !Session.CurrentGameAI.HasSeasonEvent && MainGameScreen.Current.PopUpPanel == null);
+            }
+            if (game.Run(() => View != null && View.viewCityData.Name == "Xuzhou"))
+            {
+                LeaveBuilding();
+                return;
+            }
+            if (game.Run(() => View != null))
+                ExitCity();
+            Log("entry");
+            CityMenu("Xuzhou", "Entry");
+            game.Until(() => View != null && View.EntryTime > 0.6f);
+            Log("in city");
+        }
+
+        /// <summary>The city menu of the control panel on a city of the map, one of its buttons pressed.</summary>
+        void CityMenu(string city, string button)
+        {
+            game.Run(() => MainGameScreen.Current.SetViewCity(City(city)));
+            game.Frames(2);
+            var bt = game.Run(() => ControlPanel.Current.btCityControls.First(b => b.Name == button));
+            Assert.True(game.Run(() => bt.Visible && bt.Enable), button);
+            game.Run(() => bt.PressButton());
+            game.Frames(1);
+        }
+
+        /// <summary>Lets pending story events play out, answering their popups.</summary>
+        void Settle()
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                var pop = game.Run(() => View != null && View.PopUpPanel != null ? View.PopUpPanel : MainGameScreen.Current.PopUpPanel);
+                if (pop != null)
+                    Answer(pop);
+                else if (game.Run(() => Session.CurrentGameAI.HasSeasonEvent))
+                    game.Frames(20);
+                else
+                    return;
+            }
+            Assert.Fail("story events still pending");
+        }
+
+        static string Said(PopUpPanel popup)
+        {
+            return string.Join("", GameFixture.Field<string[]>(popup, "Message")).Replace("\r", "").Replace("\n", "");
+        }
+
+        void ExitCity()
+        {
+            game.Run(() => GameFixture.Field<ButtonTexture>(ControlPanel.Current.panelCity, "btExitCity").PressButton());
+            game.Until(() => View == null);
+        }
+
+        void Quit()
+        {
+            game.Run(() => ActionManager.ExitGame());
+            game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+            game.Home();
+        }
+
+        #endregion
+
+        #region buildings
+
+        /// <summary>A tap on a building of the city view; the panel it opens, once it takes input.</summary>
+        T Enter<T>(BuildingType building) where T : CityContentPanel
+        {
+            LeaveBuilding();
+            var at = game.Run(() => GameFixture.Field<List<ButtonTexture>>(View, "btBuildingList").First(b => b.Name == building.ToString()).Position + new Vector2(10, 10));
+            game.Tap((int)at.X, (int)at.Y);
+            var panel = game.Run(() => View.currentCityContent);
+            Assert.IsType<T>(panel);
+            Assert.Equal(building.ToString(), game.Run(() => View.MainContentView.ToString()));
+            game.Until(() => panel.entryTime > 0.6f);
+            return (T)panel;
+        }
+
+        /// <summary>Closes whatever building panel is open, as "BackToStreet" does.</summary>
+        void LeaveBuilding()
+        {
+            game.Until(() => View.PopUpPanel == null && View.currentContent == null, 300);
+            if (game.Run(() => View.currentCityContent != null))
+            {
+                game.Run(() => View.currentCityContent.Exit());
+                game.Until(() => View.currentCityContent == null && View.MainContentView == MainContentView.None);
+            }
+        }
+
+        void Command(CityContentPanel panel, string id)
+        {
+            var bt = game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(panel, "diMainList")[id]);
+            Assert.True(game.Run(() => bt.Visible), id);
+            game.Run(() => bt.PressButton());
+            game.Frames(1);
+        }
+
+        string ViewType(CityContentPanel panel)
+        {
+            return game.Run(() => GameFixture.Field<CityViewType>(panel, "cityViewType").ToString());
+        }
+
+        /// <summary>A tap on a button of the open building panel, which reads presses itself.</summary>
+        void TapButton(ButtonTexture bt)
+        {
+            game.Until(() => View.PopUpPanel == null);
+            var at = game.Run(() => bt.Position + new Vector2(6, 6));
+            game.Tap((int)at.X, (int)at.Y);
+        }
+
+        void TapPager(CityContentPanel panel, int index)
+        {
+            TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(panel, "btPagerControls")[index]));
+        }
+
+        #endregion
+
+        /// <summary>
+        /// J29 through the hero campaign: the opening leads into Pingyuan; the blacksmith sells
+        /// weapons against the country's budget (two irons cost more than it holds: refused,
+        /// nothing changes; one: bought) and buys them back at half price; "BackToStreet"
+        /// closes the shop; the city menu's exit leaves the city and "Entry" enters it again.
+        /// </summary>
+        [Fact]
+        public void HeroTradesAtThePingyuanBlacksmith()
+        {
+            HeroInPingyuan();
+            try
+            {
+                int budget = game.Run(() => Data.Country.Budget);
+                var shop = Enter<BlacksmithShopPanel>(BuildingType.BlacksmithShop);
+                Command(shop, "BuyWeapon");
+                var wares = game.Run(() => GameFixture.Field<List<TreasureOwner>>(shop, "treasureOwnerList").Select(t => t.Name).ToList());
+                Assert.Equal(new[] { "Iron Armor", "Dilu" }, wares);
+
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
+                var number = game.Run(() => GameFixture.Field<NumericSetTexture>(shop, "numericSetTexture"));
+                TapButton(game.Run(() => GameFixture.Field<ButtonTexture>(number, "btPlus")));
+                Assert.Equal(2, game.Run(() => number.NowNumber));
+                Assert.True(2 * 800 > budget);
+                TapPager(shop, 3);
+                Assert.Contains("预算不够", game.Run(() => GameFixture.Field<string>(shop, "message")));
+                Assert.Equal(budget, game.Run(() => Data.Country.Budget));
+                Assert.Null(game.Run(() => Data.Country.TreasureOwnerList.FirstOrDefault(t => t.Name == "Iron Armor")));
+
+                TapButton(game.Run(() => GameFixture.Field<ButtonTexture>(number, "btMinus")));
+                TapPager(shop, 3);
+                Assert.Equal(budget - 800, game.Run(() => Data.Country.Budget));
+                Assert.Equal(1, game.Run(() => Data.Country.TreasureOwnerList.First(t => t.Name == "Iron Armor").Amount));
+                Assert.Equal("", game.Run(() => GameFixture.Field<string>(shop, "message")));
+                Assert.Equal("BuyWeapon", ViewType(shop));
+
+                TapPager(shop, 1);
+                Command(shop, "SoldWeapon");
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
+                TapPager(shop, 4);
+                Assert.Equal(budget - 400, game.Run(() => Data.Country.Budget));
+                Assert.Null(game.Run(() => Data.Country.TreasureOwnerList.FirstOrDefault(t => t.Name == "Iron Armor")));
+
+                TapPager(shop, 1);
+                Command(shop, "BackToStreet");
+                game.Until(() => View.currentCityContent == null && View.MainContentView == MainContentView.None);
+
+                ExitCity();
+                CityMenu("Pingyuan", "Entry");
+                game.Until(() => View != null && View.viewCityData.Name == "Pingyuan");
+            }
+            finally
+            {
+                Quit();
+            }
+        }
+
+        /// <summary>
+        /// J29, the building panels of Xuzhou reached from the city menu's "Entry": a tap on the
+        /// building opens its panel; "Chat" plays its talk line by line and comes back to the
+        /// panel; a tap on an officer shows him ("Employee" is off for one who already serves
+        /// Liu Bei); "ViewInfo" opens his GeneralPanel and closing it returns to him; "GoBack"
+        /// returns to the panel and "BackToStreet" closes it.
+        /// </summary>
+        [Theory]
+        [InlineData(BuildingType.College, typeof(CollegePanel))]
+        [InlineData(BuildingType.Hotel, typeof(HotelPanel))]
+        [InlineData(BuildingType.Inn, typeof(InnPanel))]
+        [InlineData(BuildingType.Palace, typeof(PalacePanel))]
+        [InlineData(BuildingType.CityGate, typeof(CityGatePanel))]
+        [InlineData(BuildingType.Garden, typeof(GardenPanel))]
+        [InlineData(BuildingType.Taoist, typeof(TaoistPanel))]
+        [InlineData(BuildingType.Bridge, typeof(BridgePanel))]
+        public void BuildingPanelRunsTheCommonCommands(BuildingType building, Type type)
+        {
+            FreeBattleInXuzhou();
+            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == building.ToString()).SetGeneralDataList(new List<GeneralData> { General("Guan Yu") }));
+            var panel = (CityContentPanel)typeof(CityTests).GetMethod("Enter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .MakeGenericMethod(type).Invoke(this, new object[] { building });
+            string main = ViewType(panel);
+            Assert.Equal(building == BuildingType.Bridge ? "ViewBridge" : building.ToString(), main);
+
+            var talk = game.Run(() => GameFixture.Field<List<Dialogue>>(panel, "dialogueList").Select(d => d.Content).ToList());
+            Command(panel, "Chat");
+            var heard = new List<string>();
+            Log("chat");
+            for (int i = 0; i < 20 && ViewType(panel) == "Chat"; i++)
+            {
+                heard.Add(game.Run(() => panel.currentDialogue.Content));
+                game.Tap(200, 300);
+            }
+            Assert.Equal(talk, heard);
+            Assert.Equal(main, ViewType(panel));
+
+            TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(panel, "arb")[0]));
+            Assert.Equal("ViewGeneral", ViewType(panel));
+            Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral").Name));
+            Assert.False(game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(panel, "diMainList")["Employee"].Enable));
+
+            Command(panel, "ViewInfo");
+            var info = game.Run(() => View.generalPanel);
+            Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(info, "general").Name));
+            game.Run(() => info.Exit());
+            game.Until(() => View.generalPanel == null);
+            Assert.Equal("ViewGeneral", ViewType(panel));
+
+            game.Frames(15);
+            Command(panel, "GoBack");
+            Assert.Equal(main, ViewType(panel));
+            Assert.Null(game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral")));
+            Command(panel, "BackToStreet");
+            game.Until(() => View.currentCityContent == null && View.MainContentView == MainContentView.None);
+        }
+
+        /// <summary>
+        /// J29, the camp: "Distribute" lists the city's own officers; equipping one opens his
+        /// weapon page, and a treasure slot there lists the country's treasures of that kind:
+        /// ticking one puts it on him and takes it from the store (one per slot), unticking
+        /// gives it back. Outside the camp the slot only shows what he wears.
+        /// </summary>
+        [Fact]
+        public void CampDistributesAndEquipsTreasures()
+        {
+            FreeBattleInXuzhou();
+            game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
+            var camp = Enter<CampPanel>(BuildingType.Camp);
+            Command(camp, "Distribute");
+            var select = game.Run(() => (GeneralSelectPanel)View.generalSelectPanel);
+            Assert.Equal(game.Run(() => City("Xuzhou").OwnGeneralDataList.Select(g => g.Name).ToList()),
+                game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btGenerals").Select(b => b.ID).ToList()));
+            Assert.Equal(SelectPanelDisplay.Distribute, game.Run(() => select.selectPanelDisplay));
+
+            var guanYu = game.Run(() => General("Guan Yu"));
+            game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btDistributes").First(b => b.ID == "Guan Yu").PressButton());
+            var info = game.Run(() => View.generalPanel);
+            Assert.Equal(GeneralDisplay.Weapon, game.Run(() => ((GeneralPanel)info).GeneralDisplay));
+            var armorSlot = game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor"));
+            foreach (var wear in new[] { true, false })
+            {
+                game.Run(() => armorSlot.PressButton());
+                var choose = game.Run(() => View.treasureSelectPanel);
+                Assert.Equal(new[] { "Iron Armor" }, game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks").Select(b => b.ID).ToArray()));
+                game.Frames(20);
+                var check = game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks")[0]);
+                Assert.Equal(!wear, game.Run(() => check.Selected));
+                var at = game.Run(() => check.Position + new Vector2(6, 6));
+                game.Tap((int)at.X, (int)at.Y);
+                game.Until(() => View.treasureSelectPanel == null);
+                Assert.Equal(wear, game.Run(() => guanYu.TreasureOwnerList.Any(t => t.Name == "Iron Armor" && t.Owner == "Guan Yu")));
+                Assert.Equal(!wear, game.Run(() => Data.Country.TreasureOwnerList.Any(t => t.Name == "Iron Armor")));
+                if (wear)
+                    game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
+            }
+            game.Run(() => info.Exit());
+            game.Until(() => View.generalPanel == null);
+            game.Run(() => select.Exit());
+            game.Until(() => View.generalSelectPanel == null);
+            Assert.Equal("Camp", ViewType(camp));
+
+            game.Run(() => { guanYu.TreasureOwnerList.Add(new TreasureOwner("Iron Armor", 1, 0) { Owner = "Guan Yu" }); Data.Country.RemoveTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)); });
+            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "College").SetGeneralDataList(new List<GeneralData> { guanYu }));
+            var college = Enter<CollegePanel>(BuildingType.College);
+            TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(college, "arb")[0]));
+            Command(college, "ViewInfo");
+            info = game.Run(() => View.generalPanel);
+            game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor").PressButton());
+            Assert.Null(game.Run(() => View.treasureSelectPanel));
+            Assert.Equal("Iron Armor", game.Run(() => GameFixture.Field<TreasureOwner>(info, "viewTreasureOwner").Name));
+            game.Run(() => info.Exit());
+            game.Until(() => View.generalPanel == null);
+        }
+
+        /// <summary>J29, the temple: "StoryCard" shows the game's story cards; a tap opens one, back returns to the cards, back again to the temple.</summary>
+        [Fact]
+        public void TempleShowsStoryCards()
+        {
+            FreeBattleInXuzhou();
+            var temple = Enter<TemplePanel>(BuildingType.Temple);
+            Command(temple, "StoryCard");
+            var cards = game.Run(() => GameFixture.Field<List<ButtonTexture>>(temple, "btStoryBackList"));
+            Assert.Equal(game.Run(() => Session.GameData.StoryCardList.Select(c => c.Name).ToList()), game.Run(() => cards.Select(b => b.ID).ToList()));
+            TapButton(cards[1]);
+            Assert.Equal(game.Run(() => Session.GameData.StoryCardList[1].Name), game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard").Name));
+            TapPager(temple, 1);
+            Assert.Null(game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard")));
+            Assert.Equal("StoryCard", ViewType(temple));
+            TapPager(temple, 1);
+            Assert.Equal("Temple", ViewType(temple));
+        }
+
+        /// <summary>
+        /// J29, recruiting outside the story: an officer serving no one joins only when the country
+        /// holds enough cities for his rating (Liu Bei's three cities are too few above 70) and a
+        /// roll succeeds; a refusal leaves him free, a success makes him Liu Bei's and turns
+        /// "Employee" off.
+        /// </summary>
+        [Fact]
+        public void EmployeeNeedsCitiesForTheOfficersRating()
+        {
+            FreeBattleInXuzhou();
+            var free = game.Run(() => Data.GeneralDataList.Where(g => string.IsNullOrEmpty(g.Emperor)).OrderBy(g => g.Score).ToList());
+            var weak = free.First();
+            var strong = free.Last();
+            Assert.Equal(3, game.Run(() => Data.Country.OwnCityList.Count));
+            Assert.True(game.Run(() => weak.Score) <= 70 && game.Run(() => strong.Score) > 70);
+            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "Inn").SetGeneralDataList(new List<GeneralData> { strong, weak }));
+            var inn = Enter<InnPanel>(BuildingType.Inn);
+            foreach (var gen in new[] { strong, weak })
+            {
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(inn, "arb")[gen == strong ? 0 : 1]));
+                Assert.Same(gen, game.Run(() => GameFixture.Field<GeneralData>(inn, "viewGeneral")));
+                for (int i = 0; i < (gen == strong ? 3 : 40) && game.Run(() => gen.Emperor != "Liu Bei"); i++)
+                {
+                    Command(inn, "Employee");
+                    var pop = game.Run(() => View.PopUpPanel);
+                    string reply = game.Run(() => GameFixture.Field<string[]>(pop, "Message")[2]);
+                    Assert.Equal(game.Run(() => gen.Emperor == "Liu Bei"), reply.Contains("复兴汉室"));
+                    while (game.Run(() => View.PopUpPanel != null))
+                        Answer(pop);
+                }
+                Assert.Equal(gen == weak, game.Run(() => gen.Emperor == "Liu Bei"));
+                Assert.Equal(gen == strong, game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(inn, "diMainList")["Employee"].Enable));
+                game.Frames(15);
+                Command(inn, "GoBack");
+            }
+        }
+
+        /// <summary>
+        /// J29 in the free battle, where a shop sells the city's own stock: buying takes one from
+        /// the city's store, selling puts it back, each against the country's budget.
+        /// </summary>
+        [Fact]
+        public void FreeBattleShopTradesTheCitysStock()
+        {
+            FreeBattleInXuzhou();
+            ExitCity();
+            game.Run(() => City("Pingyuan").AddTreasureOwner(new TreasureOwner("Wine", 2, 0)));
+            game.Run(() => ControlPanel.Current.EntryCityView(City("Pingyuan")));
+            game.Until(() => View != null && View.EntryTime > 0.6f);
+            try
+            {
+                int budget = game.Run(() => Data.Country.Budget);
+                int price = game.Run(() => Session.GameData.TreasureList.First(t => t.English == "Wine").Price);
+                var shop = Enter<TreasureShopPanel>(BuildingType.TreasureShop);
+                Command(shop, "BuyTreasure");
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
+                TapPager(shop, 3);
+                Assert.Equal(budget - price, game.Run(() => Data.Country.Budget));
+                Assert.Equal(1, game.Run(() => City("Pingyuan").TreasureOwnerList.First(t => t.Name == "Wine").Amount));
+                Assert.Equal(1, game.Run(() => Data.Country.TreasureOwnerList.First(t => t.Name == "Wine").Amount));
+
+                TapPager(shop, 1);
+                Command(shop, "SoldTreasure");
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
+                TapPager(shop, 4);
+                Assert.Equal(budget - price + price / 2, game.Run(() => Data.Country.Budget));
+                Assert.Equal(2, game.Run(() => City("Pingyuan").TreasureOwnerList.First(t => t.Name == "Wine").Amount));
+                Assert.DoesNotContain("Wine", game.Run(() => Data.Country.TreasureOwnerList.Select(t => t.Name).ToList()));
+            }
+            finally
+            {
+                LeaveBuilding();
+                ExitCity();
+            }
+        }
+
+        /// <summary>
+        /// J29 in the hero story: the palace of Pingyuan opens straight into the story's talk,
+        /// which moves the story to its next section; the boatyard's "GoBoat" is gated by the
+        /// "SeaAdventure" pack (later: nothing; now: the shop), and with the pack a voyage still
+        /// needs the story to allow the sea.
+        /// </summary>
+        [Fact]
+        public void HeroPalaceStoryAndBoatyardGate()
+        {
+            HeroInPingyuan();
+            string products = game.Run(() => Session.GameUser.Products);
+            try
+            {
+                Assert.Equal("第一节 平原宫殿议", game.Run(() => Data.CurrentSection));
+                var palace = Enter<PalacePanel>(BuildingType.Palace);
+                Assert.Equal("Chat", ViewType(palace));
+                var lines = game.Run(() => GameFixture.Field<List<Dialogue>>(palace, "dialogueList").Select(d => d.Content).ToList());
+                Assert.Equal(3, lines.Count);
+                Assert.Equal("第二节 平原军营议", game.Run(() => Data.CurrentSection));
+                for (int i = 0; i < 10 && ViewType(palace) == "Chat"; i++)
+                    game.Tap(200, 300);
+                Assert.Equal("Palace", ViewType(palace));
+
+                Settle();
+                var yard = Enter<BoatyardPanel>(BuildingType.Boatyard);
+                foreach (var accept in new[] { false, true })
+                {
+                    Command(yard, "GoBoat");
+                    var pop = game.Run(() => View.PopUpPanel);
+                    Assert.Contains("寻访东海外仙山", game.Run(() => Said(pop)));
+                    Assert.Equal("Boatyard", ViewType(yard));
+                    Answer(pop, accept);
+                    Assert.Equal(accept, game.Run(() => CoreGame.Current.ScreenManager.Screens.Last() is SeasonGameScreen));
+                    if (accept)
+                        game.Run(() => CoreGame.Current.ScreenManager.Screens.Last().QuickExitScreen());
+                    game.Until(() => View.PopUpPanel == null);
+                }
+
+                game.Run(() => InAppPaymentBase.Current.AddProduct("SeaAdventure"));
+                Command(yard, "GoBoat");
+                Assert.Null(game.Run(() => View.PopUpPanel));
+                Assert.Equal("GoBoat", ViewType(yard));
+                game.Run(() => Data.CanBeTravelled = "Pingyuan");
+                game.Run(() => GameFixture.Field<ButtonTexture>(yard, "btStart").PressButton());
+                Assert.Contains("不允许前往江河湖海", game.Run(() => Said(View.PopUpPanel)));
+                Assert.Empty(game.Run(() => Data.TravelList.Where(t => t.BoatSea).ToList()));
+            }
+            finally
+            {
+                game.Run(() => Session.GameUser.Products = products);
+                Quit();
+            }
+        }
+
+        #region battle
+
+        /// <summary>An army of Xuzhou marched onto Chenliu through the city menu's "Travel", until its officer reports at the walls.</summary>
+        Travel MarchOnChenliu(params string[] generals)
+        {
+            FreeBattleInXuzhou();
+            ExitCity();
+            Log("out");
+            CityMenu("Xuzhou", "Travel");
+            Log("travel menu");
+            var panel = game.Run(() => (ControlPanelTravel)ControlPanel.Current.panelTravel);
+            game.Run(() => { panel.targetCityData = City("Chenliu"); panel.results = generals; });
+            game.Frames(1);
+            game.Run(() => GameFixture.Field<ButtonTexture>(panel, "btStart").PressButton());
+            var army = game.Run(() => Data.TravelList.Last());
+            Assert.Equal(generals, game.Run(() => army.Generals));
+            Log("marching");
+            for (int k = 0; k < 10; k++) { game.Frames(30); Log(game.Run(() => army.TravelState + " " + army.Index + "/" + army.Distance + " v=" + MainGameScreen.Current.MainContentView + " g=" + (MainGameScreen.Current.SeasonGuidePanel != null) + " sel=" + MainGameScreen.Current.SelectTargetType + " ev=" + Session.CurrentGameAI.HasSeasonEvent + " pb=" + ControlPanel.Current.isButtonPressed + " scr=" + string.Join(",", CoreGame.Current.ScreenManager.Screens.Select(x => x.GetType().Name)) + " act=" + MainGameScreen.Current.IsActive + " a=" + (MainGameScreen.Current.SeasonActPanel != null) + " t=" + (MainGameScreen.Current.seasonTaskPanel != null) + " c=" + (MainGameScreen.Current.seasonChatPanel != null) + " p=" + (MainGameScreen.Current.PopUpPanel != null))); }
+            game.Until(() => MainGameScreen.Current.PopUpPanel != null, 3000);
+            return army;
+        }
+
+        GeneralCharacter Duellist(BattleFieldScreen screen, bool own)
+        {
+            return game.Run(() => GameFixture.Field<List<GeneralCharacter>>(screen, own ? "ownGeneralCharacterList" : "eneGeneralCharacterList").FirstOrDefault(g => g != null && g.Visible));
+        }
+
+        /// <summary>
+        /// J31, the detailed battle: the army's officer asks at Chenliu's walls; "原地驻扎" makes it
+        /// camp there, asking again and "开始攻击" opens the battle field. The player taps through
+        /// the captains' talk, picks an officer and presses "Fight" for each round until one side
+        /// has no officer left; the battle is then settled on the map: a win takes the city.
+        /// </summary>
+        [Fact]
+        public void DetailedBattleAtChenliu()
+        {
+            var army = MarchOnChenliu("Guan Yu", "Jian Yong");
+            try
+            {
+                var pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
+                Assert.Contains("是否攻击", game.Run(() => Said(pop)));
+                Answer(pop, false);
+                game.Until(() => MainGameScreen.Current.PopUpPanel == null);
+                Assert.Equal(TravelState.Residence, game.Run(() => army.TravelState));
+                Assert.Empty(game.Run(() => Data.BattleFieldList));
+
+                game.Run(() => army.StartBattleField(City("Chenliu"), null, army.CurrentCityLine, BattleViewType.Common));
+                pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
+                Answer(pop, true);
+                game.Until(() => game.Screen<BattleFieldScreen>() != null && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+                var screen = game.Screen<BattleFieldScreen>();
+                var field = game.Run(() => GameFixture.Field<BattleField>(screen, "battleField"));
+                Assert.Equal(BattleHeroType.AttachCity, game.Run(() => field.BattleHeroType));
+                Assert.Contains(field, game.Run(() => Data.BattleFieldList));
+
+                var seen = new HashSet<string>();
+                int rounds = 0;
+                for (int i = 0; i < 400 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
+                {
+                    string step = game.Run(() => GameFixture.Field<object>(screen, "SceneProcess").ToString());
+                    seen.Add(step);
+                    Log(step);
+                    if (step == "Round1")
+                    {
+                        var own = Duellist(screen, true);
+                        if (own != null && !game.Run(() => own.Selected))
+                        {
+                            var bar = game.Run(() => GameFixture.Field<ButtonTexture>(own, "verticalStatus").Position + new Vector2(4, 4));
+                            game.Tap((int)bar.X, (int)bar.Y);
+                        }
+                        var fight = game.Run(() => GameFixture.Field<ButtonTexture>(screen, "btFight"));
+                        if (game.Run(() => fight.Enable))
+                        {
+                            var at = game.Run(() => fight.Position + new Vector2(6, 6));
+                            game.Tap((int)at.X, (int)at.Y);
+                            rounds++;
+                        }
+                    }
+                    else if (step == "Fighting" || step == "FightingSkill" || step == "Round1ing")
+                        game.Frames(30);
+                    else
+                    {
+                        game.Frames(10);
+                        game.Tap(400, 300);
+                    }
+                }
+                Log("rounds " + rounds + " " + string.Join(",", seen));
+                Assert.Contains("BattleEnd", seen);
+                game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is BattleFieldScreen), 900);
+                game.Until(() => !Data.BattleFieldList.Contains(field), 600);
+                string winner = game.Run(() => field.Winner);
+                Log("winner " + winner);
+                Assert.Contains(winner, new[] { "Liu Bei", "Cao Cao" });
+                Assert.Equal(winner, game.Run(() => City("Chenliu").Owner));
+            }
+            finally
+            {
+                Quit();
+            }
+        }
+
+        #endregion
+    }
+}
