@@ -330,6 +330,7 @@ namespace SanguoSeason.Tests
                     GameFixture.Field<TextBox>(gs, "tbMing").Text = "飞云";
                     GameFixture.Field<TextBox>(gs, "tbBirth").Text = "99";
                 });
+                game.Frames(1);
                 game.Press(gs, "btAvatar");
                 string avatar = game.Run(() =>
                 {

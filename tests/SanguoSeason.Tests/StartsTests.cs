@@ -210,6 +210,7 @@ namespace SanguoSeason.Tests
                     game.Tap(550, 350);
                     var market = game.Screen<CreatorsMarketScreen>();
                     game.Press(market, "btHero");
+                    game.Until(() => Entries(market).Count > 0);
                     Assert.Equal("MayUnlock", List(market).Single().Status);
                     PressEntry(market, "HeroLiuBei");
                     Assert.Equal(MarketView.One, market.MarketView);
