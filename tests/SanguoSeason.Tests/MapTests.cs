@@ -12,6 +12,7 @@ using SanguoSeason.GamePanels.ContentPanels;
 using SanguoSeason.GamePanels.ControlPanels;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
+using SanguoSeason.Tools;
 using Xunit;
 
 namespace SanguoSeason.Tests
@@ -28,22 +29,6 @@ namespace SanguoSeason.Tests
         public MapTests(GameFixture game)
         {
             this.game = game;
-        }
-
-        void StartBattle(string hero)
-        {
-            game.StartBattle("HegemonyWarlords", hero);
-            game.Settle();
-        }
-
-        void Settle()
-        {
-            game.Settle();
-        }
-
-        void Leave()
-        {
-            game.Leave();
         }
 
         static ControlPanel Panel => ControlPanel.Current;
@@ -68,7 +53,7 @@ namespace SanguoSeason.Tests
         void ShowCity(string name)
         {
             var pos = game.Run(() => City(name).City.Position);
-            game.Run(() => MainGameScreen.Current.SetScreenPos(pos - new Vector2(200, 0)));
+            game.Run(() => MainGameScreen.Current.SetScreenPos(pos + new Vector2(200, 0)));
             TapWorld(pos);
         }
 
@@ -116,7 +101,7 @@ namespace SanguoSeason.Tests
         /// <summary>Sends generals from a city to a target city through its Travel panel; returns the army.</summary>
         Travel March(string from, string to, params string[] generals)
         {
-            Settle();
+            game.Settle();
             game.Run(() => Panel.ControlType = ControlType.Common);
             ShowCity(from);
             TapButton(() => Control("Travel"));
@@ -162,12 +147,14 @@ namespace SanguoSeason.Tests
         /// <summary>
         /// J23: a foreign city shows its facts, an own city its commands; the change button turns
         /// them into facts whose generals open the general panel; the map scrolls by dragging, the
-        /// magnifier's minimap scrolls it to the touched point, and "now at" goes back to the hero.
+        /// magnifier's minimap scrolls it to the touched point, and "now at" goes back to the hero,
+        /// whose own city keeps showing facts as the change button left it.
         /// </summary>
         [Fact]
         public void MapShowsCitiesGeneralsAndMinimap()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 ShowCity("Chenliu");
@@ -189,6 +176,7 @@ namespace SanguoSeason.Tests
 
                 TapField(game.Run(() => Panel), "btStar");
                 Assert.Equal(ControlType.Common, game.Run(() => Panel.ControlType));
+                game.Run(() => MainGameScreen.Current.GoToCenter());
                 var before = game.Run(() => MainGameScreen.Current.screenPos);
                 Drag(300, 300, 250, 200);
                 Assert.Equal(before + new Vector2(50, 100), game.Run(() => MainGameScreen.Current.screenPos));
@@ -200,11 +188,11 @@ namespace SanguoSeason.Tests
                 Assert.Equal(new Vector2(59 * 10 - 400 - 5, 39 * 20 - 240 - 5), game.Run(() => MainGameScreen.Current.screenPos));
                 TapField(game.Run(() => Panel), "btStar");
                 TapField(game.Run(() => Panel), "btNowAt");
-                Assert.Equal("Xuzhou City", game.Run(() => Panel.nowCity.Name + " " + Panel.ControlType));
+                Assert.Equal("Xuzhou Info", game.Run(() => Panel.nowCity.Name + " " + Panel.ControlType));
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -217,7 +205,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void HumanPanelFillsPostsPolicyAndCaptain()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 ShowCity("Xuzhou");
@@ -256,7 +245,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -268,7 +257,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void ArmyPanelKeepsSoldiersWithinLimits()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 ShowCity("Xuzhou");
@@ -306,7 +296,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -319,10 +309,13 @@ namespace SanguoSeason.Tests
         [Fact]
         public void StrategyPanelUsesSkillsOnTargets()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 var army = March("Xuzhou", "Pingyuan", "Liu Bei", "Guan Yu");
+                // A tap that also touches a city gives the skill to the city's generals: the army first leaves the cities behind.
+                game.Until(() => Session.GameData.CityList.All(c => Vector2.Distance(c.Position, army.GetPosition()) > 100), 900);
                 game.Run(() => MainGameScreen.Current.SetScreenPos(army.GetPosition()));
                 TapWorld(game.Run(() => army.GetPosition()));
                 TapButton(() => Panel.btTravelControls.First(b => b.Name == "Strategy"), () => Vector2.Zero);
@@ -347,7 +340,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -358,7 +351,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void TravelPanelMarchesToAnOwnCity()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 int money = game.Run(() => City("Xuzhou").Money);
@@ -375,7 +369,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -387,7 +381,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void TravelPanelRefusesTargetsOutOfReach()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 ShowCity("Xuzhou");
@@ -416,7 +411,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -424,7 +419,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void MarchTakesAnUnheldCity()
         {
-            StartBattle("Cao Cao");
+            game.StartBattle("HegemonyWarlords", "Cao Cao");
+            game.Settle();
             try
             {
                 var army = March("Chenliu", "Luoyang", "Cao Cao", "Xiahou Chun");
@@ -439,7 +435,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -447,7 +443,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void SearchAroundCampRaisesAnEvent()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 var army = March("Xuzhou", "Pingyuan", "Liu Bei", "Guan Yu");
@@ -462,7 +459,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -475,12 +472,14 @@ namespace SanguoSeason.Tests
         public void BoatSailsFromBoatyardToSea()
         {
             string products = game.Run(() => Session.GameUser.Products);
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
+                game.Run(() => Session.GameUser.Products = string.Join(",", (products ?? "").Split(',').Where(p => p.Trim() != "SeaAdventure")));
                 var army = March("Xuzhou", "Pingyuan", "Liu Bei");
                 game.Until(() => City("Pingyuan").Generals.Contains("Liu Bei"), 900);
-                Settle();
+                game.Settle();
                 game.Run(() => Panel.ControlType = ControlType.Common);
                 ShowCity("Pingyuan");
                 TapButton(() => Control("Entry"));
@@ -524,8 +523,8 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => Session.GameUser.Products = products);
-                Leave();
+                game.Run(() => { Session.GameUser.Products = products; SimpleSerializer.SerializeJsonFile(Session.GameUser, "GameUser.jso", true, true); });
+                game.Leave();
             }
         }
 
@@ -539,7 +538,8 @@ namespace SanguoSeason.Tests
         [Fact]
         public void ButtonsTakeTapsOnlyWhenVisibleAndEnabled()
         {
-            StartBattle("Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             try
             {
                 ShowCity("Xiapi");
@@ -564,7 +564,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
 
             string products = game.Run(() => Session.GameUser.Products);
