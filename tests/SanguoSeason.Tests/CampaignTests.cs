@@ -25,16 +25,35 @@ namespace SanguoSeason.Tests
     /// treasury silver (J35); the world tick of GameAI (issue 7) and the shipped data (issue 9).
     /// </summary>
     [Collection("Game")]
-    public class CampaignTests
+    public class CampaignTests : IDisposable
     {
         /// <summary>Session.floatPerHour: seconds of game time that make one hour.</summary>
         const float Hour = 0.05f;
 
         readonly GameFixture game;
+        readonly string language;
+        readonly int? seasonAct;
 
         public CampaignTests(GameFixture game)
         {
             this.game = game;
+            language = game.Run(() => Setting.Current.Language);
+            seasonAct = game.Run(() => Setting.Current.SeasonAct);
+        }
+
+        /// <summary>The welcome's language choice and a new chapter's act progress are saved settings: put back.</summary>
+        public void Dispose()
+        {
+            game.Run(() =>
+            {
+                if (Setting.Current.Language != language)
+                {
+                    Setting.Current.Language = language;
+                    Session.LoadAncientContent(language);
+                }
+                Setting.Current.SeasonAct = seasonAct;
+                Setting.Save();
+            });
         }
 
         static GameDataExpand Expand
@@ -61,27 +80,6 @@ namespace SanguoSeason.Tests
                 && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
         }
 
-        void StartBattle(string battleName, string lord)
-        {
-            var menu = game.Home();
-            game.Press(menu, "btNewGame");
-            game.Press(game.Screen<NewGameScreen>(), "btBattle");
-            var battle = game.Screen<BattleGameScreen>();
-            game.Run(() => battle.OpenOfficialBattle(battleName));
-            game.Until(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").Any(b => b.ID == lord), 600);
-            game.Run(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").First(b => b.ID == lord).PressButton());
-            game.Press(battle, "btStart");
-            game.Until(() => MainGameScreen.Current != null && ControlPanel.Current != null
-                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
-        }
-
-        void ExitGame()
-        {
-            game.Run(() => ActionManager.ExitGame());
-            game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is MainGameScreen), 1500);
-            game.Home();
-        }
-
         /// <summary>The popup in front (game thread only).</summary>
         static PopUpPanel Popup()
         {
@@ -91,7 +89,7 @@ namespace SanguoSeason.Tests
 
         /// <summary>
         /// Waits for a popup, reads it to its last message and answers with its first (or second)
-        /// button, or a tap when it has none. Returns its messages.
+        /// button, or a tap when it has none. Returns its messages, line breaks removed.
         /// </summary>
         string[] Answer(bool first = true, bool closes = true)
         {
@@ -104,7 +102,7 @@ namespace SanguoSeason.Tests
             game.Tap((int)at.X, (int)at.Y);
             if (closes)
                 game.Until(() => Popup() != pop, 300);
-            return text;
+            return text.Select(t => t.Replace("\r\n", "")).ToArray();
         }
 
         /// <summary>The opening of a hero act: the title card, tapped away, and the welcome, answered 简体中文.</summary>
@@ -168,23 +166,23 @@ namespace SanguoSeason.Tests
         [Fact]
         public void HeroCampaignStartsActOneAndGatesActTwo()
         {
-            var menu = game.Home();
-            game.Press(menu, "btNewGame");
-            game.Press(game.Screen<NewGameScreen>(), "btHero");
-            var hero = game.Screen<HeroGameScreen>();
-            game.Run(() => GameFixture.Field<List<ButtonTexture>>(hero, "btActs")[1].PressButton());
-            game.Until(() => hero.PopUpPanel != null, 900);
-            Assert.Contains("【仁德之路】", string.Join("", game.Run(() => GameFixture.Field<string[]>(hero.PopUpPanel, "Message"))));
-            Assert.False(game.Run(() => GameFixture.Field<ButtonTexture>(hero, "btStart").Visible));
-
-            StartHero(0);
-            Assert.Equal(new[] { "第一幕 英雄出世", "Liu Bei", "Pingyuan" }, game.Run(() => new[] { Expand.CurrentAct, Expand.BattleHeroName, Expand.BattleHero.AtCity }));
-            ExitGame();
-
             string products = game.Run(() => Session.GameUser.Products);
-            int? seasonAct = game.Run(() => Setting.Current.SeasonAct);
             try
             {
+                game.Run(() => Session.GameUser.Products = "");
+                var menu = game.Home();
+                game.Press(menu, "btNewGame");
+                game.Press(game.Screen<NewGameScreen>(), "btHero");
+                var hero = game.Screen<HeroGameScreen>();
+                game.Run(() => GameFixture.Field<List<ButtonTexture>>(hero, "btActs")[1].PressButton());
+                game.Until(() => hero.PopUpPanel != null, 900);
+                Assert.Contains("【仁德之路】", string.Join("", game.Run(() => GameFixture.Field<string[]>(hero.PopUpPanel, "Message"))).Replace("\r\n", ""));
+                Assert.False(game.Run(() => GameFixture.Field<ButtonTexture>(hero, "btStart").Visible));
+
+                StartHero(0);
+                Assert.Equal(new[] { "第一幕 英雄出世", "Liu Bei", "Pingyuan" }, game.Run(() => new[] { Expand.CurrentAct, Expand.BattleHeroName, Expand.BattleHero.AtCity }));
+                game.Leave();
+
                 game.Run(() => InAppPaymentBase.Current.AddProduct("HeroLiuBei"));
                 StartHero(1);
                 Assert.Equal(new[] { "第二幕 逐鹿中原", "Xuzhou" }, game.Run(() => new[] { Expand.CurrentAct, Expand.BattleHero.AtCity }));
@@ -204,8 +202,8 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => { Session.GameUser.Products = products; Setting.Current.SeasonAct = seasonAct; Setting.Save(); });
-                ExitGame();
+                game.Run(() => Session.GameUser.Products = products);
+                game.Leave();
             }
         }
 
@@ -217,7 +215,6 @@ namespace SanguoSeason.Tests
         [Fact]
         public void OpeningShowsActCardThenWelcomeWithLanguageChoice()
         {
-            string language = game.Run(() => Setting.Current.Language);
             StartHero(0);
             try
             {
@@ -241,8 +238,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => { Setting.Current.Language = language; Setting.Save(); Session.LoadAncientContent(language); });
-                ExitGame();
+                game.Leave();
             }
         }
 
@@ -297,7 +293,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                ExitGame();
+                game.Leave();
             }
         }
 
@@ -337,7 +333,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                ExitGame();
+                game.Leave();
             }
         }
 
@@ -394,7 +390,7 @@ namespace SanguoSeason.Tests
         [Fact]
         public void BattleOpeningThenTheTickRunsMonthsAndTheAI()
         {
-            StartBattle("HegemonyWarlords", "Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
             try
             {
                 game.Until(() => MainGameScreen.Current.SeasonGuidePanel != null, 900);
@@ -408,7 +404,11 @@ namespace SanguoSeason.Tests
                 Assert.True(game.Run(() => Expand.HasTutorial));
 
                 string Date() => game.Run(() => Expand.SeasonDate.Year + "-" + Expand.SeasonDate.Month + "-" + Expand.SeasonDate.Day + " " + Expand.SeasonDate.Hour);
-                game.Run(() => { var d = Expand.SeasonDate; d.Year = 194; d.Month = 12; d.Day = 30; d.Hour = 22; });
+                game.Run(() =>
+                {
+                    var d = Expand.SeasonDate; d.Year = 194; d.Month = 12; d.Day = 30; d.Hour = 22;
+                    typeof(GameAI).GetField("hourTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Session.CurrentGameAI, 0f);
+                });
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 0.6f));
                 Assert.Equal("194-12-30 22", Date());
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 0.6f));
@@ -433,7 +433,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                ExitGame();
+                game.Leave();
             }
         }
 
@@ -446,7 +446,7 @@ namespace SanguoSeason.Tests
         [Fact]
         public void StartOneTravelAndArrivalDispatch()
         {
-            StartBattle("HegemonyWarlords", "Liu Bei");
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
             try
             {
                 var march = game.Run(() => GameAI.StartOneTravel(new[] { "Guan Yu", "Zhang Fei" }, "Pingyuan", 100, 200, false, "test"));
@@ -474,7 +474,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                ExitGame();
+                game.Leave();
             }
         }
 
@@ -502,10 +502,13 @@ namespace SanguoSeason.Tests
             var user = SeasonTools.GameUserAction(new GameUser { Action = "Register", UserIdentity = identity, PassWord = "pw" }, ref status, ref warn);
             Assert.Equal("Success", status);
             ServerUser(name).Credit = "300";
-            game.Run(() => { GameUserManager.SaveGameUser(user); GameUserManager.AutoLogin(); });
-            StartHero(0);
+            var before = game.Run(() => Session.GameUser);
+            int slot = 0;
             try
             {
+                game.Run(() => { GameUserManager.SaveGameUser(user); GameUserManager.AutoLogin(); });
+                StartHero(0);
+                slot = game.Run(() => Session.GetLastEmptySaveIndex());
                 Opening();
                 ToMap();
                 int budget = game.Run(() => Expand.Country.Budget);
@@ -521,7 +524,7 @@ namespace SanguoSeason.Tests
                 Assert.Equal(budget + 200, game.Run(() => Expand.Country.Budget));
                 Assert.Equal("100", ServerUser(name).Credit);
                 Assert.Equal("100", game.Run(() => InAppPaymentBase.Current.GetCredit()));
-                Assert.True(File.Exists(Path.Combine(game.UserDir, "Hero-30.jso")));
+                Assert.True(File.Exists(Path.Combine(game.UserDir, "Hero-" + slot + ".jso")));
 
                 ServerUser(name).Credit = "50";
                 game.Run(() => number.NowNumber = 100);
@@ -529,7 +532,7 @@ namespace SanguoSeason.Tests
                 Assert.Contains("消耗银两失败", Answer()[0]);
                 Assert.Equal(budget + 200, game.Run(() => Expand.Country.Budget));
                 Assert.Equal("50", ServerUser(name).Credit);
-                Assert.False(File.Exists(Path.Combine(game.UserDir, "Hero-29.jso")));
+                Assert.False(File.Exists(Path.Combine(game.UserDir, "Hero-" + (slot - 1) + ".jso")));
 
                 game.Run(() => number.NowNumber = 0);
                 game.Press(panel, "btConfirm");
@@ -540,11 +543,12 @@ namespace SanguoSeason.Tests
             {
                 game.Run(() =>
                 {
-                    SeasonBase.Current.DelUserFiles(new[] { "Hero-30.jso", "Hero-30.bin", "Hero-30.jpg" });
-                    Session.GameUser.ClearUserInfo();
-                    Session.GameUser.Credit = Session.GameUser.Products = "";
+                    SeasonBase.Current.DelUserFiles(new[] { "Hero-" + slot + ".jso", "Hero-" + slot + ".bin", "Hero-" + slot + ".jpg" });
+                    Session.GameUser = before;
+                    SummaryManager.LocalSummary.UserIdentity = before.UserIdentity;
+                    SimpleSerializer.SerializeJsonFile(before, "GameUser.jso", true, true);
                 });
-                ExitGame();
+                game.Leave();
             }
         }
 
