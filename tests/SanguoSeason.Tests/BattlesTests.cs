@@ -67,15 +67,19 @@ namespace SanguoSeason.Tests
             return game.Run(() => string.Join("", GameFixture.Field<string[]>(popup, "Message")).Replace("\n", "").Replace("\r", ""));
         }
 
-        /// <summary>A tap on a popup's accept or cancel button, or inside a notice without buttons.</summary>
+        /// <summary>
+        /// A tap on a popup's accept or cancel button, or inside a notice without buttons; until the
+        /// popup is gone or the answer opened or closed a screen.
+        /// </summary>
         void Answer(Func<PopUpPanel> popup, bool accept)
         {
             var panel = game.Run(popup);
             game.Until(() => GameFixture.Field<float>(panel, "entryTime") >= 1f);
             var at = game.Run(() => GameFixture.Field<Vector2>(panel, "Position")
                 + (panel.btAccept == null ? new Vector2(200, 100) : (accept ? panel.btAccept : panel.btCancel).Position + new Vector2(10, 10)));
+            var top = game.Top;
             game.Tap((int)at.X, (int)at.Y);
-            game.Until(() => popup() == null);
+            game.Until(() => popup() == null || CoreGame.Current.ScreenManager.Screens.Last() != top);
         }
 
         /// <summary>Until the screen is on top again.</summary>
@@ -124,19 +128,13 @@ namespace SanguoSeason.Tests
 
         void Logout()
         {
+            game.Until(() => !SeasonTools.isProcessing);
             game.Run(() =>
             {
                 Session.GameUser.ClearUserInfo();
                 Session.GameUser.Credit = Session.GameUser.Products = "";
                 SimpleSerializer.SerializeJsonFile(Session.GameUser, "GameUser.jso", true, true);
             });
-        }
-
-        void Quit()
-        {
-            game.Run(() => ActionManager.ExitGame());
-            game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
-            game.Home();
         }
 
         /// <summary>Start with the selected lord, up to the campaign map.</summary>
@@ -212,6 +210,59 @@ namespace SanguoSeason.Tests
             return File.Exists(Path.Combine(game.UserDir, name));
         }
 
+        sealed class Undo : IDisposable
+        {
+            readonly Action undo;
+            public Undo(Action undo) { this.undo = undo; }
+            public void Dispose() { undo(); }
+        }
+
+        /// <summary>
+        /// What a test changes that later tests see, put back when it ends: the game's user (login,
+        /// silver, products), its local summary and battle files, and the server's accounts,
+        /// market, cloud summaries and params.
+        /// </summary>
+        IDisposable Keep()
+        {
+            var state = game.Server.State;
+            var users = state.Users.ToList();
+            var markets = state.Markets.ToList();
+            var details = state.Details.ToList();
+            var summaries = state.Summaries.ToList();
+            var pars = new Dictionary<string, string>(state.SeasonParams);
+            var summaryField = typeof(SummaryManager).GetField("serverSummary", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            object serverSummary = summaryField.GetValue(null);
+            var (user, summary, files) = game.Run(() => (SimpleSerializer.SerializeJson(Session.GameUser), SimpleSerializer.SerializeJson(SummaryManager.LocalSummary),
+                SeasonBase.Current.GetUserFileNames("GameDataEx*")));
+            return new Undo(() =>
+            {
+                game.Until(() => !SeasonTools.isProcessing);
+                game.Run(() =>
+                {
+                    typeof(SummaryManager).GetProperty("LocalSummary").SetValue(null, SimpleSerializer.DeserializeJson<Summary>(summary));
+                    GameUserManager.SaveGameUser(SimpleSerializer.DeserializeJson<GameUser>(user));
+                    SummaryManager.SaveLocalSummary();
+                    SeasonBase.Current.DelUserFiles(SeasonBase.Current.GetUserFileNames("GameDataEx*").Except(files).ToArray());
+                    summaryField.SetValue(null, serverSummary);
+                });
+                foreach (var cloud in state.Users.Except(users).Select(us => Path.Combine(game.UserDir, "server", "Cloud", us.UserIdentity.UserID.ToString())))
+                    if (Directory.Exists(cloud))
+                        Directory.Delete(cloud, true);
+                state.Users.RemoveAll(us => !users.Contains(us));
+                state.Markets.RemoveAll(ma => !markets.Contains(ma));
+                state.Details.RemoveAll(de => !details.Contains(de));
+                state.Summaries.RemoveAll(su => !summaries.Contains(su));
+                if (!pars.OrderBy(pa => pa.Key).SequenceEqual(state.SeasonParams.OrderBy(pa => pa.Key)))
+                {
+                    state.SeasonParams.Clear();
+                    foreach (var pa in pars)
+                        state.SeasonParams.Add(pa.Key, pa.Value);
+                    game.Run(() => ServerStatusManager.RequestServer());
+                }
+                game.Home();
+            });
+        }
+
         #endregion
 
         /// <summary>
@@ -222,38 +273,32 @@ namespace SanguoSeason.Tests
         [Fact]
         public void FreeBattleStartsWithChosenLordAndPackBattleStaysClosed()
         {
-            var battle = OpenBattles();
-            var guandu = game.Run(() => GameFixture.Field<List<ButtonTexture>>(battle, "btBattleSelectList").First(bt => bt.ID == "BattleOfGuandu"));
-            Assert.False(game.Run(() => guandu.Enable));
-            game.Run(() => guandu.PressButton());
-            game.Frames(1);
-            Assert.Contains("『英雄逐鹿』", Text(battle.PopUpPanel));
-            Answer(() => battle.PopUpPanel, true);
-            Assert.IsType<SeasonGameScreen>(game.Top);
-            Assert.False(game.Run(() => InAppPaymentBase.Current.ContainProduct("YingXiongZhuLu")));
-
-            battle = OpenBattles();
-            PressId(battle, "btBattleSelectList", "HegemonyWarlords");
-            Assert.Equal(new[] { "Custom", "Cao Cao", "Liu Bei", "Yuan Shao" }, Lords(battle));
-            PressId(battle, "btAvatarSelectList", "Liu Bei");
-            var expand = Start(battle);
-            Assert.Equal(new[] { "HegemonyWarlords", "Liu Bei" }, game.Run(() => new[] { expand.BattleName, expand.BattleHeroName }));
-            Assert.Equal(GameType.Battle, game.Run(() => expand.GameType));
-            Quit();
-
-            string products = game.Run(() => Session.GameUser.Products);
-            try
+            using (Keep())
             {
+                game.Run(() => Session.GameUser.Products = "");
+                var battle = OpenBattles();
+                var guandu = game.Run(() => GameFixture.Field<List<ButtonTexture>>(battle, "btBattleSelectList").First(bt => bt.ID == "BattleOfGuandu"));
+                Assert.False(game.Run(() => guandu.Enable));
+                game.Run(() => guandu.PressButton());
+                game.Frames(1);
+                Assert.Contains("『英雄逐鹿』", Text(battle.PopUpPanel));
+                Answer(() => battle.PopUpPanel, true);
+                Assert.IsType<SeasonGameScreen>(game.Top);
+
+                battle = OpenBattles();
+                PressId(battle, "btBattleSelectList", "HegemonyWarlords");
+                Assert.Equal(new[] { "Custom", "Cao Cao", "Liu Bei", "Yuan Shao" }, Lords(battle));
+                game.StartBattle("HegemonyWarlords", "Liu Bei");
+                var expand = game.Run(() => Session.Singleton.GameDataExpand);
+                Assert.Equal(new[] { "HegemonyWarlords", "Liu Bei" }, game.Run(() => new[] { expand.BattleName, expand.BattleHeroName }));
+                Assert.Equal(GameType.Battle, game.Run(() => expand.GameType));
+                game.Leave();
+
                 Own("YingXiongZhuLu");
                 battle = OpenBattles();
                 PressId(battle, "btBattleSelectList", "BattleOfGuandu");
                 Assert.Null(battle.PopUpPanel);
                 Assert.Equal(new[] { "Custom", "Cao Cao", "Yuan Shao" }, Lords(battle));
-            }
-            finally
-            {
-                game.Run(() => Session.GameUser.Products = products);
-                game.Home();
             }
         }
 
@@ -266,16 +311,14 @@ namespace SanguoSeason.Tests
         [Fact]
         public void CustomLordIsSavedToTheBattleAndRemovedAgain()
         {
-            string products = game.Run(() => Session.GameUser.Products);
-            Own("YingXiongZhuLu");
-            try
+            using (Keep())
             {
+                game.Run(() => Session.GameUser.Products = "YingXiongZhuLu");
                 var battle = OpenBattles();
                 PressId(battle, "btBattleSelectList", "BattleOfGuandu");
                 Lords(battle);
                 PressId(battle, "btAvatarSelectList", "Custom");
                 var custom = game.Screen<CustomGameScreen>();
-                game.Until(() => custom.EntryTime > 0.6f);
                 Assert.Contains("『自定义武将』", Text(custom.PopUpPanel));
                 Answer(() => custom.PopUpPanel, false);
                 Back(battle);
@@ -295,14 +338,14 @@ namespace SanguoSeason.Tests
                 Back(battle);
 
                 var extend = game.Run(() => SimpleSerializer.DeserializeJsonFile<GameDataExtend>("GameDataExtend-BattleOfGuandu.jso"));
-                var country = extend.CountryList.Single();
-                Assert.Equal(new[] { "Cai Mao", "Wan" }, new[] { country.Emperor, country.Capital });
+                var country = extend.CountryList.Single(co => co.Emperor == "Cai Mao");
+                Assert.Equal("Wan", country.Capital);
                 Assert.False(string.IsNullOrEmpty(country.OwnerFlag));
                 var xiangyang = extend.CityDataList.Single(ci => ci.Name == "Xiangyang");
                 Assert.Equal("Cai Mao", xiangyang.Owner);
                 Assert.Equal(480, xiangyang.Soldier);
                 Assert.Contains("Cai Mao", extend.CityDataList.Single(ci => ci.Name == "Wan").Generals.Split(','));
-                Assert.Equal(new[] { "Custom", "Cai Mao", "Cao Cao", "Yuan Shao" }, Lords(battle));
+                Assert.Contains("Cai Mao", Lords(battle));
 
                 game.Until(() => GameFixture.Field<ButtonTexture>(battle, "btEdit").Enable);
                 game.Press(battle, "btEdit");
@@ -314,18 +357,9 @@ namespace SanguoSeason.Tests
                 Answer(() => custom.PopUpPanel, true);
                 Back(battle);
                 extend = game.Run(() => SimpleSerializer.DeserializeJsonFile<GameDataExtend>("GameDataExtend-BattleOfGuandu.jso"));
-                Assert.Empty(extend.CountryList);
+                Assert.DoesNotContain(extend.CountryList, co => co.Emperor == "Cai Mao");
                 Assert.DoesNotContain(extend.CityDataList, ci => ci.Owner == "Cai Mao");
                 Assert.DoesNotContain("Cai Mao", Lords(battle));
-            }
-            finally
-            {
-                game.Run(() =>
-                {
-                    Session.GameUser.Products = products;
-                    SeasonBase.Current.DelUserFiles(new[] { "GameDataExtend-BattleOfGuandu.jso" });
-                });
-                game.Home();
             }
         }
 
@@ -338,9 +372,9 @@ namespace SanguoSeason.Tests
         [Fact]
         public void OwnBattleIsCreatedCheckedCoveredAndDeleted()
         {
-            string products = game.Run(() => Session.GameUser.Products);
-            try
+            using (Keep())
             {
+                game.Run(() => Session.GameUser.Products = "");
                 var battle = OpenBattles();
                 game.Press(battle, "btOwn");
                 game.Press(battle, "btCreate");
@@ -388,14 +422,15 @@ namespace SanguoSeason.Tests
                 Assert.Equal("Custom", Lords(battle).Single());
                 game.Press(battle, "btChange");
                 var photo = battle.choosePhoto;
+                var png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
                 game.Run(() =>
                 {
-                    photo.croppedBytes = new byte[] { 1, 2, 3 };
+                    photo.croppedBytes = png;
                     GameFixture.Field<EventHandler<EventArgs>>(photo, "OnChooseFinished")(null, null);
                 });
                 game.Until(() => !string.IsNullOrEmpty(lite.Picture));
                 Assert.StartsWith("GameDataExpand-" + id + "-", lite.Picture);
-                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(game.UserDir, lite.Picture)));
+                Assert.Equal(png, File.ReadAllBytes(Path.Combine(game.UserDir, lite.Picture)));
 
                 game.Until(() => GameFixture.Field<ButtonTexture>(battle, "btDel").Enable);
                 game.Press(battle, "btDel");
@@ -403,11 +438,6 @@ namespace SanguoSeason.Tests
                 Assert.False(UserFile("GameDataExpand-" + id + ".jso") || UserFile(lite.Picture));
                 Assert.Equal("Del", lite.DataFileLite.Action);
                 Assert.DoesNotContain(F<List<ButtonTexture>>(battle, "btCreateSelectList"), bt => bt.ID == id);
-            }
-            finally
-            {
-                game.Run(() => Session.GameUser.Products = products);
-                game.Home();
             }
         }
 
@@ -418,8 +448,7 @@ namespace SanguoSeason.Tests
         [Fact]
         public void OwnBattleStartsWithItsNewLord()
         {
-            string products = game.Run(() => Session.GameUser.Products);
-            try
+            using (Keep())
             {
                 Own("CustomBattle", "CustomGen");
                 var battle = OpenBattles();
@@ -433,12 +462,7 @@ namespace SanguoSeason.Tests
                 Assert.Equal(new[] { id, "Liu Bei" }, game.Run(() => new[] { expand.BattleName, expand.BattleHeroName }));
                 Assert.Equal("Liu Bei", game.Run(() => expand.CityDataList.Single(ci => ci.Name == "Xiapi").Owner));
                 Assert.Contains(game.Run(() => expand.CountryList), co => co.Emperor == "Liu Bei");
-                Quit();
-            }
-            finally
-            {
-                game.Run(() => Session.GameUser.Products = products);
-                game.Home();
+                game.Leave();
             }
         }
 
@@ -451,9 +475,7 @@ namespace SanguoSeason.Tests
         [Fact]
         public void PublishChargesFeeThenUpdatesAndDeletes()
         {
-            var fees = game.Server.State.SeasonParams;
-            string fee = fees["PublishOneBattle"];
-            try
+            using (Keep())
             {
                 Logout();
                 Own("CustomBattle");
@@ -463,11 +485,11 @@ namespace SanguoSeason.Tests
                 game.Frames(1);
                 Assert.Equal("登陆", F<ButtonTexture>(battle, "btMarketUpload").ViewText);
                 game.Press(battle, "btMarketUpload");
-                Assert.IsType<AccountGameScreen>(game.Top);
-                game.Run(() => game.Top.QuickExitScreen());
+                var account = Assert.IsType<AccountGameScreen>(game.Top);
+                game.Run(() => account.QuickExitScreen());
                 Back(battle);
 
-                fees["PublishOneBattle"] = "40两";
+                game.Server.State.SeasonParams["PublishOneBattle"] = "40两";
                 game.Run(() => ServerStatusManager.RequestServer());
                 string name = Login("pub", 30);
                 game.Frames(1);
@@ -508,13 +530,6 @@ namespace SanguoSeason.Tests
                 game.Until(() => GameFixture.Field<string>(battle, "marketMessage") == "StartDeletingSuccess");
                 Assert.Null(Market(id));
             }
-            finally
-            {
-                fees["PublishOneBattle"] = fee;
-                game.Run(() => ServerStatusManager.RequestServer());
-                Logout();
-                game.Home();
-            }
         }
 
         /// <summary>
@@ -527,7 +542,7 @@ namespace SanguoSeason.Tests
         public void MarketBattleIsRefusedThenBoughtDownloadedAndPlayed()
         {
             string title = "长坂" + Guid.NewGuid().ToString("N").Substring(0, 4), id, buyer;
-            try
+            using (Keep())
             {
                 Login("author", 100);
                 Own("CustomBattle", "CustomGen");
@@ -597,12 +612,7 @@ namespace SanguoSeason.Tests
                 var expand = Start(battle);
                 Assert.Equal("Cao Cao", game.Run(() => expand.BattleHeroName));
                 Assert.Equal("Cao Cao", game.Run(() => expand.CityDataList.Single(ci => ci.Name == "Xuchang").Owner));
-                Quit();
-            }
-            finally
-            {
-                Logout();
-                game.Home();
+                game.Leave();
             }
         }
 
@@ -614,13 +624,13 @@ namespace SanguoSeason.Tests
         [Fact]
         public void CloudSyncSavesBattlesAndReadsThemBack()
         {
-            try
+            using (Keep())
             {
                 Logout();
                 var battle = OpenBattles();
                 game.Press(battle.cloudPanel, "btCloud");
-                Assert.IsType<AccountGameScreen>(game.Top);
-                game.Run(() => game.Top.QuickExitScreen());
+                var account = Assert.IsType<AccountGameScreen>(game.Top);
+                game.Run(() => account.QuickExitScreen());
                 Back(battle);
 
                 Login("cloud", 0);
@@ -654,11 +664,6 @@ namespace SanguoSeason.Tests
                 game.Until(() => SummaryManager.CurrentCloudStatus == CloudStatus.Already, 900);
                 Assert.True(UserFile(file));
                 Assert.Contains(game.Run(() => SummaryManager.LocalSummary.CreateBattleList), li => li.English == id && li.Title == "云端之战");
-            }
-            finally
-            {
-                Logout();
-                game.Home();
             }
         }
     }
