@@ -13,8 +13,8 @@ using SanguoSeason.GamePanels.ContentPanels;
 using SanguoSeason.GamePanels.ControlPanels;
 using SanguoSeason.GameScreens;
 using SanguoSeason.GameScreens.CityView;
+using SanguoSeason.Tools;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace SanguoSeason.Tests
 {
@@ -26,17 +26,13 @@ namespace SanguoSeason.Tests
     public class CityTests
     {
         readonly GameFixture game;
-        readonly ITestOutputHelper output;
 
-        public CityTests(GameFixture game, ITestOutputHelper output)
+        public CityTests(GameFixture game)
         {
             this.game = game;
-            this.output = output;
         }
 
         #region campaign
-
-        void Log(string s) { File.AppendAllText("/tmp/city/progress.log", DateTime.Now.ToString("HH:mm:ss ") + s + "\n"); }
 
         static GameDataExpand Data
         {
@@ -58,19 +54,6 @@ namespace SanguoSeason.Tests
             get { return CityViewScreen.Current; }
         }
 
-        bool Running(string battleName)
-        {
-            return game.Run(() => MainGameScreen.Current != null && CoreGame.Current.ScreenManager.Screens.Contains(MainGameScreen.Current)
-                && Data != null && Data.BattleName == battleName && string.IsNullOrEmpty(CoreGame.Current.err)
-                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is BattleFieldScreen));
-        }
-
-        void WaitGame()
-        {
-            game.Until(() => MainGameScreen.Current != null && ControlPanel.Current != null
-                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
-        }
-
         /// <summary>A tap on a popup once it takes taps: on its accept or cancel button, or inside it when it has none.</summary>
         void Answer(PopUpPanel popup, bool accept = true)
         {
@@ -83,75 +66,53 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Act 1 of the hero campaign from the main menu, through the opening (fly-over, the act,
-        /// Xu Shao's welcome and the language choice) into Liu Bei's city, Pingyuan.
+        /// Act 1 of the hero campaign from the main menu, through the opening (fly-over, the act
+        /// card, Xu Shao's welcome with its language choice, then the language set before is put
+        /// back) into Liu Bei's city, Pingyuan.
         /// </summary>
         void HeroInPingyuan()
         {
-            if (Running(game.Run(() => Data == null ? null : Data.BattleName)) && game.Run(() => Data.GameType == GameType.Hero && View != null))
-            {
-                LeaveBuilding();
-                return;
-            }
             var menu = game.Home();
+            string language = game.Run(() => Setting.Current.Language);
             game.Press(menu, "btNewGame");
             game.Press(game.Screen<NewGameScreen>(), "btHero");
             var hero = game.Screen<HeroGameScreen>();
             game.Run(() => GameFixture.Field<List<ButtonTexture>>(hero, "btActs")[0].PressButton());
+            game.Until(() => hero.EntryTime > 0.6f && GameFixture.Field<TextPanel>(hero, "textPanel").Ready, 900);
             game.Press(hero, "btStart");
-            WaitGame();
-            for (int i = 0; i < 60 && game.Run(() => View == null || MainGameScreen.Current.PopUpPanel != null); i++)
+            game.Until(() => CoreGame.Current.ScreenManager.Screens.Any(s => s is MainGameScreen) && ControlPanel.Current != null
+                && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+            for (int i = 0; i < 60 && game.Run(() => View == null); i++)
             {
-                game.Frames(30);
                 var pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
                 if (pop != null)
                     Answer(pop);
                 else
-                    game.Tap(400, 250);
-            }
-            game.Until(() => View != null && View.EntryTime > 0.6f && !Session.CurrentGameAI.HasSeasonEvent);
-            Assert.Equal("Pingyuan", game.Run(() => View.viewCityData.Name));
-        }
-
-        /// <summary>
-        /// The free battle as Liu Bei, past its guide, then the city menu "Entry" on Xuzhou, where
-        /// he lives. A campaign already running there is reused.
-        /// </summary>
-        void FreeBattleInXuzhou()
-        {
-            if (!Running("HegemonyWarlords"))
-            {
-                var menu = game.Home();
-                game.Press(menu, "btNewGame");
-                game.Press(game.Screen<NewGameScreen>(), "btBattle");
-                var battle = game.Screen<BattleGameScreen>();
-                game.Run(() => battle.OpenOfficialBattle("HegemonyWarlords"));
-                game.Until(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").Any(b => b.ID == "Liu Bei"), 600);
-                game.Run(() => GameFixture.Field<List<ButtonTexture>>(battle, "btAvatarSelectList").First(b => b.ID == "Liu Bei").PressButton());
-                game.Press(battle, "btStart");
-                WaitGame();
-                Log("started");
-                game.Until(() => MainGameScreen.Current.SeasonGuidePanel != null, 900);
-                Log("guide");
-                while (game.Run(() => MainGameScreen.Current.SeasonGuidePanel != null))
                 {
-                    Log("guide tap");
-                    game.Frames(70);
+                    game.Frames(30);
                     game.Tap(400, 240);
                 }
-                game.Until(() => !Session.CurrentGameAI.HasSeasonEvent && MainGameScreen.Current.PopUpPanel == null);
             }
-            if (game.Run(() => View != null && View.viewCityData.Name == "Xuzhou"))
+            game.Until(() => View != null && View.EntryTime > 0.6f && !Session.CurrentGameAI.HasSeasonEvent && View.PopUpPanel == null);
+            Assert.Equal("Pingyuan", game.Run(() => View.viewCityData.Name));
+            game.Run(() =>
             {
-                LeaveBuilding();
-                return;
-            }
-            if (game.Run(() => View != null))
-                ExitCity();
-            Log("entry");
+                if (Setting.Current.Language != language)
+                {
+                    Setting.Current.Language = language;
+                    Setting.Save();
+                    Session.LoadAncientContent(language);
+                }
+            });
+        }
+
+        /// <summary>The free battle as Liu Bei, past its guide, then the city menu "Entry" on Xuzhou, where he lives.</summary>
+        void FreeBattleInXuzhou()
+        {
+            game.StartBattle("HegemonyWarlords", "Liu Bei");
+            game.Settle();
             CityMenu("Xuzhou", "Entry");
             game.Until(() => View != null && View.EntryTime > 0.6f);
-            Log("in city");
         }
 
         /// <summary>The city menu of the control panel on a city of the map, one of its buttons pressed.</summary>
@@ -166,7 +127,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>Lets pending story events play out, answering their popups.</summary>
-        void Settle()
+        void PlayEvents()
         {
             for (int i = 0; i < 60; i++)
             {
@@ -192,13 +153,6 @@ namespace SanguoSeason.Tests
             game.Until(() => View == null);
         }
 
-        void Quit()
-        {
-            game.Run(() => ActionManager.ExitGame());
-            game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
-            game.Home();
-        }
-
         #endregion
 
         #region buildings
@@ -210,7 +164,7 @@ namespace SanguoSeason.Tests
             var at = game.Run(() => GameFixture.Field<List<ButtonTexture>>(View, "btBuildingList").First(b => b.Name == building.ToString()).Position + new Vector2(10, 10));
             game.Tap((int)at.X, (int)at.Y);
             var panel = game.Run(() => View.currentCityContent);
-            Assert.IsType<T>(panel);
+            Assert.Equal(building + "Panel", panel.GetType().Name);
             Assert.Equal(building.ToString(), game.Run(() => View.MainContentView.ToString()));
             game.Until(() => panel.entryTime > 0.6f);
             return (T)panel;
@@ -264,9 +218,9 @@ namespace SanguoSeason.Tests
         [Fact]
         public void HeroTradesAtThePingyuanBlacksmith()
         {
-            HeroInPingyuan();
             try
             {
+                HeroInPingyuan();
                 int budget = game.Run(() => Data.Country.Budget);
                 var shop = Enter<BlacksmithShopPanel>(BuildingType.BlacksmithShop);
                 Command(shop, "BuyWeapon");
@@ -307,65 +261,67 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                Quit();
+                game.Leave();
             }
         }
 
         /// <summary>
-        /// J29, the building panels of Xuzhou reached from the city menu's "Entry": a tap on the
-        /// building opens its panel; "Chat" plays its talk line by line and comes back to the
-        /// panel; a tap on an officer shows him ("Employee" is off for one who already serves
-        /// Liu Bei); "ViewInfo" opens his GeneralPanel and closing it returns to him; "GoBack"
-        /// returns to the panel and "BackToStreet" closes it.
+        /// J29, the building panels of Xuzhou that have only the common commands, one after the
+        /// other, reached from the city menu's "Entry": a tap on the building opens its panel;
+        /// "Chat" plays its talk line by line and comes back to the panel; a tap on an officer
+        /// shows him ("Employee" is off for one who already serves Liu Bei); "ViewInfo" opens his
+        /// GeneralPanel and closing it returns to him; "GoBack" returns to the panel and
+        /// "BackToStreet" closes it.
         /// </summary>
-        [Theory]
-        [InlineData(BuildingType.College, typeof(CollegePanel))]
-        [InlineData(BuildingType.Hotel, typeof(HotelPanel))]
-        [InlineData(BuildingType.Inn, typeof(InnPanel))]
-        [InlineData(BuildingType.Palace, typeof(PalacePanel))]
-        [InlineData(BuildingType.CityGate, typeof(CityGatePanel))]
-        [InlineData(BuildingType.Garden, typeof(GardenPanel))]
-        [InlineData(BuildingType.Taoist, typeof(TaoistPanel))]
-        [InlineData(BuildingType.Bridge, typeof(BridgePanel))]
-        public void BuildingPanelRunsTheCommonCommands(BuildingType building, Type type)
+        [Fact]
+        public void BuildingPanelsRunTheCommonCommands()
         {
-            FreeBattleInXuzhou();
-            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == building.ToString()).SetGeneralDataList(new List<GeneralData> { General("Guan Yu") }));
-            var panel = (CityContentPanel)typeof(CityTests).GetMethod("Enter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .MakeGenericMethod(type).Invoke(this, new object[] { building });
-            string main = ViewType(panel);
-            Assert.Equal(building == BuildingType.Bridge ? "ViewBridge" : building.ToString(), main);
-
-            var talk = game.Run(() => GameFixture.Field<List<Dialogue>>(panel, "dialogueList").Select(d => d.Content).ToList());
-            Command(panel, "Chat");
-            var heard = new List<string>();
-            Log("chat");
-            for (int i = 0; i < 20 && ViewType(panel) == "Chat"; i++)
+            try
             {
-                heard.Add(game.Run(() => panel.currentDialogue.Content));
-                game.Tap(200, 300);
+                FreeBattleInXuzhou();
+                foreach (var building in new[] { BuildingType.College, BuildingType.Hotel, BuildingType.Inn, BuildingType.Palace,
+                    BuildingType.CityGate, BuildingType.Garden, BuildingType.Taoist, BuildingType.Bridge })
+                {
+                    game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == building.ToString()).SetGeneralDataList(new List<GeneralData> { General("Guan Yu") }));
+                    var panel = Enter<CityContentPanel>(building);
+                    string main = ViewType(panel);
+                    Assert.Equal(building == BuildingType.Bridge ? "ViewBridge" : building.ToString(), main);
+
+                    var talk = game.Run(() => GameFixture.Field<List<Dialogue>>(panel, "dialogueList").Select(d => d.Content).ToList());
+                    Command(panel, "Chat");
+                    var heard = new List<string>();
+                    for (int i = 0; i < 20 && ViewType(panel) == "Chat"; i++)
+                    {
+                        heard.Add(game.Run(() => panel.currentDialogue.Content));
+                        game.Tap(200, 300);
+                    }
+                    Assert.Equal(talk, heard);
+                    Assert.Equal(main, ViewType(panel));
+
+                    TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(panel, "arb")[0]));
+                    Assert.Equal("ViewGeneral", ViewType(panel));
+                    Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral").Name));
+                    Assert.False(game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(panel, "diMainList")["Employee"].Enable));
+
+                    Command(panel, "ViewInfo");
+                    var info = game.Run(() => View.generalPanel);
+                    Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(info, "general").Name));
+                    game.Run(() => info.Exit());
+                    game.Until(() => View.generalPanel == null);
+                    Assert.Equal("ViewGeneral", ViewType(panel));
+
+                    game.Frames(15);
+                    Command(panel, "GoBack");
+                    Assert.Equal(main, ViewType(panel));
+                    Assert.Null(game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral")));
+                    Command(panel, "BackToStreet");
+                    game.Until(() => View.currentCityContent == null && View.MainContentView == MainContentView.None);
+                }
             }
-            Assert.Equal(talk, heard);
-            Assert.Equal(main, ViewType(panel));
-
-            TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(panel, "arb")[0]));
-            Assert.Equal("ViewGeneral", ViewType(panel));
-            Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral").Name));
-            Assert.False(game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(panel, "diMainList")["Employee"].Enable));
-
-            Command(panel, "ViewInfo");
-            var info = game.Run(() => View.generalPanel);
-            Assert.Equal("Guan Yu", game.Run(() => GameFixture.Field<GeneralData>(info, "general").Name));
-            game.Run(() => info.Exit());
-            game.Until(() => View.generalPanel == null);
-            Assert.Equal("ViewGeneral", ViewType(panel));
-
-            game.Frames(15);
-            Command(panel, "GoBack");
-            Assert.Equal(main, ViewType(panel));
-            Assert.Null(game.Run(() => GameFixture.Field<GeneralData>(panel, "viewGeneral")));
-            Command(panel, "BackToStreet");
-            game.Until(() => View.currentCityContent == null && View.MainContentView == MainContentView.None);
+            finally
+            {
+                game.Leave();
+            }
         }
 
         /// <summary>
@@ -377,71 +333,85 @@ namespace SanguoSeason.Tests
         [Fact]
         public void CampDistributesAndEquipsTreasures()
         {
-            FreeBattleInXuzhou();
-            game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
-            var camp = Enter<CampPanel>(BuildingType.Camp);
-            Command(camp, "Distribute");
-            var select = game.Run(() => (GeneralSelectPanel)View.generalSelectPanel);
-            Assert.Equal(game.Run(() => City("Xuzhou").OwnGeneralDataList.Select(g => g.Name).ToList()),
-                game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btGenerals").Select(b => b.ID).ToList()));
-            Assert.Equal(SelectPanelDisplay.Distribute, game.Run(() => select.selectPanelDisplay));
-
-            var guanYu = game.Run(() => General("Guan Yu"));
-            game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btDistributes").First(b => b.ID == "Guan Yu").PressButton());
-            var info = game.Run(() => View.generalPanel);
-            Assert.Equal(GeneralDisplay.Weapon, game.Run(() => ((GeneralPanel)info).GeneralDisplay));
-            var armorSlot = game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor"));
-            foreach (var wear in new[] { true, false })
+            try
             {
-                game.Run(() => armorSlot.PressButton());
-                var choose = game.Run(() => View.treasureSelectPanel);
-                Assert.Equal(new[] { "Iron Armor" }, game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks").Select(b => b.ID).ToArray()));
-                game.Frames(20);
-                var check = game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks")[0]);
-                Assert.Equal(!wear, game.Run(() => check.Selected));
-                var at = game.Run(() => check.Position + new Vector2(6, 6));
-                game.Tap((int)at.X, (int)at.Y);
-                game.Until(() => View.treasureSelectPanel == null);
-                Assert.Equal(wear, game.Run(() => guanYu.TreasureOwnerList.Any(t => t.Name == "Iron Armor" && t.Owner == "Guan Yu")));
-                Assert.Equal(!wear, game.Run(() => Data.Country.TreasureOwnerList.Any(t => t.Name == "Iron Armor")));
-                if (wear)
-                    game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
-            }
-            game.Run(() => info.Exit());
-            game.Until(() => View.generalPanel == null);
-            game.Run(() => select.Exit());
-            game.Until(() => View.generalSelectPanel == null);
-            Assert.Equal("Camp", ViewType(camp));
+                FreeBattleInXuzhou();
+                game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
+                var camp = Enter<CampPanel>(BuildingType.Camp);
+                Command(camp, "Distribute");
+                var select = game.Run(() => (GeneralSelectPanel)View.generalSelectPanel);
+                Assert.Equal(game.Run(() => City("Xuzhou").OwnGeneralDataList.Select(g => g.Name).ToList()),
+                    game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btGenerals").Select(b => b.ID).ToList()));
+                Assert.Equal(SelectPanelDisplay.Distribute, game.Run(() => select.selectPanelDisplay));
 
-            game.Run(() => { guanYu.TreasureOwnerList.Add(new TreasureOwner("Iron Armor", 1, 0) { Owner = "Guan Yu" }); Data.Country.RemoveTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)); });
-            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "College").SetGeneralDataList(new List<GeneralData> { guanYu }));
-            var college = Enter<CollegePanel>(BuildingType.College);
-            TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(college, "arb")[0]));
-            Command(college, "ViewInfo");
-            info = game.Run(() => View.generalPanel);
-            game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor").PressButton());
-            Assert.Null(game.Run(() => View.treasureSelectPanel));
-            Assert.Equal("Iron Armor", game.Run(() => GameFixture.Field<TreasureOwner>(info, "viewTreasureOwner").Name));
-            game.Run(() => info.Exit());
-            game.Until(() => View.generalPanel == null);
+                var guanYu = game.Run(() => General("Guan Yu"));
+                game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btDistributes").First(b => b.ID == "Guan Yu").PressButton());
+                var info = game.Run(() => View.generalPanel);
+                Assert.Equal(GeneralDisplay.Weapon, game.Run(() => ((GeneralPanel)info).GeneralDisplay));
+                var armorSlot = game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor"));
+                foreach (var wear in new[] { true, false })
+                {
+                    game.Run(() => armorSlot.PressButton());
+                    var choose = game.Run(() => View.treasureSelectPanel);
+                    Assert.Equal(new[] { "Iron Armor" }, game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks").Select(b => b.ID).ToArray()));
+                    game.Frames(20);
+                    var check = game.Run(() => GameFixture.Field<List<ButtonTexture>>(choose, "btChecks")[0]);
+                    Assert.Equal(!wear, game.Run(() => check.Selected));
+                    var at = game.Run(() => check.Position + new Vector2(6, 6));
+                    game.Tap((int)at.X, (int)at.Y);
+                    game.Until(() => View.treasureSelectPanel == null);
+                    Assert.Equal(wear, game.Run(() => guanYu.TreasureOwnerList.Any(t => t.Name == "Iron Armor" && t.Owner == "Guan Yu")));
+                    Assert.Equal(!wear, game.Run(() => Data.Country.TreasureOwnerList.Any(t => t.Name == "Iron Armor")));
+                    if (wear)
+                        game.Run(() => Data.Country.AddTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)));
+                }
+                game.Run(() => info.Exit());
+                game.Until(() => View.generalPanel == null);
+                game.Run(() => select.Exit());
+                game.Until(() => View.generalSelectPanel == null);
+                Assert.Equal("Camp", ViewType(camp));
+
+                game.Run(() => { guanYu.TreasureOwnerList.Add(new TreasureOwner("Iron Armor", 1, 0) { Owner = "Guan Yu" }); Data.Country.RemoveTreasureOwner(new TreasureOwner("Iron Armor", 1, 0)); });
+                game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "College").SetGeneralDataList(new List<GeneralData> { guanYu }));
+                var college = Enter<CollegePanel>(BuildingType.College);
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(college, "arb")[0]));
+                Command(college, "ViewInfo");
+                info = game.Run(() => View.generalPanel);
+                game.Run(() => GameFixture.Field<List<ButtonTexture>>(info, "btTreasureList").First(b => b.ID == "Armor").PressButton());
+                Assert.Null(game.Run(() => View.treasureSelectPanel));
+                Assert.Equal("Iron Armor", game.Run(() => GameFixture.Field<TreasureOwner>(info, "viewTreasureOwner").Name));
+                game.Run(() => info.Exit());
+                game.Until(() => View.generalPanel == null);
+            }
+            finally
+            {
+                game.Leave();
+            }
         }
 
         /// <summary>J29, the temple: "StoryCard" shows the game's story cards; a tap opens one, back returns to the cards, back again to the temple.</summary>
         [Fact]
         public void TempleShowsStoryCards()
         {
-            FreeBattleInXuzhou();
-            var temple = Enter<TemplePanel>(BuildingType.Temple);
-            Command(temple, "StoryCard");
-            var cards = game.Run(() => GameFixture.Field<List<ButtonTexture>>(temple, "btStoryBackList"));
-            Assert.Equal(game.Run(() => Session.GameData.StoryCardList.Select(c => c.Name).ToList()), game.Run(() => cards.Select(b => b.ID).ToList()));
-            TapButton(cards[1]);
-            Assert.Equal(game.Run(() => Session.GameData.StoryCardList[1].Name), game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard").Name));
-            TapPager(temple, 1);
-            Assert.Null(game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard")));
-            Assert.Equal("StoryCard", ViewType(temple));
-            TapPager(temple, 1);
-            Assert.Equal("Temple", ViewType(temple));
+            try
+            {
+                FreeBattleInXuzhou();
+                var temple = Enter<TemplePanel>(BuildingType.Temple);
+                Command(temple, "StoryCard");
+                var cards = game.Run(() => GameFixture.Field<List<ButtonTexture>>(temple, "btStoryBackList"));
+                Assert.Equal(game.Run(() => Session.GameData.StoryCardList.Select(c => c.Name).ToList()), game.Run(() => cards.Select(b => b.ID).ToList()));
+                TapButton(cards[1]);
+                Assert.Equal(game.Run(() => Session.GameData.StoryCardList[1].Name), game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard").Name));
+                TapPager(temple, 1);
+                Assert.Null(game.Run(() => GameFixture.Field<StoryCard>(temple, "viewCard")));
+                Assert.Equal("StoryCard", ViewType(temple));
+                TapPager(temple, 1);
+                Assert.Equal("Temple", ViewType(temple));
+            }
+            finally
+            {
+                game.Leave();
+            }
         }
 
         /// <summary>
@@ -453,31 +423,38 @@ namespace SanguoSeason.Tests
         [Fact]
         public void EmployeeNeedsCitiesForTheOfficersRating()
         {
-            FreeBattleInXuzhou();
-            var free = game.Run(() => Data.GeneralDataList.Where(g => string.IsNullOrEmpty(g.Emperor)).OrderBy(g => g.Score).ToList());
-            var weak = free.First();
-            var strong = free.Last();
-            Assert.Equal(3, game.Run(() => Data.Country.OwnCityList.Count));
-            Assert.True(game.Run(() => weak.Score) <= 70 && game.Run(() => strong.Score) > 70);
-            game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "Inn").SetGeneralDataList(new List<GeneralData> { strong, weak }));
-            var inn = Enter<InnPanel>(BuildingType.Inn);
-            foreach (var gen in new[] { strong, weak })
+            try
             {
-                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(inn, "arb")[gen == strong ? 0 : 1]));
-                Assert.Same(gen, game.Run(() => GameFixture.Field<GeneralData>(inn, "viewGeneral")));
-                for (int i = 0; i < (gen == strong ? 3 : 40) && game.Run(() => gen.Emperor != "Liu Bei"); i++)
+                FreeBattleInXuzhou();
+                var free = game.Run(() => Data.GeneralDataList.Where(g => string.IsNullOrEmpty(g.Emperor)).OrderBy(g => g.Score).ToList());
+                var weak = free.First();
+                var strong = free.Last();
+                Assert.Equal(3, game.Run(() => Data.Country.OwnCityList.Count));
+                Assert.True(game.Run(() => weak.Score) <= 70 && game.Run(() => strong.Score) > 70);
+                game.Run(() => View.viewCityData.BuildingList.First(b => b.Name == "Inn").SetGeneralDataList(new List<GeneralData> { strong, weak }));
+                var inn = Enter<InnPanel>(BuildingType.Inn);
+                foreach (var gen in new[] { strong, weak })
                 {
-                    Command(inn, "Employee");
-                    var pop = game.Run(() => View.PopUpPanel);
-                    string reply = game.Run(() => GameFixture.Field<string[]>(pop, "Message")[2]);
-                    Assert.Equal(game.Run(() => gen.Emperor == "Liu Bei"), reply.Contains("复兴汉室"));
-                    while (game.Run(() => View.PopUpPanel != null))
-                        Answer(pop);
+                    TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(inn, "arb")[gen == strong ? 0 : 1]));
+                    Assert.Same(gen, game.Run(() => GameFixture.Field<GeneralData>(inn, "viewGeneral")));
+                    for (int i = 0; i < (gen == strong ? 3 : 40) && game.Run(() => gen.Emperor != "Liu Bei"); i++)
+                    {
+                        Command(inn, "Employee");
+                        var pop = game.Run(() => View.PopUpPanel);
+                        string reply = game.Run(() => GameFixture.Field<string[]>(pop, "Message")[2]);
+                        Assert.Equal(game.Run(() => gen.Emperor == "Liu Bei"), reply.Contains("复兴汉室"));
+                        while (game.Run(() => View.PopUpPanel != null))
+                            Answer(pop);
+                    }
+                    Assert.Equal(gen == weak, game.Run(() => gen.Emperor == "Liu Bei"));
+                    Assert.Equal(gen == strong, game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(inn, "diMainList")["Employee"].Enable));
+                    game.Frames(15);
+                    Command(inn, "GoBack");
                 }
-                Assert.Equal(gen == weak, game.Run(() => gen.Emperor == "Liu Bei"));
-                Assert.Equal(gen == strong, game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(inn, "diMainList")["Employee"].Enable));
-                game.Frames(15);
-                Command(inn, "GoBack");
+            }
+            finally
+            {
+                game.Leave();
             }
         }
 
@@ -488,13 +465,13 @@ namespace SanguoSeason.Tests
         [Fact]
         public void FreeBattleShopTradesTheCitysStock()
         {
-            FreeBattleInXuzhou();
-            ExitCity();
-            game.Run(() => City("Pingyuan").AddTreasureOwner(new TreasureOwner("Wine", 2, 0)));
-            game.Run(() => ControlPanel.Current.EntryCityView(City("Pingyuan")));
-            game.Until(() => View != null && View.EntryTime > 0.6f);
             try
             {
+                FreeBattleInXuzhou();
+                ExitCity();
+                game.Run(() => City("Pingyuan").AddTreasureOwner(new TreasureOwner("Wine", 2, 0)));
+                game.Run(() => ControlPanel.Current.EntryCityView(City("Pingyuan")));
+                game.Until(() => View != null && View.EntryTime > 0.6f);
                 int budget = game.Run(() => Data.Country.Budget);
                 int price = game.Run(() => Session.GameData.TreasureList.First(t => t.English == "Wine").Price);
                 var shop = Enter<TreasureShopPanel>(BuildingType.TreasureShop);
@@ -515,8 +492,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                LeaveBuilding();
-                ExitCity();
+                game.Leave();
             }
         }
 
@@ -529,10 +505,11 @@ namespace SanguoSeason.Tests
         [Fact]
         public void HeroPalaceStoryAndBoatyardGate()
         {
-            HeroInPingyuan();
             string products = game.Run(() => Session.GameUser.Products);
             try
             {
+                game.Run(() => Session.GameUser.Products = string.Join(",", (products ?? "").Split(',').Where(p => p != "SeaAdventure")));
+                HeroInPingyuan();
                 Assert.Equal("第一节 平原宫殿议", game.Run(() => Data.CurrentSection));
                 var palace = Enter<PalacePanel>(BuildingType.Palace);
                 Assert.Equal("Chat", ViewType(palace));
@@ -543,7 +520,7 @@ namespace SanguoSeason.Tests
                     game.Tap(200, 300);
                 Assert.Equal("Palace", ViewType(palace));
 
-                Settle();
+                PlayEvents();
                 var yard = Enter<BoatyardPanel>(BuildingType.Boatyard);
                 foreach (var accept in new[] { false, true })
                 {
@@ -569,8 +546,41 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => Session.GameUser.Products = products);
-                Quit();
+                game.Run(() => { Session.GameUser.Products = products; SimpleSerializer.SerializeJsonFile(Session.GameUser, "GameUser.jso", true, true); });
+                game.Leave();
+            }
+        }
+
+        /// <summary>
+        /// J38: a fault recorded while in a city (CoreGame.err) leaves only the error panel
+        /// running; a tap on it reports the fault to the server and ends the game back to the
+        /// main menu with the fault cleared.
+        /// </summary>
+        [Fact]
+        public void ErrorPanelReportsTheFaultAndEndsTheGame()
+        {
+            try
+            {
+                FreeBattleInXuzhou();
+                string fault = "CityTests fault " + Guid.NewGuid().ToString("N");
+                var panel = game.Run(() => GameFixture.Field<PopUpPanel>(View, "errPanel"));
+                game.Run(() =>
+                {
+                    CoreGame.Current.err = fault;
+                    for (int i = 0; i < 300 && GameFixture.Field<float>(panel, "entryTime") < 1f; i++)
+                        game.Game.RunOneFrame();
+                });
+                Assert.Equal(fault, game.Run(() => CoreGame.Current.err));
+                var at = game.Run(() => GameFixture.Field<Vector2>(panel, "Position") + new Vector2(100, 100));
+                game.Tap((int)at.X, (int)at.Y);
+                game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is CityViewScreen || s is MainGameScreen), 1500);
+                string log = Path.Combine(game.UserDir, "server", "Reports.log");
+                game.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("errPanel:" + fault));
+            }
+            finally
+            {
+                game.Run(() => CoreGame.Current.err = "");
+                game.Leave();
             }
         }
 
@@ -581,17 +591,13 @@ namespace SanguoSeason.Tests
         {
             FreeBattleInXuzhou();
             ExitCity();
-            Log("out");
             CityMenu("Xuzhou", "Travel");
-            Log("travel menu");
             var panel = game.Run(() => (ControlPanelTravel)ControlPanel.Current.panelTravel);
             game.Run(() => { panel.targetCityData = City("Chenliu"); panel.results = generals; });
             game.Frames(1);
             game.Run(() => GameFixture.Field<ButtonTexture>(panel, "btStart").PressButton());
             var army = game.Run(() => Data.TravelList.Last());
             Assert.Equal(generals, game.Run(() => army.Generals));
-            Log("marching");
-            for (int k = 0; k < 10; k++) { game.Frames(30); Log(game.Run(() => army.TravelState + " " + army.Index + "/" + army.Distance + " v=" + MainGameScreen.Current.MainContentView + " g=" + (MainGameScreen.Current.SeasonGuidePanel != null) + " sel=" + MainGameScreen.Current.SelectTargetType + " ev=" + Session.CurrentGameAI.HasSeasonEvent + " pb=" + ControlPanel.Current.isButtonPressed + " scr=" + string.Join(",", CoreGame.Current.ScreenManager.Screens.Select(x => x.GetType().Name)) + " act=" + MainGameScreen.Current.IsActive + " a=" + (MainGameScreen.Current.SeasonActPanel != null) + " t=" + (MainGameScreen.Current.seasonTaskPanel != null) + " c=" + (MainGameScreen.Current.seasonChatPanel != null) + " p=" + (MainGameScreen.Current.PopUpPanel != null))); }
             game.Until(() => MainGameScreen.Current.PopUpPanel != null, 3000);
             return army;
         }
@@ -610,9 +616,9 @@ namespace SanguoSeason.Tests
         [Fact]
         public void DetailedBattleAtChenliu()
         {
-            var army = MarchOnChenliu("Guan Yu", "Jian Yong");
             try
             {
+                var army = MarchOnChenliu("Guan Yu", "Jian Yong");
                 var pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
                 Assert.Contains("是否攻击", game.Run(() => Said(pop)));
                 Answer(pop, false);
@@ -623,19 +629,17 @@ namespace SanguoSeason.Tests
                 game.Run(() => army.StartBattleField(City("Chenliu"), null, army.CurrentCityLine, BattleViewType.Common));
                 pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
                 Answer(pop, true);
-                game.Until(() => game.Screen<BattleFieldScreen>() != null && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
+                game.Until(() => CoreGame.Current.ScreenManager.Screens.Any(s => s is BattleFieldScreen) && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
                 var screen = game.Screen<BattleFieldScreen>();
                 var field = game.Run(() => GameFixture.Field<BattleField>(screen, "battleField"));
                 Assert.Equal(BattleHeroType.AttachCity, game.Run(() => field.BattleHeroType));
                 Assert.Contains(field, game.Run(() => Data.BattleFieldList));
 
                 var seen = new HashSet<string>();
-                int rounds = 0;
                 for (int i = 0; i < 400 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
                 {
                     string step = game.Run(() => GameFixture.Field<object>(screen, "SceneProcess").ToString());
                     seen.Add(step);
-                    Log(step);
                     if (step == "Round1")
                     {
                         var own = Duellist(screen, true);
@@ -647,9 +651,11 @@ namespace SanguoSeason.Tests
                         var fight = game.Run(() => GameFixture.Field<ButtonTexture>(screen, "btFight"));
                         if (game.Run(() => fight.Enable))
                         {
+                            // The round reads the pointer's hover of the frame before the tap, as a
+                            // pointer resting on the button gives it.
+                            game.Run(() => fight.MouseOver = true);
                             var at = game.Run(() => fight.Position + new Vector2(6, 6));
                             game.Tap((int)at.X, (int)at.Y);
-                            rounds++;
                         }
                     }
                     else if (step == "Fighting" || step == "FightingSkill" || step == "Round1ing")
@@ -660,18 +666,16 @@ namespace SanguoSeason.Tests
                         game.Tap(400, 300);
                     }
                 }
-                Log("rounds " + rounds + " " + string.Join(",", seen));
                 Assert.Contains("BattleEnd", seen);
                 game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is BattleFieldScreen), 900);
                 game.Until(() => !Data.BattleFieldList.Contains(field), 600);
                 string winner = game.Run(() => field.Winner);
-                Log("winner " + winner);
                 Assert.Contains(winner, new[] { "Liu Bei", "Cao Cao" });
                 Assert.Equal(winner, game.Run(() => City("Chenliu").Owner));
             }
             finally
             {
-                Quit();
+                game.Leave();
             }
         }
 
