@@ -82,18 +82,14 @@ namespace SanguoSeason.Tests
             game.Press(hero, "btStart");
             game.Until(() => CoreGame.Current.ScreenManager.Screens.Any(s => s is MainGameScreen) && ControlPanel.Current != null
                 && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
-            for (int i = 0; i < 60 && game.Run(() => View == null); i++)
-            {
-                var pop = game.Run(() => MainGameScreen.Current.PopUpPanel);
-                if (pop != null)
-                    Answer(pop);
-                else
-                {
-                    game.Frames(30);
-                    game.Tap(400, 240);
-                }
-            }
-            game.Until(() => View != null && View.EntryTime > 0.6f && !Session.CurrentGameAI.HasSeasonEvent && View.PopUpPanel == null);
+            game.Until(() => MainGameScreen.Current.SeasonActPanel != null, 1500);
+            game.Frames(70);
+            game.Tap(400, 240);
+            game.Until(() => MainGameScreen.Current.PopUpPanel != null, 900);
+            var welcome = game.Run(() => MainGameScreen.Current.PopUpPanel);
+            for (int i = 0; i < 10 && game.Run(() => MainGameScreen.Current.PopUpPanel == welcome && !GameFixture.Field<bool>(welcome, "isExiting")); i++)
+                Answer(welcome);
+            game.Until(() => View != null && View.EntryTime > 0.6f && !Session.CurrentGameAI.HasSeasonEvent && View.PopUpPanel == null, 900);
             Assert.Equal("Pingyuan", game.Run(() => View.viewCityData.Name));
             game.Run(() =>
             {
@@ -133,7 +129,9 @@ namespace SanguoSeason.Tests
             {
                 var pop = game.Run(() => View != null && View.PopUpPanel != null ? View.PopUpPanel : MainGameScreen.Current.PopUpPanel);
                 if (pop != null)
+                {
                     Answer(pop);
+                }
                 else if (game.Run(() => Session.CurrentGameAI.HasSeasonEvent))
                     game.Frames(20);
                 else
@@ -635,11 +633,12 @@ namespace SanguoSeason.Tests
                 Assert.Equal(BattleHeroType.AttachCity, game.Run(() => field.BattleHeroType));
                 Assert.Contains(field, game.Run(() => Data.BattleFieldList));
 
-                var seen = new HashSet<string>();
-                for (int i = 0; i < 400 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
+                var seen = new List<string>();
+                for (int i = 0; i < 600 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
                 {
                     string step = game.Run(() => GameFixture.Field<object>(screen, "SceneProcess").ToString());
-                    seen.Add(step);
+                    if (seen.Count == 0 || seen[seen.Count - 1] != step)
+                        seen.Add(step);
                     if (step == "Round1")
                     {
                         var own = Duellist(screen, true);
@@ -659,7 +658,11 @@ namespace SanguoSeason.Tests
                         }
                     }
                     else if (step == "Fighting" || step == "FightingSkill" || step == "Round1ing")
+                    {
                         game.Frames(30);
+                        if (game.Run(() => screen.CurrentTalk != null))
+                            game.Tap(400, 300);
+                    }
                     else
                     {
                         game.Frames(10);
