@@ -202,7 +202,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => Session.GameUser.Products = products);
+                game.Run(() => { Session.GameUser.Products = products; SimpleSerializer.SerializeJsonFile(Session.GameUser, "GameUser.jso", true, true); });
                 game.Leave();
             }
         }
@@ -358,7 +358,7 @@ namespace SanguoSeason.Tests
                 game.Frames(60);
                 Assert.Null(game.Run(Popup));
 
-                game.Run(() => Session.GameUser.Products = products);
+                game.Run(() => Session.GameUser.Products = "");
                 game.Run(() => { ActionManager.EntryCityView("Pingyuan"); });
                 PressBuilding("Palace");
                 Talk();
@@ -375,7 +375,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
-                game.Run(() => Session.GameUser.Products = products);
+                game.Run(() => { Session.GameUser.Products = products; SimpleSerializer.SerializeJsonFile(Session.GameUser, "GameUser.jso", true, true); });
                 game.Run(() => SeasonBase.Current.DelUserFiles(new[] { "Hero-1.jso", "Hero-1.bin", "Hero-1.jpg" }));
                 game.Home();
             }
