@@ -129,9 +129,7 @@ namespace SanguoSeason.Tests
             {
                 var pop = game.Run(() => View != null && View.PopUpPanel != null ? View.PopUpPanel : MainGameScreen.Current.PopUpPanel);
                 if (pop != null)
-                {
                     Answer(pop);
-                }
                 else if (game.Run(() => Session.CurrentGameAI.HasSeasonEvent))
                     game.Frames(20);
                 else
