@@ -182,7 +182,7 @@ namespace SanguoSeason.Tests
                     bt.PressButton();
             });
             Press(battle, "btStart");
-            Until(() => MainGameScreen.Current != null && ControlPanel.Current != null
+            Until(() => CoreGame.Current.ScreenManager.Screens.Contains(MainGameScreen.Current) && ControlPanel.Current != null
                 && !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen), 1500);
         }
 
