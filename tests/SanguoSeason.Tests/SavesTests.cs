@@ -319,7 +319,7 @@ namespace SanguoSeason.Tests
                 game.Press(menu, "btGeneral");
                 gs = game.Screen<GeneralGameScreen>();
                 Assert.Null(game.Run(() => gs.PopUpPanel));
-                game.Frames(40);
+                game.Until(() => gs.EntryTime > 1f);
                 game.Press(gs, "btManualGeneral");
                 game.Press(gs, "btAdd");
                 var gen = game.Run(() => GameFixture.Field<GameObjects.GameData.General>(gs, "currentGen"));
@@ -358,7 +358,7 @@ namespace SanguoSeason.Tests
                 menu = game.Home();
                 game.Press(menu, "btGeneral");
                 gs = game.Screen<GeneralGameScreen>();
-                game.Frames(40);
+                game.Until(() => gs.EntryTime > 1f);
                 game.Press(gs, "btManualGeneral");
                 game.Run(() => GameFixture.Field<List<ButtonTexture>>(gs, "btChecksList").Single(b => b.ID == gen.English).PressButton());
                 game.Press(gs, "btDel");
