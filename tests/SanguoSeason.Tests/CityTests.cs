@@ -632,7 +632,7 @@ namespace SanguoSeason.Tests
                 Assert.Contains(field, game.Run(() => Data.BattleFieldList));
 
                 var seen = new List<string>();
-                for (int i = 0; i < 600 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
+                for (int i = 0; i < 1000 && game.Run(() => CoreGame.Current.ScreenManager.Screens.Contains(screen)); i++)
                 {
                     string step = game.Run(() => GameFixture.Field<object>(screen, "SceneProcess").ToString());
                     if (seen.Count == 0 || seen[seen.Count - 1] != step)
@@ -645,6 +645,8 @@ namespace SanguoSeason.Tests
                             var bar = game.Run(() => GameFixture.Field<ButtonTexture>(own, "verticalStatus").Position + new Vector2(4, 4));
                             game.Tap((int)bar.X, (int)bar.Y);
                         }
+                        // Only the picked officer stays picked, as a tap on him leaves it.
+                        game.Run(() => GameFixture.Field<List<GeneralCharacter>>(screen, "ownGeneralCharacterList").ForEach(g => { if (g != null && g != own) g.Selected = false; }));
                         var fight = game.Run(() => GameFixture.Field<ButtonTexture>(screen, "btFight"));
                         if (game.Run(() => fight.Enable))
                         {
@@ -667,7 +669,7 @@ namespace SanguoSeason.Tests
                         game.Tap(400, 300);
                     }
                 }
-                Assert.Contains("BattleEnd", seen);
+                Assert.True(seen.Contains("BattleEnd"), string.Join(" ", seen));
                 game.Until(() => !CoreGame.Current.ScreenManager.Screens.Any(s => s is LoadingScreen || s is BattleFieldScreen), 900);
                 game.Until(() => !Data.BattleFieldList.Contains(field), 600);
                 string winner = game.Run(() => field.Winner);

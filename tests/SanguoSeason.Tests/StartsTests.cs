@@ -223,7 +223,7 @@ namespace SanguoSeason.Tests
                     CloseTop();
 
                     game.Run(() => InAppPaymentBase.Current.AddProduct("HeroLiuBei"));
-                    game.Until(() => Entries(market).Single().Status == "AlreadyUnlock" && down.ViewText == "解锁" && !down.Enable);
+                    game.Until(() => Entries(market).Count == 1 && Entries(market)[0].Status == "AlreadyUnlock" && down.ViewText == "解锁" && !down.Enable);
                 });
             }
             finally

@@ -166,6 +166,8 @@ namespace SanguoSeason.GameScreens
             }
             Session.BattleExtend = battleGameDataExtend;
 
+            // The flags are read here: the caller clears and sets them again while the task runs.
+            bool userFile = battleCreate || battleEdit || battleOne;
             //启动场景
             new SeasonTask(() =>
             {
@@ -178,7 +180,7 @@ namespace SanguoSeason.GameScreens
 
                     //启动新Gameplay
                     Session.StartGameDataExpand(
-                        currentBattle.English, battleCreate || battleEdit || battleOne);
+                        currentBattle.English, userFile);
 
                     // Market battles refresh the detail only after StartGameDataExpand has
                     // finished on the task; every other battle refreshes right away on the calling
