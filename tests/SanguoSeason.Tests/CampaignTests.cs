@@ -243,14 +243,17 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J32, J33: in Pingyuan's palace the first play's last line starts the Yellow Turbans'
-        /// story (three scenes, then Jinyang falls to them and Zhang Jiao marches on Ye); the
-        /// camp's play then starts the next chapter: on leaving the city its card shows, and Liu
-        /// Bei's march on Ye, which the player cannot redirect, begins. The task list then shows
-        /// both sections done and the new chapter's first under way.
+        /// J32, J33, issue 14: act 1 played by the guide alone. In Pingyuan's palace the first
+        /// play's last line starts the Yellow Turbans' story (three scenes, then Jinyang falls to
+        /// them and Zhang Jiao marches on Ye); the camp's play then starts the next chapter: on
+        /// leaving the city its card shows, and Liu Bei's march on Ye, which the player cannot
+        /// redirect, begins, with the task list showing both sections done and the new chapter's
+        /// first under way. Halfway the brothers meet the Yellow Turbans: their marches are called
+        /// off, Zhang Jiao retreats to Anding, and after the victory the march goes on to Ye and
+        /// back to Pingyuan, where the next two palace plays end the trial.
         /// </summary>
         [Fact]
-        public void ActOnePlaysDriveTheStoryAndTheTaskList()
+        public void ActOnePlaysFromItsOpeningToTheEndOfTheTrial()
         {
             StartHero(0);
             try
@@ -264,7 +267,7 @@ namespace SanguoSeason.Tests
                 Assert.StartsWith("角乃立三十六方", Answer()[0]);
                 Assert.Equal("Yellow Turbans", game.Run(() => City("Jinyang").Owner));
                 var march = game.Run(() => Expand.TravelList.Single());
-                Assert.Equal(new[] { "Zhang Jiao", "Ye", "张角军往攻邺城" }, new[] { march.Captain, march.TargetCity, march.OnTravelArrivedEventId });
+                Assert.Equal(new[] { "Zhang Jiao", "Ye", "张角军往攻邺城", "Yellow Turbans" }, new[] { march.Captain, march.TargetCity, march.OnTravelArrivedEventId, march.Owner });
 
                 Talk();
                 BackToStreet();
@@ -283,13 +286,47 @@ namespace SanguoSeason.Tests
 
                 game.Until(() => MainGameScreen.Current.PopUpPanel == null && MainGameScreen.Current.SeasonActPanel == null, 300);
                 game.Press(ControlPanel.Current, "btTaskGuide");
-                var rows = game.Run(() => GameFixture.Field<System.Collections.IList>(MainGameScreen.Current.seasonTaskPanel, "TaskItemList")
+                var tasks = game.Run(() => MainGameScreen.Current.seasonTaskPanel);
+                var rows = game.Run(() => GameFixture.Field<System.Collections.IList>(tasks, "TaskItemList")
                     .Cast<SeasonTaskPanel.TaskItem>().Select(t => string.Join("/", t.Contents)).ToArray());
                 Assert.Equal(new[]
                 {
                     "第一幕 英雄出世", "【第一篇 黄巾蜂起 桃园结义】", "一/节 平原宫殿议/Pingyuan/Palace/Guan Yu/已完成", "二/节 平原军营议/Pingyuan/Camp/Zhang Fei/已完成",
                     "【第二篇 十常侍乱政 董卓进京】", "一/节 平原闻变议/Pingyuan/Palace/Jian Yong/进行中"
                 }, rows);
+                game.Press(tasks, "btBack");
+                game.Until(() => MainGameScreen.Current.seasonTaskPanel == null);
+
+                Assert.Equal("It's so cold....The air is freezing!", Answer()[0]);
+                Assert.Equal(TravelState.Residence, game.Run(() => liuBei.TravelState));
+                Assert.DoesNotContain(game.Run(() => Expand.TravelList), t => t.Owner == "Yellow Turbans");
+                Assert.Equal(4, Answer().Length);
+                Assert.Equal("Great, we win!", Answer()[0]);
+                Assert.Equal("Yellow Turbans", game.Run(() => City("Anding").Owner));
+                game.Until(() => liuBei.TravelState == TravelState.NormalSpeed && City("Anding").Generals.Contains("Zhang Jiao"));
+                game.Until(() => !Expand.TravelList.Contains(liuBei), 900);
+                var back = game.Run(() => Expand.TravelList.Single(t => t.Captain == "Liu Bei"));
+                Assert.Equal(new[] { "Ye", "Pingyuan" }, new[] { back.FromCity, back.TargetCity });
+                game.Until(() => !Expand.TravelList.Contains(back), 900);
+                Assert.Subset(game.Run(() => City("Pingyuan").Generals.Split(',').ToHashSet()), new HashSet<string> { "Liu Bei", "Guan Yu", "Zhang Fei", "Jian Yong" });
+
+                var pingyuan = game.Run(() => City("Pingyuan").City.Position);
+                game.Run(() => MainGameScreen.Current.SetScreenPos(pingyuan + new Vector2(200, 0)));
+                var at = game.Run(() => pingyuan - MainGameScreen.Current.screenPos);
+                game.Tap((int)at.X, (int)at.Y);
+                at = game.Run(() => ControlPanel.Current.btCityControls.First(b => b.Name == "Entry").Position + new Vector2(6, 6));
+                game.Tap((int)at.X, (int)at.Y);
+                PressBuilding("Palace");
+                Talk();
+                Assert.Equal("汝等是何人？", Answer()[0]);
+                Answer();
+                Talk();
+                Assert.Equal("第二节 陈留檄文至", game.Run(() => Expand.CurrentSection));
+                BackToStreet();
+                PressBuilding("Palace");
+                Talk();
+                game.Until(() => CityViewScreen.Current == null, 300);
+                Assert.Contains("【五幕剧情】", Answer(true, false)[1]);
             }
             finally
             {
@@ -424,7 +461,7 @@ namespace SanguoSeason.Tests
                 Assert.Equal("195-8-1 0", Date());
                 var cao = game.Run(() => Expand.TravelList.Single());
                 Assert.Equal(new[] { "Cao Cao", "Chenliu", "Xuzhou", "Cao Cao" }, new[] { cao.Captain, cao.FromCity, cao.TargetCity, cao.Owner });
-                Assert.Contains("进犯徐州城", Answer()[0]);
+                Assert.Equal("启禀主公，曹操国曹操部自陈留城出兵，进犯徐州城！", Answer()[0]);
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 48));
                 Assert.Single(game.Run(() => Expand.TravelList));
                 int index = game.Run(() => cao.Index);
@@ -438,10 +475,34 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
+        /// Issue 16: the rival Cao Cao's monthly plan is not run for a player who plays Cao Cao: the
+        /// eighth month starts no march of his and brings no report.
+        /// </summary>
+        [Fact]
+        public void PlayerAsCaoCaoKeepsHisLord()
+        {
+            game.StartBattle("HegemonyWarlords", "Cao Cao");
+            game.Settle();
+            try
+            {
+                game.Run(() => { var d = Expand.SeasonDate; d.Month = 7; d.Day = 30; d.Hour = 23; });
+                game.Run(() => Session.CurrentGameAI.Update(Hour * 1.5f));
+                Assert.Equal(8, game.Run(() => Expand.SeasonDate.Month));
+                Assert.Empty(game.Run(() => Expand.TravelList));
+                Assert.Null(game.Run(Popup));
+                Assert.Contains("Cao Cao", game.Run(() => City("Chenliu").Generals));
+            }
+            finally
+            {
+                game.Leave();
+            }
+        }
+
+        /// <summary>
         /// Issue 7: StartOneTravel gathers the generals in the first one's city and marches them
         /// under that city's owner, or under the captain's lord when asked; a march that cannot be
-        /// built throws with the event that ordered it rather than giving null. An arrival event
-        /// that the story registered gets the army that arrived; no event id, no story.
+        /// built throws with the event that ordered it, one with nobody to march gives null. An
+        /// arrival event that the story registered gets the army that arrived; no event id, no story.
         /// </summary>
         [Fact]
         public void StartOneTravelAndArrivalDispatch()
@@ -461,6 +522,7 @@ namespace SanguoSeason.Tests
 
                 var ex = Assert.Throws<Exception>(() => game.Run(() => GameAI.StartOneTravel(new[] { "Jian Yong" }, "Nowhere", 0, 0, false, "迷路")));
                 Assert.Contains("迷路", ex.InnerException.Message);
+                Assert.Null(game.Run(() => GameAI.StartOneTravel(new string[0], "Xuzhou", 0, 0, false, "test")));
 
                 object arrived = null;
                 game.Run(() =>

@@ -289,6 +289,7 @@ namespace SanguoSeason.Tests
                     for (int i = 0; i < 20 && ViewType(panel) == "Chat"; i++)
                     {
                         heard.Add(game.Run(() => panel.currentDialogue.Content));
+                        Assert.DoesNotMatch("[A-Za-z]", game.Run(() => panel.currentDialogue.SpeakerFull2.ConvertGeneralName()));
                         game.Tap(200, 300);
                     }
                     Assert.Equal(talk, heard);
@@ -316,6 +317,57 @@ namespace SanguoSeason.Tests
             }
             finally
             {
+                game.Leave();
+            }
+        }
+
+        /// <summary>
+        /// Issue 15: the palace holds court. "Appointment" opens the panel of the court's ranks; a
+        /// civil rank lists the country's officers, and the one ticked takes it: his name shows on
+        /// the rank, the appointment is announced and kept in the saved game. Closing the panel
+        /// brings the palace's commands back.
+        /// </summary>
+        [Fact]
+        public void PalaceAppointsAnOfficerToARank()
+        {
+            string file = null;
+            try
+            {
+                FreeBattleInXuzhou();
+                var palace = Enter<PalacePanel>(BuildingType.Palace);
+                Command(palace, "Appointment");
+                var court = game.Run(() => View.appointmentPanel);
+                Assert.IsType<AppointmentPanel>(court);
+                game.Frames(30);
+                var rank = game.Run(() => GameFixture.Field<List<ButtonTexture>>(court, "btOfficerList")[0]);
+                Assert.Equal("SiTu", rank.ID);
+                TapButton(rank);
+                var select = game.Run(() => (GeneralSelectPanel)View.generalSelectPanel);
+                Assert.Contains("Sun Qian", game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btChecks").Select(b => b.ID).ToList()));
+                game.Frames(30);
+                TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(select, "btChecks").First(b => b.ID == "Sun Qian")));
+                game.Run(() => select.Exit());
+                game.Until(() => View.generalSelectPanel == null && View.PopUpPanel != null);
+                Assert.Equal("新任命孙乾为国之司徒。", game.Run(() => Said(View.PopUpPanel)));
+                Assert.Equal(new[] { "孙乾", "SiTu" }, game.Run(() => new[] { rank.ViewText, General("Sun Qian").Degree }));
+                Answer(game.Run(() => View.PopUpPanel));
+
+                int slot = game.Run(() => Session.GetLastEmptySaveIndex());
+                file = "Battle-" + (slot + 1) + ".jso";
+                game.Run(() => Session.Save(slot, false));
+                var saved = game.Run(() => SimpleSerializer.DeserializeJsonFile<GameDataExpand>(file));
+                Assert.Equal("SiTu", saved.GeneralDataList.First(g => g.Name == "Sun Qian").Degree);
+
+                game.Until(() => View.PopUpPanel == null);
+                game.Run(() => court.Exit());
+                game.Until(() => View.appointmentPanel == null);
+                Assert.Equal("Palace", ViewType(palace));
+                Assert.True(game.Run(() => GameFixture.Field<Dictionary<string, ButtonTexture>>(palace, "diMainList")["Appointment"].Visible));
+            }
+            finally
+            {
+                if (file != null)
+                    game.Run(() => SeasonBase.Current.DelUserFiles(new[] { file }));
                 game.Leave();
             }
         }
@@ -471,6 +523,7 @@ namespace SanguoSeason.Tests
                 int budget = game.Run(() => Data.Country.Budget);
                 int price = game.Run(() => Session.GameData.TreasureList.First(t => t.English == "Wine").Price);
                 var shop = Enter<TreasureShopPanel>(BuildingType.TreasureShop);
+                Assert.Equal("宝物店老板", game.Run(() => GameFixture.Field<Dialogue>(shop, "entryDialogue").SpeakerFull2.ConvertGeneralName()));
                 Command(shop, "BuyTreasure");
                 TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
                 TapPager(shop, 3);

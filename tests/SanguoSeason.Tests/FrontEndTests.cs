@@ -450,22 +450,29 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J34: a line sent from the chat panel reaches the server and shows after "刷新", and the
-        /// time of the newest line is kept; the server refuses an empty line.
+        /// J34, issue 16: a line sent from the chat panel without an account shows at once under
+        /// an empty name and reaches the server; it shows after "刷新" too, and the time of the
+        /// newest line is kept; the server refuses an empty line.
         /// </summary>
         [Fact]
         public void ChatLineReachesServerAndShows()
         {
+            var user = game.Run(() => Session.GameUser);
             StartHero();
             try
             {
+                game.Run(() => { Session.GameUser = new GameUser(); Session.GameUser.UserIdentity = SeasonTools.GetUserIdentity(); });
                 game.Press(game.Run(() => ControlPanel.Current), "btChat");
                 var chat = game.Run(() => MainGameScreen.Current.seasonChatPanel);
                 Assert.NotNull(chat);
+                game.Until(() => ServerStatusManager.Current.ChatList != null);
                 string line = Unique("chat");
                 game.Run(() => GameFixture.Field<TextBox>(chat, "tbSeason").Text = line);
                 game.Press(chat, "btSubmit");
                 game.Until(() => GameFixture.Field<string>(chat, "status") == "" && game.Server.State.Chats.Any(ch => ch.Content == line));
+                game.Until(() => GameFixture.Field<List<Chat>>(chat, "chatsPaged").Any(ch => ch.Content == line));
+                Assert.Equal("", game.Run(() => ServerStatusManager.Current.ChatList[0].UserIdentity.UserName));
+                game.Frames(5);
 
                 game.Press(chat, "btRefresh");
                 game.Until(() => Setting.Current.LastChatTime == ServerStatusManager.Current.ChatList.Last().CreateTime.ToSeasonDateTime());
@@ -475,6 +482,7 @@ namespace SanguoSeason.Tests
             }
             finally
             {
+                game.Run(() => Session.GameUser = user);
                 ExitGame();
             }
         }

@@ -140,7 +140,11 @@ namespace SanguoSeason.Tests
             });
         }
 
-        /// <summary>J41: 人物 opens the generals; 剧本 shows the map packs as owned, 继续 starts a scenario, and leaving it lists it in the story screen.</summary>
+        /// <summary>
+        /// J41, issue 16: 人物 opens the generals; 剧本 shows the map packs as owned, 继续 starts a
+        /// scenario; leaving it with a wrong year keeps it open with the year's message, and once
+        /// the year is mended leaving it lists it in the story screen.
+        /// </summary>
         [Fact]
         public void CreatorsCreateStartsAScenario()
         {
@@ -165,6 +169,13 @@ namespace SanguoSeason.Tests
                 int made = game.Run(() => SummaryManager.LocalSummary.CreateBattleList.Count);
                 game.Press(create, "btNext");
                 var battle = Assert.IsType<BattleGameScreen>(game.Top);
+                game.Run(() => GameFixture.Field<TextBox>(battle, "tbYear").Text = "abc");
+                game.Press(battle, "btBack");
+                Assert.Same(battle, game.Top);
+                Assert.Equal("主公，年份输入有误，请修正！", game.Run(() => string.Join("", GameFixture.Field<string[]>(battle.PopUpPanel, "Message"))));
+                game.Until(() => GameFixture.Field<float>(battle.PopUpPanel, "entryTime") >= 1f);
+                game.Tap(200, 200);
+                game.Until(() => battle.PopUpPanel == null);
                 game.Press(battle, "btBack");
                 game.Until(() => !Open<BattleGameScreen>() && !Open<CreatorsCreateScreen>());
                 var story = Assert.IsType<CreatorsStoryScreen>(game.Top);

@@ -67,7 +67,9 @@ namespace SanguoSeason.GameManager
                     date.Month = 1;
                     date.Year++;
                 }
-                StoryManager.ProcessGameAI(date.Month);
+                // The monthly plan of the rival Cao Cao, not of a player who plays him.
+                if (gameDataExpand.BattleHeroName != "Cao Cao")
+                    StoryManager.ProcessGameAI(date.Month);
             }
 
             List<Travel> travels;
@@ -138,8 +140,11 @@ namespace SanguoSeason.GameManager
 
         /// <summary>
         /// Sends the generals from the city (or else the army) where the first of them stands to
-        /// targetCity. With ownedByEmperor the army flies its captain's lord, otherwise that city's
-        /// owner. Throws when no march can be built, never returns null.
+        /// targetCity. With ownedByEmperor the army is owned by its captain's lord, under the name of
+        /// his country where he has one ("Yellow Turbans" for Zhang Jiao), otherwise by that city's
+        /// owner. Null when no general of the list stands in a city or an army, as when StartStory3
+        /// finds none of Anding's generals serving its owner; throws when the march cannot be built
+        /// otherwise.
         /// </summary>
         public static Travel StartOneTravel(List<GeneralData> generals, string targetCity, int money, int provender, bool ownedByEmperor, string eventID)
         {
@@ -159,6 +164,7 @@ namespace SanguoSeason.GameManager
             else
             {
                 fromTravel = gens.Select(ge => ge.AtTravel).FirstOrDefault(ta => ta != null);
+                if (fromTravel == null) return null;
             }
 
             Travel travel;
@@ -176,7 +182,8 @@ namespace SanguoSeason.GameManager
             var captain = travel.CaptainGeneralData;
             if (ownedByEmperor && captain != null && !string.IsNullOrEmpty(captain.Emperor))
             {
-                travel.Owner = captain.Emperor;
+                var country = Session.Singleton.GameDataExpand.CountryList.FirstOrDefault(co => co.Emperor == captain.Emperor);
+                travel.Owner = country != null ? country.CountryName : captain.Emperor;
                 travel.OwnerFlag = CountryManager.GetOwnerFlag(captain.Emperor);
             }
             travel.Start();

@@ -83,8 +83,7 @@ namespace SanguoSeason.GameScreens
                 }
                 else if ((btOwn.Selected || SeasonBase.Product == "CreatorsSeason"))
                 {
-                    SaveCurrentGameDataExpand(true);
-                    if (SeasonBase.Product == "CreatorsSeason")
+                    if (SaveCurrentGameDataExpand(true) && SeasonBase.Product == "CreatorsSeason")
                     {
                         // The current screen exits before the creator screens are looked up, so
                         // both lookups work on the screen stack as it is after this screen has

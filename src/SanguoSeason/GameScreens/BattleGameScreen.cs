@@ -328,7 +328,7 @@ namespace SanguoSeason.GameScreens
             }
         }
 
-        private void SaveCurrentGameDataExpand(bool exit)
+        private bool SaveCurrentGameDataExpand(bool exit)
         {
             string title = tbTitle.Text.NullToStringTrim();
             string desc = tbDesc.Text.NullToStringTrim();
@@ -342,7 +342,7 @@ namespace SanguoSeason.GameScreens
             {
                 this.tbYear.Text = "208";
                 PopUpPanelCommon("主公，年份输入有误，请修正！");
-                return;
+                return false;
             }
 
             // The month check works the same way and falls back to 1. Only integer parsing is
@@ -351,7 +351,7 @@ namespace SanguoSeason.GameScreens
             {
                 tbMonth.Text = "1";
                 PopUpPanelCommon("主公，月份输入有误，请修正！");
-                return;
+                return false;
             }
 
             // Saving and the cloud-status reset run only when a field really changed. Pressing
@@ -396,7 +396,7 @@ namespace SanguoSeason.GameScreens
 
                 InitPage();
             }
-
+            return true;
         }
 
         private string marketMessage = "";

@@ -52,12 +52,13 @@ namespace SanguoSeason.Tools
                 Product = SeasonBase.Product,
                 Platform = Season.PlatForm.ToString(),
                 Channel = SeasonBase.Current.Channel,
-                Version = SeasonBase.GameVersion
+                Version = SeasonBase.GameVersion,
+                UserName = ""
             };
             if (Session.GameUser != null && Session.GameUser.UserIdentity != null)
             {
                 identity.UserID = Session.GameUser.UserIdentity.UserID;
-                identity.UserName = Session.GameUser.UserIdentity.UserName;
+                identity.UserName = Session.GameUser.UserIdentity.UserName ?? "";
                 identity.Contact = Session.GameUser.UserIdentity.Contact;
             }
             return identity;

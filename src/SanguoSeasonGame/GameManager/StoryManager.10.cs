@@ -208,9 +208,7 @@ namespace SanguoSeasonGame.GameManager
 
         private sealed partial class ck
         {
-            public Travel travel;
             public string eventID;
-            public EventHandler<EventArgs> dtn;
             public Action dto;
             public Action dtp;
             public Action dtq;
@@ -328,67 +326,6 @@ namespace SanguoSeasonGame.GameManager
                 // The same travel is passed as both the source and the target of the skill, so the
                 // speed boost applies to Liu Bei's own army.
                 SkillPlayManager.ProcessSkill(new SkillOwner(SkillType.TurboSpeed.ToString(), "Liu Bei"), null, travel, null, travel);
-            }
-
-            internal void dxw(object sender1, EventArgs e1)
-            {
-                // The travel is halted here and resumes only when the final victory panel is
-                // accepted, which sets NormalSpeed again.
-                travel.TravelState = TravelState.Residence;
-                lock (Session.Singleton.GameDataExpand.TravelList)
-                {
-                    // The list is replaced with a filtered copy rather than edited in place, so a
-                    // reader that took the old list before the lock keeps a consistent snapshot.
-                    Session.Singleton.GameDataExpand.TravelList = Session.Singleton.GameDataExpand.TravelList.Where(ta => ta.Owner != "Yellow Turbans").ToList();
-                }
-                var so = new SkillOwner(SkillType.Freezing.ToString(), "Zhang Jiao");
-                SkillPlayManager.ProcessSkill(so, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null, null, travel);
-                var panel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao.ToString(), new string[] { "It's so cold....The air is freezing!", "Don't be worry....Let me set out a fire!" }, new string[] { "Guan Yu", "Liu Bei" }, 3, null);
-                panel.Accepted += (sender2, e2) =>
-                {
-                    // so is a captured local; reassigning it here also changes what the outer
-                    // closures see.
-                    so = new SkillOwner(SkillType.FlamesOfFire.ToString(), "Liu Bei");
-                    SkillPlayManager.ProcessSkill(so, null, travel, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null);
-                    // This handler is added as a new lambda on each acceptance, so accepting the
-                    // panel twice would queue the dialogue twice.
-                    Session.CurrentGameAI.SeasonEvent += (sender3, e3) =>
-                    {
-                        var dialog = new PopUpPanel(ShowScenePicType.KongMingJiFeng, new string[] { "The three brothers are so strong, we have to consider to withdraw!", "They are three brothers, we are also three brothers, why be afraid of them?!", "According to the secret intelligence, have more troops are coming this way.Why don't we retreat, then added strength?", "Really know what one is about, I admire! Then let's go at once...." }, new string[] { "Zhang Jiao", "Zhang Liang", "Zhang Jiao", "Zhang Bao" }, null, null);
-                        dialog.AfterExiting += (sender4, e4) =>
-                        {
-                            so = new SkillOwner(SkillType.DaoistMagic.ToString(), "Zhang Jiao");
-                            SkillPlayManager.ProcessSkill(so, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Anding"), null);
-                            // Anding is handed to the Yellow Turbans right after the retreat skill
-                            // plays. Ye itself is not reassigned here.
-                            Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Anding").Owner = "Yellow Turbans";
-                            // panel is a captured variable; winPanel holds the new instance, so
-                            // the resume handler attaches to the victory panel rather than the
-                            // first one.
-                            panel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao.ToString(), new string[] { "Great, we win!", "Yes...Let's go to the Ye city." }, new string[] { "Guan Yu", "Liu Bei" }, 5, null);
-                            var winPanel = panel;
-                            // The resume handler is cached in dtn, so every victory panel built by
-                            // this object shares one delegate.
-                            EventHandler<EventArgs> resume = dtn;
-                            if (resume == null)
-                            {
-                                resume = dtn = (sender5, e5) =>
-                                {
-                                    travel.TravelState = TravelState.NormalSpeed;
-                                };
-                            }
-                            winPanel.Accepted += resume;
-                            // The victory panel is set on the screen directly, while the retreat
-                            // dialogue goes through ActionManager.
-                            MainGameScreen.Current.PopUpPanel = panel;
-                        };
-                        ActionManager.PerformPopUpPanel(dialog);
-                    };
-                    // The timer is set after subscribing, so the handler is already attached when
-                    // the 3-unit delay elapses.
-                    Session.CurrentGameAI.SeasonEventTime = 3f;
-                };
-                MainGameScreen.Current.PopUpPanel = panel;
             }
 
             internal void dxy(object sender, EventArgs e)

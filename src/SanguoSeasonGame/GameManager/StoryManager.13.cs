@@ -5,6 +5,8 @@ using SanguoSeason.GameManager;
 using SanguoSeason.GameObjects.GameData;
 using SanguoSeason.GameObjects.GameDataExpand;
 using SanguoSeason.GameObjects.GameDataManager;
+using SanguoSeason.GamePanels;
+using SanguoSeason.GameScreens;
 
 namespace SanguoSeasonGame.GameManager
 {
@@ -73,6 +75,8 @@ namespace SanguoSeasonGame.GameManager
         /// </summary>
         private static readonly Dictionary<string, Action<string>> travelArrivedStories = new Dictionary<string, Action<string>>
         {
+            // 三兄弟讨黄巾得胜，回平原
+            { "刘玄德邺城讨黄巾", ReturnToPingyuan },
             // 董卓入京，曹操离洛阳往陈留起兵
             { "董卓抵达京师", StartStory4 },
             // 天子到洛阳，曹操奉天子迁许昌
@@ -86,10 +90,13 @@ namespace SanguoSeasonGame.GameManager
 
         /// <summary>
         /// 行军事件：军队抵达（或战役结束）时按事件ID触发剧情，先找登记的事件，再找剧情表。
-        /// 出发与途中（eventID为空）不触发剧情。
+        /// 途中只有三兄弟往邺城的部队在黄巾军行军时遇敌；出发不触发剧情。
         /// </summary>
         public static void ActiveTravelEvent(Travel travel, CityLine cityLine, string eventID, TravelProgress progress)
         {
+            if (progress == TravelProgress.Medium && travel.OnTravelArrivedEventId == "刘玄德邺城讨黄巾"
+                && Session.Singleton.GameDataExpand.TravelList.Any(ta => ta.Owner == "Yellow Turbans"))
+                new ck { travel = travel }.dxw(null, EventArgs.Empty);
             if (string.IsNullOrEmpty(eventID)) return;
             EventHandler<EventArgs> handler;
             Action<string> story;
@@ -111,6 +118,84 @@ namespace SanguoSeasonGame.GameManager
                 ShowBlacksmithAnswer(() => choice);
             else if (storyEvents.TryGetValue(eventID, out story))
                 story(eventID);
+        }
+
+        /// <summary>
+        /// 三兄弟往邺城途中：张角作法冰冻，玄德放火，黄巾退守安定，部队续行
+        /// </summary>
+        private sealed partial class ck
+        {
+            public Travel travel;
+            public EventHandler<EventArgs> dtn;
+
+            internal void dxw(object sender1, EventArgs e1)
+            {
+                // The travel is halted here and resumes only when the final victory panel is
+                // accepted, which sets NormalSpeed again.
+                travel.TravelState = TravelState.Residence;
+                lock (Session.Singleton.GameDataExpand.TravelList)
+                {
+                    // The list is replaced with a filtered copy rather than edited in place, so a
+                    // reader that took the old list before the lock keeps a consistent snapshot.
+                    Session.Singleton.GameDataExpand.TravelList = Session.Singleton.GameDataExpand.TravelList.Where(ta => ta.Owner != "Yellow Turbans").ToList();
+                }
+                var so = new SkillOwner(SkillType.Freezing.ToString(), "Zhang Jiao");
+                SkillPlayManager.ProcessSkill(so, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null, null, travel);
+                var panel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao.ToString(), new string[] { "It's so cold....The air is freezing!", "Don't be worry....Let me set out a fire!" }, new string[] { "Guan Yu", "Liu Bei" }, 3, null);
+                panel.Accepted += (sender2, e2) =>
+                {
+                    // so is a captured local; reassigning it here also changes what the outer
+                    // closures see.
+                    so = new SkillOwner(SkillType.FlamesOfFire.ToString(), "Liu Bei");
+                    SkillPlayManager.ProcessSkill(so, null, travel, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null);
+                    // This handler is added as a new lambda on each acceptance, so accepting the
+                    // panel twice would queue the dialogue twice.
+                    Session.CurrentGameAI.SeasonEvent += (sender3, e3) =>
+                    {
+                        var dialog = new PopUpPanel(ShowScenePicType.KongMingJiFeng, new string[] { "The three brothers are so strong, we have to consider to withdraw!", "They are three brothers, we are also three brothers, why be afraid of them?!", "According to the secret intelligence, have more troops are coming this way.Why don't we retreat, then added strength?", "Really know what one is about, I admire! Then let's go at once...." }, new string[] { "Zhang Jiao", "Zhang Liang", "Zhang Jiao", "Zhang Bao" }, null, null);
+                        dialog.AfterExiting += (sender4, e4) =>
+                        {
+                            so = new SkillOwner(SkillType.DaoistMagic.ToString(), "Zhang Jiao");
+                            SkillPlayManager.ProcessSkill(so, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Ye"), null, Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Anding"), null);
+                            // Anding is handed to the Yellow Turbans right after the retreat skill
+                            // plays. Ye itself is not reassigned here.
+                            Session.Singleton.GameDataExpand.CityDataList.FirstOrDefault(cd => cd.Name == "Anding").Owner = "Yellow Turbans";
+                            // panel is a captured variable; winPanel holds the new instance, so
+                            // the resume handler attaches to the victory panel rather than the
+                            // first one.
+                            panel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao.ToString(), new string[] { "Great, we win!", "Yes...Let's go to the Ye city." }, new string[] { "Guan Yu", "Liu Bei" }, 5, null);
+                            var winPanel = panel;
+                            // The resume handler is cached in dtn, so every victory panel built by
+                            // this object shares one delegate.
+                            EventHandler<EventArgs> resume = dtn;
+                            if (resume == null)
+                            {
+                                resume = dtn = (sender5, e5) =>
+                                {
+                                    travel.TravelState = TravelState.NormalSpeed;
+                                };
+                            }
+                            winPanel.Accepted += resume;
+                            // The victory panel is set on the screen directly, while the retreat
+                            // dialogue goes through ActionManager.
+                            MainGameScreen.Current.PopUpPanel = panel;
+                        };
+                        ActionManager.PerformPopUpPanel(dialog);
+                    };
+                    // The timer is set after subscribing, so the handler is already attached when
+                    // the 3-unit delay elapses.
+                    Session.CurrentGameAI.SeasonEventTime = 3f;
+                };
+                MainGameScreen.Current.PopUpPanel = panel;
+            }
+        }
+
+        /// <summary>
+        /// 讨黄巾得胜，三兄弟自邺城回平原
+        /// </summary>
+        private static void ReturnToPingyuan(string eventID)
+        {
+            GameAI.StartOneTravel(new[] { "Liu Bei", "Guan Yu", "Zhang Fei" }, "Pingyuan", 500, 500, true, eventID);
         }
 
         public static void RegisterTravelArrivedEvent(string eventID, EventHandler<EventArgs> handler)

@@ -57,6 +57,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
             { "SoldTreasure", "出售宝物" },
             { "GoBoat", "出航" },
             { "Distribute", "分配兵马" },
+            { "Appointment", "任命官员" },
             { "StoryCard", "典故" },
             { "BackToStreet", "返回街道" },
             { "ViewInfo", "查看信息" },

@@ -28,7 +28,19 @@ namespace SanguoSeason.GameObjects.GameDataManager
             { "Blacksmith Shop Boss", "铁匠铺老板" },
             { "Monk", "僧人" },
             { "King", "天子" },
-            { "Han Dynasty", "汉室" }
+            { "Han Dynasty", "汉室" },
+            { "General", "将军" },
+            { "Treasure Shop Boss", "宝物店老板" },
+            { "Bodyguard", "侍卫" },
+            { "Traveller", "路人" },
+            { "Virtual Purple Lord", "紫虚上人" },
+            { "Corydon", "童子" },
+            { "North Star Lord", "北斗星君" },
+            { "South Star Lord", "南斗星君" },
+            { "Yellow Turbans", "黄巾军" },
+            { "Wei", "魏" },
+            { "Shu", "蜀" },
+            { "Wu", "吴" }
         };
 
         private static readonly Dictionary<string, string> StrategyNames = new Dictionary<string, string>
@@ -125,15 +137,18 @@ namespace SanguoSeason.GameObjects.GameDataManager
         }
 
         /// <summary>
-        /// Outside English the Chinese word of a person or owner that is not a general; any other
-        /// name is returned as it is.
+        /// Outside English the Chinese word of a person or owner that is not a general, or of a
+        /// country named after its lord; any other name is returned as it is.
         /// </summary>
         public static string ConvertNPCName(this string english)
         {
             string name;
-            if (!Session.IsEnglish && english != null && NPCNames.TryGetValue(english, out name))
+            if (Session.IsEnglish || english == null)
+                return english;
+            if (NPCNames.TryGetValue(english, out name))
                 return name;
-            return english;
+            var lord = CountryManager.GetGeneral(english);
+            return lord != null ? lord.Name : english;
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ using SanguoSeason.GamePanels.ControlPanels;
 namespace SanguoSeason.GamePanels.ContentPanels
 {
     /// <summary>
-    /// Palace of a city, the seat of its government. It has only the common commands of the shared city panel: chat, the
-    /// officers present (view info, employ) and back to the street.
+    /// Palace of a city, the seat of its government: chat, the court's appointments, the officers present (view info,
+    /// employ) and back to the street.
     /// </summary>
     public class PalacePanel : CityContentPanel
     {
@@ -22,7 +22,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
         public override void LoadContent()
         {
             this.cityViewType = this.mainViewType = CityViewType.Palace;
-            this.buttonCommands = new string[] { "Chat", "BackToStreet", "ViewInfo", "Employee", "GoBack" };
+            this.buttonCommands = new string[] { "Chat", "Appointment", "BackToStreet", "ViewInfo", "Employee", "GoBack" };
 
             if (Session.IsEnglish)
             {
@@ -73,7 +73,14 @@ namespace SanguoSeason.GamePanels.ContentPanels
             {
                 if (this.cityViewType == this.mainViewType)
                 {
-                    this.diMainList["Chat"].Visible = this.diMainList["BackToStreet"].Visible = true;
+                    this.diMainList["Chat"].Visible = this.diMainList["Appointment"].Visible = this.diMainList["BackToStreet"].Visible = true;
+                }
+                else if (this.cityViewType == CityViewType.Appointment)
+                {
+                    // The court's ranks are given in the appointment panel; closing it brings the palace's commands back.
+                    var appointmentPanel = new AppointmentPanel();
+                    appointmentPanel.OnExit += (sender0, e0) => { this.cityViewType = CityViewType.Palace; this.ChangeViewState(null, null); };
+                    CityViewScreen.Current.appointmentPanel = appointmentPanel;
                 }
             }
             base.ChangeViewState(sender, e);

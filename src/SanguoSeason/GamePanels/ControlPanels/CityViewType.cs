@@ -36,6 +36,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
         Boatyard,
         Garden,
         Temple,
-        Taoist
+        Taoist,
+        Appointment
     }
 }
