@@ -709,6 +709,11 @@ namespace SanguoSeason.Tests
                             var at = game.Run(() => fight.Position + new Vector2(6, 6));
                             game.Tap((int)at.X, (int)at.Y);
                         }
+                        else
+                        {
+                            // The winner of the last round is still picked: a frame lets the round enable Fight.
+                            game.Frames(1);
+                        }
                     }
                     else if (step == "Fighting" || step == "FightingSkill" || step == "Round1ing")
                     {
