@@ -130,15 +130,12 @@ namespace SanguoSeason.GameObjects.GameDataManager
         /// </summary>
         public static string ConvertGeneralName(this string english)
         {
-            if (Session.IsEnglish)
-                return english;
-            var general = CountryManager.GetGeneral(english);
-            return general != null ? general.Name : english.ConvertNPCName();
+            return english.ConvertNPCName();
         }
 
         /// <summary>
-        /// Outside English the Chinese word of a person or owner that is not a general, or of a
-        /// country named after its lord; any other name is returned as it is.
+        /// Outside English the Chinese word of a person or owner that is not a general, else of the
+        /// general (or of the lord a country is named after); any other name is returned as it is.
         /// </summary>
         public static string ConvertNPCName(this string english)
         {

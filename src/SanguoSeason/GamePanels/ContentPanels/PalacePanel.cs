@@ -77,7 +77,8 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 }
                 else if (this.cityViewType == CityViewType.Appointment)
                 {
-                    // The court's ranks are given in the appointment panel; closing it brings the palace's commands back.
+                    // The court's ranks are given in the appointment panel; closing it brings the
+                    // palace's commands back.
                     var appointmentPanel = new AppointmentPanel();
                     appointmentPanel.OnExit += (sender0, e0) => { this.cityViewType = CityViewType.Palace; this.ChangeViewState(null, null); };
                     CityViewScreen.Current.appointmentPanel = appointmentPanel;
