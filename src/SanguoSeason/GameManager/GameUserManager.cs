@@ -28,7 +28,7 @@ namespace SanguoSeason.GameManager
                 Description = description,
                 QQ = qq,
                 Avatar = avatar,
-                CreateTime = DateTime.Now,
+                CreateTime = DateTime.TryParse(createtime, out DateTime created) ? created : DateTime.Now,
                 IsActive = isactive
             };
         }
