@@ -51,9 +51,9 @@ namespace SanguoSeason.GameManager {
             if (Screens.Count > 0) {
                 GameScreen curScreen = Screens[Screens.Count - 1];
 
-                // A hidden top screen passes input to the one beneath it. This needs at least two
-                // screens, or the index becomes -1.
-                if (curScreen.ScreenState == ScreenState.Hidden) {
+                // A hidden top screen passes input to the one beneath it; a single screen keeps
+                // its input.
+                if (curScreen.ScreenState == ScreenState.Hidden && Screens.Count > 1) {
                     curScreen = Screens[Screens.Count - 2];
                 }
 
