@@ -121,11 +121,13 @@ namespace SanguoSeason.GameManager {
             }
             
             DateTime clientTime;
-            // If ClientTime can't be parsed, no request is made at all.
+            // If ClientTime can't be parsed, the request is made at once.
             if (DateTime.TryParse(Current.ClientTime, out clientTime)) {
                 if ((DateTime.Now - clientTime).TotalMinutes > RefreshTime) {
 					RequestServer();
 				}
+            } else {
+                RequestServer();
             }
             
         }
