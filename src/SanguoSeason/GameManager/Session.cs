@@ -330,8 +330,8 @@ namespace SanguoSeason.GameManager
                 if (checkChange && SeasonBase.Current.UserFileExist(fileName)[0])
                 {
                     saveAllowed = false;
-                    // A null result leaves saveAllowed false, so an unreadable existing file
-                    // blocks the save in this mode.
+                    // A null result sets saveAllowed true, so an unreadable existing file is
+                    // overwritten in this mode.
                     var ex = SimpleSerializer.DeserializeJsonFile<GameDataExtend>(fileName, true, true, true);
                     if (ex != null)
                     {
@@ -358,6 +358,10 @@ namespace SanguoSeason.GameManager
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        saveAllowed = true;
                     }
                 }
                 if (saveAllowed)
