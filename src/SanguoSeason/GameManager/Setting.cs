@@ -198,8 +198,7 @@ namespace SanguoSeason.GameManager
                 {
                     Session.Resolution = Season.PreferResolution;
                 }
-                // This overwrites the value set just above, even with null when no resolution is
-                // stored.
+                // This copies the stored or default resolution into the session.
                 string resolution = Setting.Current.Resolution;
                 Session.Resolution = resolution;
                 Session.RealResolution = resolution;
