@@ -129,8 +129,8 @@ namespace SanguoSeason.GameManager
         public static void ProcessSkill(SkillOwner skill, CityData fromCityData, Travel fromTravel, CityData targetCityData, Travel targetTravel)
         {
             SkillPlay play = new SkillPlay(skill, fromCityData, fromTravel, targetCityData, targetTravel);
-            // Stays null when the skill has no words; the DaoistMagic handlers below still set
-            // members on it.
+            // Stays null when the skill has no words; the DaoistMagic handlers below set members
+            // on it only when it exists.
             TalkTexture talkTexture = null;
             if (skill.Skill != null && !string.IsNullOrEmpty(skill.Skill.Words))
             {
@@ -188,8 +188,11 @@ namespace SanguoSeason.GameManager
                             TravelManager.Arrived(fromTravel, targetCityData.Name);
                             play.TargetTravel = null;
                             play.TargetCityData = targetCityData;
-                            talkTexture.Travel = null;
-                            talkTexture.CityData = targetCityData;
+                            if (talkTexture != null)
+                            {
+                                talkTexture.Travel = null;
+                                talkTexture.CityData = targetCityData;
+                            }
                         };
                         Session.CurrentGameAI.SeasonEventTime = 3f;
                     }
@@ -208,8 +211,11 @@ namespace SanguoSeason.GameManager
                             TravelManager.Arrived(fromTravel, targetTravel.Captain + "Travel");
                             play.TargetCityData = null;
                             play.TargetTravel = targetTravel;
-                            talkTexture.Travel = targetTravel;
-                            talkTexture.CityData = null;
+                            if (talkTexture != null)
+                            {
+                                talkTexture.Travel = targetTravel;
+                                talkTexture.CityData = null;
+                            }
                         };
                         Session.CurrentGameAI.SeasonEventTime = 3f;
                     }
@@ -233,8 +239,11 @@ namespace SanguoSeason.GameManager
                             targetCityData.AddGeneralData(skill.GeneralData);
                             play.TargetTravel = null;
                             play.TargetCityData = targetCityData;
-                            talkTexture.Travel = null;
-                            talkTexture.CityData = targetCityData;
+                            if (talkTexture != null)
+                            {
+                                talkTexture.Travel = null;
+                                talkTexture.CityData = targetCityData;
+                            }
                         };
                         Session.CurrentGameAI.SeasonEventTime = 3f;
                     }
@@ -252,8 +261,11 @@ namespace SanguoSeason.GameManager
                             targetTravel.AddGeneralData(skill.GeneralData);
                             play.TargetTravel = targetTravel;
                             play.TargetCityData = null;
-                            talkTexture.Travel = targetTravel;
-                            talkTexture.CityData = null;
+                            if (talkTexture != null)
+                            {
+                                talkTexture.Travel = targetTravel;
+                                talkTexture.CityData = null;
+                            }
                         };
                         Session.CurrentGameAI.SeasonEventTime = 3f;
                     }
@@ -429,8 +441,8 @@ namespace SanguoSeason.GameManager
                     if (so.Skill.DecreaseEnemySpeed > 0 && targetTravel != null)
                     {
                         // Uses the same SpeedPlus2 field as the speed increase and stores the
-                        // positive amount.
-                        targetTravel.SpeedPlus2 = so.Skill.DecreaseEnemySpeed;
+                        // negated amount.
+                        targetTravel.SpeedPlus2 = -so.Skill.DecreaseEnemySpeed;
                     }
                 }
             }
@@ -462,13 +474,13 @@ namespace SanguoSeason.GameManager
                 // amount are merged into it rather than replacing it.
                 if (characterEffect.CharacterEffect != null && characterEffect.CharacterEffect.Now == 0)
                 {
-                    characterEffect2 = new CharacterEffect(characterEffect.CharacterEffect.Type.Union(new CharacterEffectType[]
+                    characterEffect2 = new CharacterEffect(characterEffect.CharacterEffect.Type.Concat(new CharacterEffectType[]
 					{
 						type
 					}).ToArray<CharacterEffectType>(), increase, skill, new float?(3.5f));
-                    // Union removes duplicates, so an amount equal to one already present is not
-                    // added again and End can end up shorter than Type.
-                    characterEffect2.End = characterEffect.CharacterEffect.End.Union(new int[]
+                    // Every amount is appended, so End stays as long as Type and in the same
+                    // order.
+                    characterEffect2.End = characterEffect.CharacterEffect.End.Concat(new int[]
 					{
 						num
 					}).ToArray<int>();
