@@ -226,11 +226,11 @@ namespace SanguoSeason.GameObjects.GameData
 
         /// <summary>
         /// Shares the Positions array reference, but Reverse replaces the array rather than editing
-        /// it, so the original stays intact. TravelChapter is not copied and resets to its default.
+        /// it, so the original stays intact. TravelChapter is copied as well.
         /// </summary>
         public CityLine Clone()
         {
-            return new CityLine(City1, City2, Distance, Positions, TravelMode);
+            return new CityLine(City1, City2, Distance, Positions, TravelMode) { TravelChapter = this.TravelChapter };
         }
     }
 }
