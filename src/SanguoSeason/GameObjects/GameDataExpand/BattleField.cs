@@ -276,11 +276,11 @@ namespace SanguoSeason.GameObjects.GameDataExpand
                     generals = generals.Where(ge => ge.Name != DefendCaptain).ToList();
 
                     if (generals != null && generals.Count > 0)
-                        DefendSubCaptain = generals.OrderBy(ge => ge.Force).First().Name;
+                        DefendSubCaptain = generals.OrderByDescending(ge => ge.Force).First().Name;
 
                     generals = generals.Where(ge => ge.Name != DefendCaptain && ge.Name != DefendSubCaptain).ToList();
                     if (generals != null && generals.Count > 0)
-                        DefendBrainMan = generals.OrderBy(ge => ge.Intellect).First().Name;
+                        DefendBrainMan = generals.OrderByDescending(ge => ge.Intellect).First().Name;
                 }
 
                 // Midpoint of attacker and city, e.g. (100,40) and (300,80) give (200,60).
