@@ -337,16 +337,16 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         {
             get
             {
-                lock (Session.Singleton.GameDataExpand.CountryList)
+                if (SeasonBase.SessionActive)
                 {
-                    if (SeasonBase.SessionActive)
+                    lock (Session.Singleton.GameDataExpand.CountryList)
                     {
                         // The owner may be stored either as an emperor name or as a country name,
                         // so both are matched.
                         return Session.Singleton.GameDataExpand.CountryList.FirstOrDefault(co => co.Emperor == this.Owner || co.CountryName == this.Owner);
                     }
-                    return null;
                 }
+                return null;
             }
         }
 
@@ -689,21 +689,21 @@ namespace SanguoSeason.GameObjects.GameDataExpand
                     // no own general remains.
                     this.Satrap = this.OwnGeneralDataList != null && this.OwnGeneralDataList.Count > 0 ? this.OwnGeneralDataList.OrderByDescending(ow => ow.General.Politics).First().Name : "";
                 }
-                if (names.Contains(this.AgricultureMan))
+                if (!string.IsNullOrEmpty(this.AgricultureMan) && names.Contains(this.AgricultureMan))
                 {
                     this.AgricultureMan = "";
                 }
 
-                if (names.Contains(this.CommerceMan))
+                if (!string.IsNullOrEmpty(this.CommerceMan) && names.Contains(this.CommerceMan))
                 {
                     this.CommerceMan = "";
                 }
-                if (names.Contains(this.WaterControlMan))
+                if (!string.IsNullOrEmpty(this.WaterControlMan) && names.Contains(this.WaterControlMan))
                 {
                     this.WaterControlMan = "";
                 }
 
-                if (names.Contains(this.TechnologyMan))
+                if (!string.IsNullOrEmpty(this.TechnologyMan) && names.Contains(this.TechnologyMan))
                 {
                     this.TechnologyMan = "";
                 }
@@ -877,7 +877,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
             }
             // GeneralDataList builds a fresh list on each call, so adding to it does not touch the
             // global general list. It returns null when Generals holds only separators.
-            List<GeneralData> gens = this.GeneralDataList;
+            List<GeneralData> gens = this.GeneralDataList ?? new List<GeneralData>();
             gens.AddRange(ges);
             this.Generals = string.Join(",", gens.Select(ge => ge.Name).ToArray());
             // The back-links are set after Generals is updated, so each general points to a city
