@@ -99,7 +99,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         private Hero hero;
         /// <summary>
         /// Cached after the first lookup; changing HeroName later does not refresh it unless Hero
-        /// is set. The lookup compares HeroID with HeroName, not HeroID.
+        /// is set. The lookup matches the hero by HeroID.
         /// </summary>
         public Hero Hero
         {
@@ -113,7 +113,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
                 {
                     if (this.hero == null)
                     {
-                        this.hero = Session.GameData.HeroList.FirstOrDefault(he => he.HeroID == this.HeroName);
+                        this.hero = Session.GameData.HeroList.FirstOrDefault(he => he.HeroID == this.HeroID);
                     }
                 }
                 return this.hero;
