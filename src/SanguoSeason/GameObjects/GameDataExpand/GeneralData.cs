@@ -135,11 +135,11 @@ namespace SanguoSeason.GameObjects.GameDataExpand
         {
             get
             {
-                // && binds tighter than ||, so the HeroTypeStatus test runs even with no active
-                // session. Battle games, and hero status 3 or above, take the cap from the degree
-                // table, falling back to 500. Every other case caps at 1000.
-                if (SeasonBase.SessionActive && Session.Singleton.GameDataExpand.GameType == GameType.Battle || 
-                    (int)Session.Singleton.GameDataExpand.HeroTypeStatus >= 3)
+                // Both tests run only with an active session. Battle games, and hero status 3 or
+                // above, take the cap from the degree table, falling back to 500. Every other case
+                // caps at 1000.
+                if (SeasonBase.SessionActive && (Session.Singleton.GameDataExpand.GameType == GameType.Battle || 
+                    (int)Session.Singleton.GameDataExpand.HeroTypeStatus >= 3))
                 {
                     var degree = Session.GameData.DegreeList.
                     FirstOrDefault(de => de.Name == Degree);
