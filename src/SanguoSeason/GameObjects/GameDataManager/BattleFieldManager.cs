@@ -330,7 +330,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
                 if (Session.Singleton.GameDataExpand.GameType == GameType.Real &&
                     Session.Singleton.GameDataExpand.HeroTypeStatus >= HeroTypeStatus.CaoCaoWin &&
                     Session.Singleton.GameDataExpand.HeroTypeStatus <= HeroTypeStatus.ZhouYuWin
-                    && battleField.Winner != Session.Singleton.GameDataExpand.BattleHeroName)
+                    && battleField.Winner == Session.Singleton.GameDataExpand.BattleHeroName)
                 {
                     var citys = Session.Singleton.GameDataExpand.Country.OwnCityList;
                     if (citys != null && citys.Count > 0)
@@ -815,8 +815,8 @@ namespace SanguoSeason.GameObjects.GameDataManager
                 {
                     loc = "success4";
                     // Merit goes to the defenders here. The list can be null in a battle between
-                    // armies, in which case UpgradeGenerals returns null.
-                    var upResult = UpgradeGenerals(battleField.DefendGeneralDataList, 50);
+                    // armies, in which case UpgradeGenerals returns null and no merit line is shown.
+                    var upResult = UpgradeGenerals(battleField.DefendGeneralDataList, 50) ?? new string[0];
                     //进攻方获得失败
                     //1、攻城战,进攻方给积分给攻方城池
                     if (battleField.BattleFieldType == BattleFieldType.CityBattleField)
