@@ -39,11 +39,11 @@ namespace SanguoSeason.GameObjects.GameDataManager
             "", "Business to be undertaken", "", "Poor governance", "", "Disaster constantly", "", "Small territory and population", "" };
 
         /// <summary>
-        /// Holds only ten entries, so the no-owner lookup at index 10 falls outside this table when
-        /// English army remarks are chosen.
+        /// Holds twelve entries, so the no-owner lookup at indices 10 and 11 stays inside this table
+        /// when English army remarks are chosen.
         /// </summary>
         public static string[] ArmyRemarks2 = { "Large veterans ample Supplies", "", "In good order", 
-            "", "Is a good time", "", "Less money less grain", "", "Everybody is not loyal", "" };      
+            "", "Is a good time", "", "Less money less grain", "", "Everybody is not loyal", "", "Scattered soldiers", "" };      
 
         /// <summary>
         /// Words of the command buttons in city buildings.
