@@ -94,9 +94,9 @@ namespace SanguoSeason.GameObjects.GameDataManager
                 // City1.
                 index0 = CityLineManager.SumDistance(lineList) + cele;
 
-                // This assumes FindPath found a route. If no path exists, lineList is still null
-                // here.
-                lineList.Add(cl.Clone());
+                // If no path exists, lineList is still null here, so the segment is added only
+                // when a route was found.
+                if (lineList != null) lineList.Add(cl.Clone());
             }
 
             currentPathNumber = 0;
@@ -110,18 +110,17 @@ namespace SanguoSeason.GameObjects.GameDataManager
 
                 CityLine clClone = cl.Clone();
                 clClone.Reverse();
-                lineList1.Add(clClone);
+                if (lineList1 != null) lineList1.Add(clClone);
             }
 
-            // The cheaper side wins ties, and a side that was never searched keeps index 0. If
-            // only City1 is own territory, index1 stays 0 and wins only when index0 is also 0. If
-            // only City2 is own territory, index0 is 0, so lineList1 is returned. reduceIndex is
-            // the part of the target's segment left over from the chosen end. For example, with
-            // Distance 10 and cele 3, approaching from City1 leaves 7 and approaching from City2
-            // leaves 3.
-            reduceIndex = (index1 >= index0) ? cl.Distance - cele : cele;
+            // The cheaper side wins, City1 on ties, and a side with no route is never chosen over
+            // a side that has one. reduceIndex is the part of the target's segment left over from
+            // the chosen end. For example, with Distance 10 and cele 3, approaching from City1
+            // leaves 7 and approaching from City2 leaves 3.
+            bool useCity1 = lineList1 == null || (lineList != null && index1 >= index0);
+            reduceIndex = useCity1 ? cl.Distance - cele : cele;
 
-            return (index1 >= index0 ? lineList : lineList1);
+            return (useCity1 ? lineList : lineList1);
         }
 
         /// <summary>
@@ -185,7 +184,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
             {
                 lineList = FindTravelPath(owner, from, cl1.City1, Vector2.Zero, ref aindex0);
 
-                lineList.Add(cl1);
+                if (lineList != null) lineList.Add(cl1);
 
                 // The combined route counts the part of the current segment already walked
                 // (aindex0) and the part of the target's segment beyond where the target stands,
@@ -202,16 +201,17 @@ namespace SanguoSeason.GameObjects.GameDataManager
 
                 CityLine clClone = cl1.Clone();
                 clClone.Reverse();
-                lineList1.Add(clClone);
+                if (lineList1 != null) lineList1.Add(clClone);
 
                 // Approaching from City2, only cele1 of the target's segment must be walked, so
                 // cele1 is taken off as well as aindex1.
                 index1 = CityLineManager.SumDistance(lineList1) - aindex1 - (cele1);
             }
 
-            alreadyIndex = index1 >= index0 ? aindex0 : aindex1;
-            reduceIndex = index1 >= index0 ? cl1.Distance - cele1 : cele1;
-            return (index1 >= index0 ? lineList : lineList1);
+            bool useCity1 = lineList1 == null || (lineList != null && index1 >= index0);
+            alreadyIndex = useCity1 ? aindex0 : aindex1;
+            reduceIndex = useCity1 ? cl1.Distance - cele1 : cele1;
+            return (useCity1 ? lineList : lineList1);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace SanguoSeason.GameObjects.GameDataManager
                 clClone.Reverse();
                 // The reversed current segment is put in front, so the route starts with walking
                 // back to City1.
-                lineList0.Insert(0, clClone);
+                if (lineList0 != null) lineList0.Insert(0, clClone);
             }
 
 
@@ -278,18 +278,19 @@ namespace SanguoSeason.GameObjects.GameDataManager
                 FindPath(owner, ref lineList1, ref tempTravel, city, city, target);
                 index1 = CityLineManager.SumDistance(lineList1) + cl.Distance - cele;
                 // The current segment goes first in its original direction, toward City2.
-                lineList1.Insert(0, cl.Clone());
+                if (lineList1 != null) lineList1.Insert(0, cl.Clone());
             }
 
-            // Here an index of 0 means "not searched" for City2, so City1 is chosen whenever City2
-            // was skipped. alreadyIndex is how much of the current segment must be walked back or
+            // A side with no route is never chosen, so City1 is chosen whenever City2 has no
+            // route. alreadyIndex is how much of the current segment must be walked back or
             // forward to reach the chosen end. For example, with Distance 10 and cele 4, going
             // back to City1 takes 6 and going on to City2 takes 4.
-            alreadyIndex = (index1 >= index0 || index1 == 0) ? cl.Distance - cele : cele;
+            bool useCity2 = lineList0 == null || (lineList1 != null && index1 < index0);
+            alreadyIndex = useCity2 ? cele : cl.Distance - cele;
 
-            // This falls back to lineList1 when City1 was never searched. It returns null when
+            // This falls back to lineList1 when City1 has no route. It returns null when
             // neither end is own territory and the single-battle exception does not apply.
-            return (lineList0 == null || index1 < index0 && index1 != 0) ? lineList1 : lineList0;
+            return useCity2 ? lineList1 : lineList0;
         }
 
         #endregion
