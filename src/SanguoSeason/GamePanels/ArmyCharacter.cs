@@ -276,7 +276,7 @@ namespace SanguoSeason.GamePanels
                         }
                         else
                         {
-                            CacheManager.Draw("MainGame\\SoldierMoveOn", pos + new Vector2(-35, -38), restSoldierRecs[0], Color.White, SpriteEffects.None, scale);
+                            CacheManager.Draw("MainGame\\GeneralMoveOn", pos + new Vector2(-35, -38), restGeneralRecs[0], Color.White, SpriteEffects.None, scale);
                         }
                     }
                     else
