@@ -353,7 +353,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
         }
         /// <summary>
         /// Gives raw bytes to the panel of whichever screen is current, checking AccountGameScreen
-        /// before GeneralGameScreen. Unlike the button paths, it does not call SetPosExts.
+        /// before GeneralGameScreen, then BattleGameScreen. Like the button paths, it calls SetPosExts.
         /// </summary>
         public static void ProcessAvatarBytes(byte[] bytes)
         {
@@ -366,9 +366,20 @@ namespace SanguoSeason.GamePanels.ContentPanels
             {
                 dp = GeneralGameScreen.Current.choosePhoto;
             }
+            else if (BattleGameScreen.Current != null)
+            {
+                dp = BattleGameScreen.Current.choosePhoto;
+            }
+            if (dp == null)
+            {
+                return;
+            }
             dp.avatarBytes = bytes;
             MemoryStream msAvatarResult = new MemoryStream(dp.avatarBytes);
             dp.avatar = Texture2D.FromStream(Season.GraphicsDevice, msAvatarResult);
+            Season.picStatus = "ChoosePictureSuccess";
+            dp.mes = "";
+            dp.SetPosExts();
         }
         public override void Update(Vector2 pos, float elapsed)
         {
