@@ -573,6 +573,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
             if (dialogueIndex == curDialogueList.Count)
             {
                 dialogueIndex = 0;
+                currentDialogue = null;
                 if (viewGeneral == null)
                 {
                     cityViewType = backViewType;
