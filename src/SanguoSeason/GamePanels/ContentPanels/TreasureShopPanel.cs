@@ -146,12 +146,15 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 //出售宝物
                 else if (cityViewType == CityViewType.SoldTreasure)
                 {
-                    // If the country has no owner list, treasureOwnerList keeps whatever it held
-                    // before.
+                    // If the country has no owner list, treasureOwnerList is left empty.
                     if (Session.Singleton.GameDataExpand.Country.TreasureOwnerList != null) //当有库存时
                     {
                         treasureOwnerList = Session.Singleton.GameDataExpand.Country.TreasureOwnerList.Where(tr => tr.Treasure != null
                             && (tr.Treasure.TreasureCategory == TreasureCategory.Prop || tr.Treasure.TreasureCategory == TreasureCategory.Book)).ToList();
+                    }
+                    else
+                    {
+                        treasureOwnerList = new List<TreasureOwner>();
                     }
                 }
             }
