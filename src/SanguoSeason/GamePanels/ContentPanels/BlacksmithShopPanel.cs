@@ -110,12 +110,14 @@ namespace SanguoSeason.GamePanels.ContentPanels
                 }
                 else if (this.cityViewType == CityViewType.SoldWeapon)
                 {
-                    // The country list is filtered only when it exists; otherwise
-                    // treasureOwnerList keeps whatever it held before.
+                    // The country list is filtered when it exists; otherwise treasureOwnerList is
+                    // left empty.
                     if (Session.Singleton.GameDataExpand.Country.TreasureOwnerList != null)
                         treasureOwnerList = Session.Singleton.GameDataExpand.Country.TreasureOwnerList.Where(tr => tr.Treasure != null
                         && (tr.Treasure.TreasureCategory == TreasureCategory.Weapon || tr.Treasure.TreasureCategory == TreasureCategory.Armor
                         || tr.Treasure.TreasureCategory == TreasureCategory.Situp)).ToList();
+                    else
+                        treasureOwnerList = new List<TreasureOwner>();
                 }
             }
             // The base call runs after the lists are rebuilt so that it sees the list for the new
