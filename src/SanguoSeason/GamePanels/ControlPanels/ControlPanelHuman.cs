@@ -20,10 +20,12 @@ namespace SanguoSeason.GamePanels.ControlPanels
     public class ControlPanelHuman : ControlPanelBase
     {
         /// <summary>
-        /// Static, yet rebuilt in every constructor, so creating a new panel replaces the button
-        /// list seen through any older instance.
+        /// Static and rebuilt in every constructor; each instance keeps its own buttons in
+        /// humanButtons for updating and drawing.
         /// </summary>
         public static List<ButtonTexture> btHumanList;
+
+        List<ButtonTexture> humanButtons;
 
         CityData viewCity;
         Travel viewTravel;
@@ -47,6 +49,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
             // The ID strings set below are compared again in the press and exit handlers; renaming
             // one in a single place stops that post from being read or written.
             btHumanList = new List<ButtonTexture>();
+            humanButtons = btHumanList;
 
             if (viewCity != null)
             {
@@ -395,7 +398,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
             }
             else
             {
-                btHumanList.ForEach(bt =>
+                humanButtons.ForEach(bt =>
                 {
                     if (bt != null)
                     {
@@ -443,7 +446,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
                     CacheManager.DrawString(CoreGame.Current.LightAncient, viewCity.Commerce.ToString(), vecBackBase + new Vector2(180, 298), Color.Black);
                     CacheManager.DrawString(CoreGame.Current.LightAncient, viewCity.WaterControl.ToString(), vecBackBase + new Vector2(180, 343), Color.Black);
 
-                    btHumanList.ForEach(bt =>
+                    humanButtons.ForEach(bt =>
                     {
                         bt.Draw(vecBackBase, alphaColor);
                     }
@@ -462,7 +465,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
                     CacheManager.DrawString(CoreGame.Current.LightAncient, "副将", vecBackBase + new Vector2(10, 253), SeasonColor.DarkRed * alpha);
                     CacheManager.DrawString(CoreGame.Current.LightAncient, "军师", vecBackBase + new Vector2(10, 298), SeasonColor.DarkRed * alpha);
 
-                    btHumanList.ForEach(bt =>
+                    humanButtons.ForEach(bt =>
                     {
                         bt.Draw(vecBackBase, alphaColor);
                     }
