@@ -48,8 +48,8 @@ namespace SanguoSeason.GamePanels.ControlPanels
             // A city alone gets no skill buttons.
             if (viewTravel != null)
             {
-                // An army without a captain is only reported; the lookups below still read
-                // CaptainGeneralData.
+                // An army without a captain is only reported; it is then offered the army
+                // skills alone.
                 if (string.IsNullOrEmpty(viewTravel.Captain) || viewTravel.CaptainGeneralData == null)
                 {
                     WebTools.TakeWarnMsg("兵营主将为空:" + viewTravel.Captain, "ControlPanelStrategy:" + String.Join(",", viewTravel.Generals.NullToEmptyArray()),null);
@@ -61,7 +61,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
                     { return new SkillOwner(sk.Name,
                         viewTravel.Captain); }).NullToEmptyList();
 
-				List<SkillOwner> sosc1 = viewTravel.CaptainGeneralData.SkillOwnerList.NullToEmptyList().Where(sk =>
+				List<SkillOwner> sosc1 = (viewTravel.CaptainGeneralData == null ? null : viewTravel.CaptainGeneralData.SkillOwnerList).NullToEmptyList().Where(sk =>
 					{ return sk.Skill.SkillCategory == SkillCategory.MapSkill; }).Select(sk =>
 					{ return new SkillOwner(sk.Name,
 						viewTravel.Captain); }).NullToEmptyList();
@@ -69,7 +69,7 @@ namespace SanguoSeason.GamePanels.ControlPanels
 
 				// Treasure map skills already known as the captain's own skills are skipped, so
 				// each appears once.
-				List<SkillOwner> sosc2 = viewTravel.CaptainGeneralData.TreasureOwnerList.NullToEmptyList().Where(to =>
+				List<SkillOwner> sosc2 = (viewTravel.CaptainGeneralData == null ? null : viewTravel.CaptainGeneralData.TreasureOwnerList).NullToEmptyList().Where(to =>
 					{ return to.TreasureSkill != null && to.TreasureSkill.SkillCategory == SkillCategory.MapSkill && sosc1.FirstOrDefault(t=>t.Name == to.TreasureSkill.Name) == null; }).Select(to =>
 					{ return new SkillOwner(to.TreasureSkill.Name,
 						viewTravel.Captain); }).NullToEmptyList();
