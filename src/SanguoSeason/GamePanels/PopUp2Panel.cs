@@ -103,8 +103,8 @@ namespace SanguoSeason.GamePanels
         public override void Update(Vector2 pos, float gameTime)
         {
             elapsedTime += gameTime;
-            // Fades in over the first second, so an elapsedTime of 0.5 gives alpha 0.5. The timed
-            // advance resets elapsedTime, so each timed line fades in again.
+            // Fades in over the first second, so an elapsedTime of 0.5 gives alpha 0.5. Every
+            // advance resets elapsedTime, so each line fades in again.
             if (elapsedTime <= 1)
             {
                 alpha = elapsedTime;
@@ -118,7 +118,7 @@ namespace SanguoSeason.GamePanels
             if (AutoCloseInSeconds != null && elapsedTime >= AutoCloseInSeconds.Value)
             {
                 MessageIndex ++; // auto click ok
-                // Only the timed advance resets elapsedTime; advancing by tap leaves it running.
+                // Both the timed advance and advancing by tap reset elapsedTime.
                 elapsedTime = 0;
                 if (MessageIndex >= Message.Length)
                 {
@@ -180,6 +180,7 @@ namespace SanguoSeason.GamePanels
                 {
                     // 状态自动增加 1
                     MessageIndex++;
+                    elapsedTime = 0;
 
                     // последнего сообщения
                     if (MessageIndex >= Message.Length)
