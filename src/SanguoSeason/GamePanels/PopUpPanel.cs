@@ -548,7 +548,7 @@ namespace SanguoSeason.GamePanels
 
                 pressTexture.UpdateFrame(gameTime);
 
-            if (entryTime >= 1.0f)
+            if (entryTime >= 1.0f && !isExiting)
 
             {
 
