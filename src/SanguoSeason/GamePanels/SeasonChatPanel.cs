@@ -66,6 +66,8 @@ namespace SanguoSeason.GamePanels
         /// </summary>
         List<Chat> chatsPaged = new List<Chat>();
 
+        private readonly object chatsPagedLock = new object();
+
         Rectangle recLine;
 
         int dateTimePosX = 0;
@@ -186,14 +188,15 @@ namespace SanguoSeason.GamePanels
                         {
                             isAddingChat = false;
                             status = "发送失败！";
+                            chat = null;
                         }
                         catch
                         {
                         }
                     }
                     // After a send, the message is inserted at the front of the local list so it
-                    // shows without a reload. The catch does not return, so this also runs after
-                    // an exception if the Chat object was already built.
+                    // shows without a reload. The catch clears the Chat object, so this is skipped
+                    // after an exception.
                     if (GameManager.ServerStatusManager.Current.ChatList != null && chat != null)
                     {
                         var lastChat = GameManager.ServerStatusManager.Current.ChatList.LastOrDefault();
@@ -209,7 +212,7 @@ namespace SanguoSeason.GamePanels
                         }
                         chat.CreateTime = DateTime.Now;
                         GameManager.ServerStatusManager.Current.ChatList.Insert(0, chat);
-                        lock (chatsPaged)
+                        lock (chatsPagedLock)
                         {
                             ProcessPage(ref chatsPaged);
                         }
@@ -224,7 +227,7 @@ namespace SanguoSeason.GamePanels
                 if (pageIndex > 0)
                 {
                     pageIndex--;
-                    lock (chatsPaged)
+                    lock (chatsPagedLock)
                     {
                         ProcessPage(ref chatsPaged);
                     }
@@ -236,7 +239,7 @@ namespace SanguoSeason.GamePanels
                 if (pageIndex < pageMax)
                 {
                     pageIndex++;
-                    lock (chatsPaged)
+                    lock (chatsPagedLock)
                     {
                         ProcessPage(ref chatsPaged);
                     }
@@ -331,7 +334,7 @@ namespace SanguoSeason.GamePanels
 
         /// <summary>
         /// Runs on a SeasonTask. It formats every message in place and then swaps in the new page
-        /// under the chatsPaged lock, because Draw reads the list under that same lock. If lastPage
+        /// under chatsPagedLock, because Draw reads the list under that same lock. If lastPage
         /// is true and the view is not already on the last page, it jumps to the last page.
         /// </summary>
         private void ProcessChatsPaged(bool lastPage)
@@ -364,7 +367,7 @@ namespace SanguoSeason.GamePanels
                             }
                             List<Chat> temp = null;
                             ProcessPage(ref temp);
-                            lock (chatsPaged)
+                            lock (chatsPagedLock)
                             {
                                 chatsPaged = temp;
                                 if (lastPage && pageIndex < pageMax)
@@ -537,7 +540,7 @@ namespace SanguoSeason.GamePanels
             CacheManager.Draw(@"MainGame\Line-Red", recLine, Color.White * aoe);
 
             //聊天信息
-            lock (chatsPaged)
+            lock (chatsPagedLock)
             {
                 // When there is nothing to list, the current load or empty-list message is shown
                 // instead.
