@@ -74,6 +74,10 @@ namespace SanguoSeason.GamePanels
 				Speakers = texts.Select(te => gen.generalData.Name).ToArray();
 				displayOwner = gen.generalData.DisplayOwner;
 			}
+			else
+			{
+				Speakers = texts.Select(te => "Civilian").ToArray();
+			}
 			this.LoadStatus();
 		}
         public TalkTexture(Travel travel, string[] speakers, string[] texts, float time)
