@@ -476,6 +476,7 @@ namespace SanguoSeason.GameScreens
                     };
                     //执行验证
                     GameUser gameUserResult = null;
+#if DEBUG
                     if (userName.ToLower() == "gamer" && password == "123")
                     {//默认测试玩家
                         UserIdentity userIden = SeasonTools.GetUserIdentity();
@@ -492,6 +493,7 @@ namespace SanguoSeason.GameScreens
                         Season.Sleep(3600);
                     }
                     else
+#endif
                     {                        
                         gameUserResult = SeasonTools.GameUserAction(gameUser, ref status, ref warn);
                     }
