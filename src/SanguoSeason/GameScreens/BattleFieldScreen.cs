@@ -1067,24 +1067,30 @@ namespace SanguoSeason.GameScreens
                                 }
                                 else if (ownLeft.Count == 0)
                                 {
-                                    battleField.Winner = eneCaptain.Emperor;
+                                    battleField.Winner = eneCaptain != null ? eneCaptain.Emperor : eneLeft[0].generalData.Emperor;
                                     SeasonBase.Current.PlayEffect("Sound\\FailedSound");
                                     // The winning side is reset to the PrepareLeft pose and its
                                     // captain slot (6 for the enemy, 2 for own) is shown again to
                                     // speak the victory line, even if that captain was defeated.
                                     eneGeneralCharacterList.ForEach(ge => { if (ge != null) ge.ActionType = ActionType.PrepareLeft; });
-                                    eneGeneralCharacterList[6].Visible = true;
-                                    TalkTexture talk = new TalkTexture(TalkMode.Right2, eneGeneralCharacterList[6], new String[] { "耶，我军胜利。", "当乘胜追击！" });
-                                    AddTalk(talk);
+                                    if (eneGeneralCharacterList[6] != null)
+                                    {
+                                        eneGeneralCharacterList[6].Visible = true;
+                                        TalkTexture talk = new TalkTexture(TalkMode.Right2, eneGeneralCharacterList[6], new String[] { "耶，我军胜利。", "当乘胜追击！" });
+                                        AddTalk(talk);
+                                    }
                                 }
                                 else if (eneLeft.Count == 0)
                                 {
-                                    battleField.Winner = ownCaptain.Emperor;
+                                    battleField.Winner = ownCaptain != null ? ownCaptain.Emperor : ownLeft[0].generalData.Emperor;
                                     SeasonBase.Current.PlayEffect("Sound\\BattleSuccess");
                                     ownGeneralCharacterList.ForEach(ge => { if (ge != null) ge.ActionType = ActionType.PrepareLeft; });
-                                    ownGeneralCharacterList[2].Visible = true;
-                                    TalkTexture talk = new TalkTexture(TalkMode.Left1, ownGeneralCharacterList[2], new String[] { "耶，我军胜利。", "当乘胜追击！" });
-                                    AddTalk(talk);
+                                    if (ownGeneralCharacterList[2] != null)
+                                    {
+                                        ownGeneralCharacterList[2].Visible = true;
+                                        TalkTexture talk = new TalkTexture(TalkMode.Left1, ownGeneralCharacterList[2], new String[] { "耶，我军胜利。", "当乘胜追击！" });
+                                        AddTalk(talk);
+                                    }
                                 }
                                 SceneProcess = SceneProcess.BattleEnd;
                                 sceneTime = 0;
