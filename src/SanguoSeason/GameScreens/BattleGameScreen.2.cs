@@ -781,9 +781,12 @@ namespace SanguoSeason.GameScreens
                                              // stays null if starting failed.
                                              screen.LoadScreenEvent2 += (sender1, event1) =>
                                                                             {
-                                                                                ScreenManager.InsertScreen(mainScreen,
-                                                                                    ScreenManager
-                                                                                        .Screens.Count - 1);
+                                                                                if (mainScreen != null)
+                                                                                {
+                                                                                    ScreenManager.InsertScreen(mainScreen,
+                                                                                        ScreenManager
+                                                                                            .Screens.Count - 1);
+                                                                                }
                                                                             };
 
                                              ScreenManager.AddScreen(screen);
