@@ -334,8 +334,12 @@ namespace SanguoSeason.GameScreens
                         English = battleGameDataExpandLite.English,
                         Name = battleGameDataExpandLite.Title,
                         Description = battleGameDataExpandLite.Desc,
-                        WestYear = int.Parse(battleGameDataExpandLite.Year),
-                        Month = int.Parse(battleGameDataExpandLite.Month),
+                        WestYear = String.IsNullOrEmpty(battleGameDataExpandLite.Year)
+                            ? 0
+                            : int.Parse(battleGameDataExpandLite.Year),
+                        Month = String.IsNullOrEmpty(battleGameDataExpandLite.Month)
+                            ? 0
+                            : int.Parse(battleGameDataExpandLite.Month),
                         Comment = battleGameDataExpandLite.Desc.NullToString("暂无描述")
                     };
                     // battleEdit (battleOne) is set before EntryBattleDetail so the expansion is read
