@@ -28,11 +28,11 @@ namespace SanguoSeason.GameScreens
             }
             if (this.battleGameDataExtend.CountryList.Count > 0)
             {
-                CommonTools.NullToEmptyList(this.battleGameDataExtend.CountryList.Where(cou => SanguoSeason.GameManager.Session.AllGeneralDataList.FirstOrDefault(ge => ge.Name == cou.Emperor) != null));
+                var knownCountries = CommonTools.NullToEmptyList(this.battleGameDataExtend.CountryList.Where(cou => SanguoSeason.GameManager.Session.AllGeneralDataList.FirstOrDefault(ge => ge.Name == cou.Emperor) != null));
                 // Countries from the battle's own extension go in front of everything added so
                 // far, so they end up first after Custom.
-                array = CommonTools.NullToEmptyArray(this.battleGameDataExtend.CountryList.Select(co => co.Emperor)).Concat(array).ToArray();
-                this.herosDis = CommonTools.NullToEmptyArray(this.battleGameDataExtend.CountryList.Select(co => CommonTools.NullToString(co.CountryName2, '无' + "名氏"))).Concat(this.herosDis).ToArray();
+                array = CommonTools.NullToEmptyArray(knownCountries.Select(co => co.Emperor)).Concat(array).ToArray();
+                this.herosDis = CommonTools.NullToEmptyArray(knownCountries.Select(co => CommonTools.NullToString(co.CountryName2, '无' + "名氏"))).Concat(this.herosDis).ToArray();
             }
             // Index 0 is always the Custom slot. The loop below starts at 1 and pairs each emperor
             // with the display name at the same index in herosDis, so both arrays get the same
