@@ -253,7 +253,7 @@ namespace SanguoSeason.GameScreens
                         // version, price, picture suffix and public flag. If the local creation no
                         // longer exists, the fields are locked as well, because there is nothing
                         // to upload.
-                        if (newEx == null || (CommonTools.NullToStringTrim(this.tbVersion.Text) == this.serverExpandLite.Version && CommonTools.NullToStringTrim(this.tbMoney.Text) == this.serverExpandLite.Money && this.CheckBattlePicSame(this.battleGameDataExpandLite.Picture, this.serverExpandLite.Picture) && this.btMarketPublic.Selected == (this.serverExpandLite.Status == DataStatus.Open ? true : false)))
+                        if (newEx == null || (CommonTools.NullToStringTrim(this.tbVersion.Text) == this.serverExpandLite.Version && CommonTools.NullToStringTrim(this.tbMoney.Text) == this.serverExpandLite.Money && this.CheckBattlePicSame(newEx.Picture, this.serverExpandLite.Picture) && this.btMarketPublic.Selected == (this.serverExpandLite.Status == DataStatus.Open ? true : false)))
                         {
                             this.btMarketUpload.Enable = false;
                             if (newEx == null)
@@ -699,8 +699,7 @@ namespace SanguoSeason.GameScreens
 
         /// <summary>
         /// Compares two picture names by the text from their last '-' onward; both empty count as
-        /// the same. For example, "a-17" and "b-17" match. A name with no '-' makes LastIndexOf
-        /// return -1 and Substring throws.
+        /// the same. For example, "a-17" and "b-17" match. A name with no '-' is compared whole.
         /// </summary>
         public bool CheckBattlePicSame(string pic1, string pic2)
         {
@@ -715,8 +714,8 @@ namespace SanguoSeason.GameScreens
             }
             else
             {
-                var last1 = pic1.LastIndexOf("-");
-                var last2 = pic2.LastIndexOf("-");
+                var last1 = Math.Max(0, pic1.LastIndexOf("-"));
+                var last2 = Math.Max(0, pic2.LastIndexOf("-"));
 
                 if (pic1.Substring(last1) == pic2.Substring(last2))
                 {
