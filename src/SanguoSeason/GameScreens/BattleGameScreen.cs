@@ -430,13 +430,14 @@ namespace SanguoSeason.GameScreens
 
         /// <summary>
         /// Switches to the market tab first, so the download list is filled before the lookup. If
-        /// no button has this key, FirstOrDefault gives null and the call throws.
+        /// no button has this key, nothing is opened.
         /// </summary>
         public void OpenDownBattle(string english)
         {
             this.btMarket.PressButton();
 
-            this.btDownSelectList.FirstOrDefault(bt => bt.ID == english).PressButton();
+            ButtonTexture btDown = this.btDownSelectList.FirstOrDefault(bt => bt.ID == english);
+            if (btDown != null) btDown.PressButton();
         }
 
         public void OpenCreateBattle(string english)
