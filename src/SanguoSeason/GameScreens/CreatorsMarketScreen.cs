@@ -1087,7 +1087,7 @@ namespace SanguoSeason.GameScreens
                                                 // one entry per item. The summary is saved inside
                                                 // the lock, so the file is written while no other
                                                 // task is changing the list.
-                                                SummaryManager.LocalSummary.DownBattleList = CommonTools.NullToEmptyList(SummaryManager.LocalSummary.DownBattleList.Where(ba => ba.English != serverExpandLite.English));
+                                                SummaryManager.LocalSummary.DownBattleList = CommonTools.NullToEmptyList(SummaryManager.LocalSummary.DownBattleList.Where(ba => ba.English != downLite.English));
                                                 SummaryManager.LocalSummary.DownBattleList.Add(downLite);
                                                 SummaryManager.SaveLocalSummary();
                                             }
