@@ -122,9 +122,10 @@ namespace SanguoSeason.GameScreens
                         // turned into an exception, which sends control to the catch block and the
                         // failure message.
                         if (!string.IsNullOrEmpty(result)) throw new Exception(result);
-                        // Only the source lists are rebuilt here. currentRanks keeps the previous
-                        // page until a mode or page button calls ProcessCurrentRanks.
+                        // The source lists are rebuilt, then currentRanks and the page buttons are
+                        // recomputed from them.
                         ProcessRanks();
+                        ProcessCurrentRanks();
                         btRefresh.Enable = true;
                     }
                     catch (Exception)
@@ -306,9 +307,9 @@ namespace SanguoSeason.GameScreens
             CacheManager.DrawString(LightAncient, "确定退出", btExit.Position + new Vector2(7, 6), btExit.MouseOver || btExit.Selected ? Color.White : Color.Black, false, false);
 
             CacheManager.DrawString(LightAncient, "排名", extPos + new Vector2(465, 110), Color.Black, false, false);
-            // This shows the zero-based index from the merged, unsorted-by-page list as the
-            // player's rank number.
-            CacheManager.DrawString(LightAncient, currentIndex.ToString(), extPos + new Vector2(527, 110), Color.Green, false, false);
+            // This shows the zero-based index from the merged, unsorted-by-page list, plus one, as
+            // the player's rank number.
+            CacheManager.DrawString(LightAncient, (currentIndex + 1).ToString(), extPos + new Vector2(527, 110), Color.Green, false, false);
             CacheManager.DrawString(LightAncient, "经验", extPos + new Vector2(605, 110), Color.Black, false, false);
             CacheManager.DrawString(LightAncient, Setting.Current.UserScore.NullToString(), extPos + new Vector2(667, 110), Color.Green, false, false);
 
