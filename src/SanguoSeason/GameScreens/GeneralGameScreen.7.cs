@@ -32,13 +32,13 @@ namespace SanguoSeason.GameScreens
 
         /// <summary>
         /// Lists candidate male parents: never the character being edited, and only when both birth
-        /// years are present and this one was born no more than 14 years after that character (the
-        /// difference is below 15). Birth must parse as an integer or int.Parse throws.
+        /// years are present and this one was born at least 15 years before that character (the
+        /// difference is 15 or more). Birth must parse as an integer or int.Parse throws.
         /// </summary>
         private bool ViewMale(GeneralData ge)
         {
             return ge != currentGenData && ge.General.Sex == "M" && !string.IsNullOrEmpty(ge.General.Birth) && !string.IsNullOrEmpty(currentGenData.General.Birth)
-                && (!(int.Parse(ge.General.Birth) - int.Parse(currentGenData.General.Birth) < 15));
+                && (!(int.Parse(currentGenData.General.Birth) - int.Parse(ge.General.Birth) < 15));
         }
         /// <summary>
         /// Same rule as ViewMale for female candidates; Sex must be exactly "F".
@@ -46,7 +46,7 @@ namespace SanguoSeason.GameScreens
         private bool ViewFamale(GeneralData ge)
         {
             return ge != currentGenData && ge.General.Sex == "F" && !string.IsNullOrEmpty(ge.General.Birth) && !string.IsNullOrEmpty(currentGenData.General.Birth)
-                && (!(int.Parse(ge.General.Birth) - int.Parse(currentGenData.General.Birth) < 15));
+                && (!(int.Parse(currentGenData.General.Birth) - int.Parse(ge.General.Birth) < 15));
         }
 
         private bool ViewWife(GeneralRelation wi)
