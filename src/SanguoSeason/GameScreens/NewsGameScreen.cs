@@ -99,7 +99,7 @@ namespace SanguoSeason.GameScreens
                 }
                 ReViewTextPanel();
                 // The server request runs off the draw thread. The button stays disabled until the
-                // panel is rebuilt, and if any step throws, the exception is swallowed.
+                // panel is rebuilt, and if any step throws, the exception is swallowed and the button re-enabled.
                 new SeasonTask((()=>
                 {
                     try
@@ -111,6 +111,7 @@ namespace SanguoSeason.GameScreens
                     }
                     catch
                     {
+                        btRefresh.Enable = true;
  
                     }
                 })).Start();
