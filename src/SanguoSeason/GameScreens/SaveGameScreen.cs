@@ -845,7 +845,11 @@ namespace SanguoSeason.GameScreens
                     {
                         if (!string.IsNullOrEmpty(currentGameData.Act) && !string.IsNullOrEmpty(currentGameData.Chapter))
                         {
-                            seasonTitle = currentGameData.Act.Split(' ')[1];
+                            string[] actParts = currentGameData.Act.Split(' ');
+                            if (actParts.Length > 1)
+                            {
+                                seasonTitle = actParts[1];
+                            }
                             CacheManager.DrawString(LightAncient, currentGameData.Chapter, new Vector2(320, 115) + extPos, SeasonColor.DarkRed);
                         }
                     }
