@@ -346,9 +346,9 @@ namespace SanguoSeasonGame.GameManager
                         {
                             new SeasonTask(() =>
                                 {
-                                    // Liu Bei is included in the group that marches from Jiangling
+                                    // Cao Cao's generals form the group that marches from Jiangling
                                     // to Maicheng.
-                                    string[] gens = { "Cao Cao", "Cao Ren", "Guo Jia", "Xun You", "Cao Hong", "Cheng Yu", "Liu Bei" };
+                                    string[] gens = { "Cao Cao", "Cao Ren", "Guo Jia", "Xun You", "Cao Hong", "Cheng Yu" };
                                     GeneralManager.SetGeneralsCityData(gens,
                                         "Jiangling");
                                     // No arrival event id is set on this march. Reaching Maicheng
