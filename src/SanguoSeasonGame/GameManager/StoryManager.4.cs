@@ -336,10 +336,10 @@ namespace SanguoSeasonGame.GameManager
                 trv.OwnerFlag = "General";
                 trv.OnTravelArrivedEventId = "袁绍攻北平结束";
                 trv.Speed = 18;
-                // The Pingyuan army is chosen by excluding the four names that go elsewhere or
-                // stay behind. Those are the Beiping pair plus Tian Feng and Ju Shou.
+                // The Pingyuan army is the rest of the Nanpi roster: the Beiping pair goes elsewhere
+                // and Tian Feng and Ju Shou stay behind.
                 var trv2 = GameAI.StartOneTravel(Session.Singleton.GameDataExpand.GeneralDataList
-                    .Where(ge => ge.Name != "Chun Yuqiong" && ge.Name != "Feng Ji" && ge.Name != "Tian Feng" && ge.Name != "Ju Shou")
+                    .Where(ge => ge.Name == "Yuan Shao" || ge.Name == "Yan Liang" || ge.Name == "Wen Chou")
                     .ToList(), "Pingyuan", 500, 500, true, eventID);
                 trv2.OwnerFlag = "Commander";
                 trv2.OnTravelArrivedEventId = "袁绍攻平原结束";
