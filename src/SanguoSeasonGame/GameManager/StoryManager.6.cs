@@ -70,7 +70,7 @@ namespace SanguoSeasonGame.GameManager
 			Travel travel = GameAI.StartOneTravel (generalDataList, "Xiapi", 1000, 1000, true, eventID);
 				travel.Owner = "Lu Bu";
 				travel.OwnerFlag = "Commander";
-				travel.OnTravelArrivedEventId = "吕布屯兵下丕";
+				travel.OnTravelArrivedEventId = "吕布屯兵下邳";
 			#endregion
 		}
 		#endregion
