@@ -206,7 +206,7 @@ namespace SanguoSeasonGame.GameManager
             }
         }
 
-        private sealed partial class ck
+        private sealed partial class BrothersFightAtYe
         {
             public string eventID;
             public Action dto;

@@ -96,7 +96,7 @@ namespace SanguoSeasonGame.GameManager
         {
             if (progress == TravelProgress.Medium && travel.OnTravelArrivedEventId == "刘玄德邺城讨黄巾"
                 && Session.Singleton.GameDataExpand.TravelList.Any(ta => ta.Owner == "Yellow Turbans"))
-                new ck { travel = travel }.dxw(null, EventArgs.Empty);
+                new BrothersFightAtYe { travel = travel }.OnYellowTurbansMet(null, EventArgs.Empty);
             if (string.IsNullOrEmpty(eventID)) return;
             EventHandler<EventArgs> handler;
             Action<string> story;
@@ -123,12 +123,12 @@ namespace SanguoSeasonGame.GameManager
         /// <summary>
         /// 三兄弟往邺城途中：张角作法冰冻，玄德放火，黄巾退守安定，部队续行
         /// </summary>
-        private sealed partial class ck
+        private sealed partial class BrothersFightAtYe
         {
             public Travel travel;
-            public EventHandler<EventArgs> dtn;
+            public EventHandler<EventArgs> resumeMarch;
 
-            internal void dxw(object sender1, EventArgs e1)
+            internal void OnYellowTurbansMet(object sender1, EventArgs e1)
             {
                 // The travel is halted here and resumes only when the final victory panel is
                 // accepted, which sets NormalSpeed again.
@@ -165,12 +165,12 @@ namespace SanguoSeasonGame.GameManager
                             // first one.
                             panel = new PopUpPanel(ShowScenePicType.ShouJiangLaiBao.ToString(), new string[] { "Great, we win!", "Yes...Let's go to the Ye city." }, new string[] { "Guan Yu", "Liu Bei" }, 5, null);
                             var winPanel = panel;
-                            // The resume handler is cached in dtn, so every victory panel built by
-                            // this object shares one delegate.
-                            EventHandler<EventArgs> resume = dtn;
+                            // The resume handler is cached in resumeMarch, so every victory panel
+                            // built by this object shares one delegate.
+                            EventHandler<EventArgs> resume = resumeMarch;
                             if (resume == null)
                             {
-                                resume = dtn = (sender5, e5) =>
+                                resume = resumeMarch = (sender5, e5) =>
                                 {
                                     travel.TravelState = TravelState.NormalSpeed;
                                 };
