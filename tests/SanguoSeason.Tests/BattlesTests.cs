@@ -19,8 +19,8 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// The battle campaigns (J4-J9): official and pack-gated battles, the custom lord editor, own
-    /// battles, the battle market and playing own or downloaded battles; and the cloud sync (J21).
+    /// The battle campaigns: official and pack-gated battles, the custom lord editor, own
+    /// battles, the battle market and playing own or downloaded battles; and the cloud sync.
     /// </summary>
     [Collection("Game")]
     public class BattlesTests
@@ -266,7 +266,7 @@ namespace SanguoSeason.Tests
         #endregion
 
         /// <summary>
-        /// J4: the free battle offers its partners as lords and starts with the chosen one; the
+        /// The free battle offers its partners as lords and starts with the chosen one; the
         /// pack battle stays locked and its prompt leads to the shop, until the test itself adds
         /// the pack.
         /// </summary>
@@ -303,7 +303,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J5: the lord editor is closed without "CustomGen". With it, a new lord with two cities,
+        /// The lord editor is closed without "CustomGen". With it, a new lord with two cities,
         /// a chosen capital and fewer soldiers in one city is kept in the battle's extend file and
         /// offered as a lord; the editor opened on him removes the faction again and hands the
         /// cities back.
@@ -364,7 +364,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J6: creating a battle needs "CustomBattle". A new battle has every city of the map with
+        /// Creating a battle needs "CustomBattle". A new battle has every city of the map with
         /// ten distinct buildings, its must buildings open; a year that is no number is refused
         /// and nothing is written; saved, it is listed with its title, takes a cover picture and
         /// is deleted with its files.
@@ -442,7 +442,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J9: an own battle with a lord made for it starts with that lord ruling the cities he
+        /// An own battle with a lord made for it starts with that lord ruling the cities he
         /// was given.
         /// </summary>
         [Fact]
@@ -467,7 +467,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J8: the upload form asks a guest to log in. The first upload costs the publishing fee
+        /// The upload form asks a guest to log in. The first upload costs the publishing fee
         /// that the server's params set, refused with too little silver; a price outside 1-100 is
         /// refused; the upload reaches the market and the fee is taken. An update with a new
         /// version and closed to the public costs nothing; deleting takes it off the market.
@@ -533,7 +533,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J7 and J9: a guest finds a priced battle by its title and reads its detail but may not
+        /// A guest finds a priced battle by its title and reads its detail but may not
         /// comment. Logged in with too little silver the purchase is refused and nothing is
         /// charged; with enough it is bought, downloaded and commented on, and the downloaded
         /// battle starts with its lord.
@@ -617,7 +617,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J21: the cloud button asks a guest to log in, and a user without "CloudSave" to open
+        /// The cloud button asks a guest to log in, and a user without "CloudSave" to open
         /// it in the shop. With it, own battles are saved to the cloud; a device that never synced
         /// reads them back.
         /// </summary>

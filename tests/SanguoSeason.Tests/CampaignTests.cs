@@ -21,8 +21,8 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// The hero campaign from its start (J3), its opening (J22), story (J32), task list (J33) and
-    /// treasury silver (J35); the world tick of GameAI (issue 7) and the shipped data (issue 9).
+    /// The hero campaign from its start, its opening, story, task list and
+    /// treasury silver; the world tick of GameAI and the shipped data.
     /// </summary>
     [Collection("Game")]
     public class CampaignTests : IDisposable
@@ -158,7 +158,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J3: act 2 of the hero story shows the purchase prompt and no start button while
+        /// Act 2 of the hero story shows the purchase prompt and no start button while
         /// "HeroLiuBei" is not owned; act 1 starts its scenario at Pingyuan. Once a test's own
         /// purchase adds the product, act 2 starts its own scenario, and the title card of a new
         /// chapter there raises the saved act progress, never lowering it.
@@ -208,7 +208,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J22: after the fly-over a new hero campaign shows its act and chapter card, then Xu
+        /// After the fly-over a new hero campaign shows its act and chapter card, then Xu
         /// Shao's welcome, whose last line asks for the language; 传统中文 is kept in the settings,
         /// the tutorial is marked seen and the hero's city opens.
         /// </summary>
@@ -243,7 +243,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J32, J33, issue 14: act 1 played by the guide alone. In Pingyuan's palace the first
+        /// Act 1 played by the guide alone. In Pingyuan's palace the first
         /// play's last line starts the Yellow Turbans' story (three scenes, then Jinyang falls to
         /// them and Zhang Jiao marches on Ye); the camp's play then starts the next chapter: on
         /// leaving the city its card shows, and Liu Bei's march on Ye, which the player cannot
@@ -335,7 +335,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 7, J32: the next play sends Dong Zhuo's army from Anding to Luoyang; the world
+        /// The next play sends Dong Zhuo's army from Anding to Luoyang; the world
         /// tick moves it day by day, and its arrival takes the empty city and fires the story tied
         /// to it: Cao Cao leaves Luoyang for Chenliu.
         /// </summary>
@@ -375,7 +375,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J32: act 1's last play ends the trial on the map when "FiveActs" is not owned: 剧情扩展
+        /// Act 1's last play ends the trial on the map when "FiveActs" is not owned: 剧情扩展
         /// opens the shop and leaves the question open, 回主菜单 saves to the autosave slot and
         /// returns to the menu. With the product the play ends without it.
         /// </summary>
@@ -419,7 +419,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J22, issue 7: a battle campaign opens with the guide, which holds the map until its six
+        /// A battle campaign opens with the guide, which holds the map until its six
         /// pages are tapped through, then Xu Shao's welcome. The tick then counts hours into days
         /// of 24 and months of 30, keeping parts of an hour; the AI runs once as a month begins:
         /// in the eighth, Cao Cao's army leaves Chenliu for Liu Bei's Xuzhou and moves on the map.
@@ -475,7 +475,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 16: the rival Cao Cao's monthly plan is not run for a player who plays Cao Cao: the
+        /// The rival Cao Cao's monthly plan is not run for a player who plays Cao Cao: the
         /// eighth month starts no march of his and brings no report.
         /// </summary>
         [Fact]
@@ -499,7 +499,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 7: StartOneTravel gathers the generals in the first one's city and marches them
+        /// StartOneTravel gathers the generals in the first one's city and marches them
         /// under that city's owner, or under the captain's lord when asked; a march that cannot be
         /// built throws with the event that ordered it, one with nobody to march gives null. An
         /// arrival event that the story registered gets the army that arrived; no event id, no story.
@@ -546,7 +546,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J35: 确定添加 checks the account on the server, adds the silver to the treasury, saves
+        /// 确定添加 checks the account on the server, adds the silver to the treasury, saves
         /// the game to a free slot and only then takes the silver from the account; the amount is
         /// at most the account's silver, and nothing is added for zero. When the server refuses
         /// the charge (the account holds less than the device thought), the treasury and the
@@ -615,7 +615,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 9: every shipped data file loads through SimpleSerializer and Session as the game
+        /// Every shipped data file loads through SimpleSerializer and Session as the game
         /// loads it, and every name a start path follows is there: the cities of the city and
         /// travel lines and of each scenario, the scenarios' generals and lords, the hero's acts
         /// with their scenario files, story places and events, 22 ranks and a story card.

@@ -19,7 +19,7 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// The city and its buildings (J29), battles (J31) and the error panel (J38), in the hero
+    /// The city and its buildings, battles and the error panel, in the hero
     /// campaign (Liu Bei at Pingyuan) and the free battle "HegemonyWarlords" (Liu Bei at Xuzhou).
     /// </summary>
     [Collection("Game")]
@@ -206,7 +206,7 @@ namespace SanguoSeason.Tests
         #endregion
 
         /// <summary>
-        /// J29 through the hero campaign: the opening leads into Pingyuan; the blacksmith sells
+        /// Through the hero campaign: the opening leads into Pingyuan; the blacksmith sells
         /// weapons against the country's budget (two irons cost more than it holds: refused,
         /// nothing changes; one: bought) and buys them back at half price; "BackToStreet"
         /// closes the shop; the city menu's exit leaves the city and "Entry" enters it again.
@@ -262,7 +262,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J29, the building panels of Xuzhou that have only the common commands, one after the
+        /// The building panels of Xuzhou that have only the common commands, one after the
         /// other, reached from the city menu's "Entry": a tap on the building opens its panel;
         /// "Chat" plays its talk line by line and comes back to the panel; a tap on an officer
         /// shows him ("Employee" is off for one who already serves Liu Bei); "ViewInfo" opens his
@@ -322,7 +322,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 15: the palace holds court. "Appointment" opens the panel of the court's ranks; a
+        /// The palace holds court. "Appointment" opens the panel of the court's ranks; a
         /// civil rank lists the country's officers, and the one ticked takes it: his name shows on
         /// the rank, the appointment is announced and kept in the saved game. Closing the panel
         /// brings the palace's commands back.
@@ -373,7 +373,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J29, the camp: "Distribute" lists the city's own officers; equipping one opens his
+        /// The camp: "Distribute" lists the city's own officers; equipping one opens his
         /// weapon page, and a treasure slot there lists the country's treasures of that kind:
         /// ticking one puts it on him and takes it from the store (one per slot), unticking
         /// gives it back. Outside the camp the slot only shows what he wears.
@@ -437,7 +437,7 @@ namespace SanguoSeason.Tests
             }
         }
 
-        /// <summary>J29, the temple: "StoryCard" shows the game's story cards; a tap opens one, back returns to the cards, back again to the temple.</summary>
+        /// <summary>The temple: "StoryCard" shows the game's story cards; a tap opens one, back returns to the cards, back again to the temple.</summary>
         [Fact]
         public void TempleShowsStoryCards()
         {
@@ -463,7 +463,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J29, recruiting outside the story: an officer serving no one joins only when the country
+        /// Recruiting outside the story: an officer serving no one joins only when the country
         /// holds enough cities for his rating (Liu Bei's three cities are too few above 70) and a
         /// roll succeeds; a refusal leaves him free, a success makes him Liu Bei's and turns
         /// "Employee" off.
@@ -507,7 +507,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J29 in the free battle, where a shop sells the city's own stock: buying takes one from
+        /// In the free battle, where a shop sells the city's own stock: buying takes one from
         /// the city's store, selling puts it back, each against the country's budget.
         /// </summary>
         [Fact]
@@ -546,7 +546,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J29 in the hero story: the palace of Pingyuan opens straight into the story's talk,
+        /// In the hero story: the palace of Pingyuan opens straight into the story's talk,
         /// which moves the story to its next section; the boatyard's "GoBoat" is gated by the
         /// "SeaAdventure" pack (later: nothing; now: the shop), and with the pack a voyage still
         /// needs the story to allow the sea.
@@ -601,7 +601,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J38: a fault recorded while in a city (CoreGame.err) leaves only the error panel
+        /// A fault recorded while in a city (CoreGame.err) leaves only the error panel
         /// running; a tap on it reports the fault to the server and ends the game back to the
         /// main menu with the fault cleared.
         /// </summary>
@@ -657,7 +657,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J31, the detailed battle: the army's officer asks at Chenliu's walls; "原地驻扎" makes it
+        /// The detailed battle: the army's officer asks at Chenliu's walls; "原地驻扎" makes it
         /// camp there, asking again and "开始攻击" opens the battle field. The player taps through
         /// the captains' talk, picks an officer and presses "Fight" for each round until one side
         /// has no officer left; the battle is then settled on the map: a win takes the city.

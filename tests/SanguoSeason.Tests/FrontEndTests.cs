@@ -17,7 +17,7 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// The front end (J1, J2, J15-J20) and the campaign's chat and rank list (J34, J37), with the
+    /// The front end and the campaign's chat and rank list, with the
     /// game's network client talking to the server stand-in.
     /// </summary>
     [Collection("Game")]
@@ -30,7 +30,7 @@ namespace SanguoSeason.Tests
             this.game = game;
         }
 
-        /// <summary>J1: the start shows the splash; a tap skips the intro, the next one opens the main menu.</summary>
+        /// <summary>The start shows the splash; a tap skips the intro, the next one opens the main menu.</summary>
         [Fact]
         public void LaunchTapLeadsToMainMenu()
         {
@@ -119,7 +119,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J1's automatic login: the stored account is logged in again and takes the server's
+        /// The automatic login: the stored account is logged in again and takes the server's
         /// silver; with a password the server no longer takes, the stored user stays as it was.
         /// </summary>
         [Fact]
@@ -147,7 +147,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J2: the notice shows only when the server's newest version is above the game's (not equal,
+        /// The notice shows only when the server's newest version is above the game's (not equal,
         /// not older); accepting it opens the store, and it shows once.
         /// </summary>
         [Fact]
@@ -178,7 +178,7 @@ namespace SanguoSeason.Tests
             }
         }
 
-        /// <summary>J15: the About screen shows the introduction; its site link stays hidden on the desktop.</summary>
+        /// <summary>The About screen shows the introduction; its site link stays hidden on the desktop.</summary>
         [Fact]
         public void AboutShowsIntroduction()
         {
@@ -190,7 +190,7 @@ namespace SanguoSeason.Tests
             Assert.False(game.Run(() => GameFixture.Field<ButtonTexture>(about, "btHome").Visible));
         }
 
-        /// <summary>J20: the review button asks first; "以后再说" opens nothing, "前往评分" the store's review page.</summary>
+        /// <summary>The review button asks first; "以后再说" opens nothing, "前往评分" the store's review page.</summary>
         [Fact]
         public void ReviewAsksBeforeOpeningTheStore()
         {
@@ -208,7 +208,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J19: the news screen shows the server's board line by line, each line within the panel;
+        /// The news screen shows the server's board line by line, each line within the panel;
         /// "刷新公告" fetches it again. A board that differs from the one kept in the settings counts
         /// as changed; with the server down the request answers "Failed" and leaves an empty status.
         /// </summary>
@@ -251,7 +251,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J16: buying a pack in the shop answers unpaid and the pack stays locked; "刷新列表" restores
+        /// Buying a pack in the shop answers unpaid and the pack stays locked; "刷新列表" restores
         /// nothing from the store. A pack the test
         /// itself adds shows as opened and its buy button only closes the panel.
         /// </summary>
@@ -296,7 +296,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J17: "刷新" fetches the account's silver from the server; "管理" leads from the account
+        /// "刷新" fetches the account's silver from the server; "管理" leads from the account
         /// screen to the shop and on to the amounts and ways to pay, which open the pay page for
         /// this account.
         /// </summary>
@@ -334,7 +334,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J18: registering through the account screen, with an empty name refused on the spot and
+        /// Registering through the account screen, with an empty name refused on the spot and
         /// a taken name refused by the server; the new account starts with no silver and no packs.
         /// Editing the profile and uploading an avatar reach the server.
         /// </summary>
@@ -380,7 +380,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J18: a wrong password is refused (and the box cleared), the right one logs in and fetches
+        /// A wrong password is refused (and the box cleared), the right one logs in and fetches
         /// the avatar; changing the password needs the current one; logging out clears the stored
         /// user; a forgotten password is reset with the account's contact.
         /// </summary>
@@ -450,7 +450,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J34, issue 16: a line sent from the chat panel without an account shows at once under
+        /// A line sent from the chat panel without an account shows at once under
         /// an empty name and reaches the server; it shows after "刷新" too, and the time of the
         /// newest line is kept; the server refuses an empty line.
         /// </summary>
@@ -488,7 +488,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J37: the rank list puts the player's own result among the server's; "确定退出" keeps the
+        /// The rank list puts the player's own result among the server's; "确定退出" keeps the
         /// score, writes the rank to the server (listed in the next status) and ends the campaign.
         /// </summary>
         [Fact]

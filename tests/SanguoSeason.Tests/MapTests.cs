@@ -18,8 +18,8 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// The campaign map (J23-J28, J30) in the free battle "HegemonyWarlords", played by tapping the
-    /// control panel, its side panels and the map, and the button and number rules of issue 5.
+    /// The campaign map in the free battle "HegemonyWarlords", played by tapping the
+    /// control panel, its side panels and the map, and the button and number rules.
     /// </summary>
     [Collection("Game")]
     public class MapTests
@@ -145,7 +145,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J23: a foreign city shows its facts, an own city its commands; the change button turns
+        /// A foreign city shows its facts, an own city its commands; the change button turns
         /// them into facts whose generals open the general panel; the map scrolls by dragging, the
         /// magnifier's minimap scrolls it to the touched point, and "now at" goes back to the hero,
         /// whose own city keeps showing facts as the change button left it.
@@ -197,7 +197,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J24: a city's posts take a general each and a general holds one post, so naming the
+        /// A city's posts take a general each and a general holds one post, so naming the
         /// governor to farming empties the governor's post; a policy is chosen from its boxes and
         /// a governorless city's people complain when talked to. An army must keep one captain:
         /// clearing the pick is refused with the reason and the picker stays open.
@@ -250,7 +250,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J25 and issue 5: a general's soldiers stay between 0 and the smaller of his rank's cap
+        /// A general's soldiers stay between 0 and the smaller of his rank's cap
         /// and what he and the city's reserve hold; plus and minus stop at those limits, the
         /// maximum and minimum buttons move the difference to or from the reserve.
         /// </summary>
@@ -301,7 +301,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J26: an army's strategy list holds the march skills and its captain's map skills;
+        /// An army's strategy list holds the march skills and its captain's map skills;
         /// camping acts at once, a skill with a target waits for a tap: too far a target is
         /// refused with the reason, the army itself takes it and pays its cost, and the skill
         /// stays off while it plays.
@@ -345,7 +345,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J27: two generals leave a city for another own city with 500 silver and 500 provender;
+        /// Two generals leave a city for another own city with 500 silver and 500 provender;
         /// they march on the map and arrive in the target, which the player is told.
         /// </summary>
         [Fact]
@@ -374,7 +374,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J27's checks: no start without a target and generals, a city not next to the player's
+        /// The march's checks: no start without a target and generals, a city not next to the player's
         /// land cannot be picked (the reason shows and the pick goes on), and a campaign's list of
         /// allowed targets refuses the others with a message and no army.
         /// </summary>
@@ -415,7 +415,7 @@ namespace SanguoSeason.Tests
             }
         }
 
-        /// <summary>J27's arrival at a city nobody holds: asked first, then the city is taken at a tenth of the soldiers and the army enters it.</summary>
+        /// <summary>The march's arrival at a city nobody holds: asked first, then the city is taken at a tenth of the soldiers and the army enters it.</summary>
         [Fact]
         public void MarchTakesAnUnheldCity()
         {
@@ -439,7 +439,7 @@ namespace SanguoSeason.Tests
             }
         }
 
-        /// <summary>J28: searching around the hero's camp meets an event with two choices; the choice leads to its outcome.</summary>
+        /// <summary>Searching around the hero's camp meets an event with two choices; the choice leads to its outcome.</summary>
         [Fact]
         public void SearchAroundCampRaisesAnEvent()
         {
@@ -464,7 +464,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J30: the boatyard turns a player away while "SeaAdventure" is not owned; once owned, the
+        /// The boatyard turns a player away while "SeaAdventure" is not owned; once owned, the
         /// hero sails down the Yellow River to the sea, where a tap beside the boat turns it and a
         /// second one moves it, and sailing onto the fishing boats' waters brings their talk.
         /// </summary>
@@ -529,7 +529,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// Issue 5, through the real screens: a tap on a button fires it only while it is visible
+        /// Through the real screens: a tap on a button fires it only while it is visible
         /// and enabled. The city menu's last slot holds Entry in the hero's city and Goto in
         /// another own city, and the tap reaches the one shown; a foreign city's disabled change
         /// button ignores the tap; a campaign locked behind a pack stays disabled but still takes

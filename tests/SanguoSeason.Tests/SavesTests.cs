@@ -14,7 +14,7 @@ using Xunit;
 namespace SanguoSeason.Tests
 {
     /// <summary>
-    /// Saves (J10-J12), the custom general editor (J13), settings (J14), the in-game menu (J36),
+    /// Saves, the custom general editor, settings, the in-game menu,
     /// and the tools they rest on: save files through SimpleSerializer, line splitting, dates.
     /// </summary>
     [Collection("Game")]
@@ -125,7 +125,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J36, J12, J10 through the real buttons: the menu scroll opens the game menu, its save
+        /// Through the real buttons: the menu scroll opens the game menu, its save
         /// button the save list; a tap on slot 2 writes Hero-2.jso, its screenshot and the summary.
         /// Loading that slot from the menu later brings the saved game back.
         /// </summary>
@@ -167,8 +167,8 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J12's gates: no saving while a season event waits, and slot 1 (the autosave) never takes
-        /// a save. J36: the other menu buttons open their screens; a player without a name is asked
+        /// The save's gates: no saving while a season event waits, and slot 1 (the autosave) never takes
+        /// a save. The other menu buttons open their screens; a player without a name is asked
         /// for one before the rank list; back closes the menu.
         /// </summary>
         [Fact]
@@ -217,7 +217,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J11: delete asks first; "以后再说" keeps the save, "确定删除" removes its files (data,
+        /// Delete asks first; "以后再说" keeps the save, "确定删除" removes its files (data,
         /// screenshot) and marks the slot empty in the saved summary.
         /// </summary>
         [Fact]
@@ -255,7 +255,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J10's other paths: a save without its screenshot still loads and can be started; a save
+        /// Loading's other paths: a save without its screenshot still loads and can be started; a save
         /// file that does not parse shows as 出错 and opens with start closed, delete open.
         /// </summary>
         [Fact]
@@ -297,7 +297,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J13: the editor is closed to a user without the CustomGen pack (a prompt to buy it). With
+        /// The editor is closed to a user without the CustomGen pack (a prompt to buy it). With
         /// it: add a general, name it, pick a portrait; a birth year out of range is refused and
         /// cleared; back twice writes GameDataUser.jso. Deleting the general takes it out again.
         /// </summary>
@@ -378,7 +378,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J14 from the main menu: traditional Chinese reloads the font, the music plus button adds
+        /// Settings from the main menu: traditional Chinese reloads the font, the music plus button adds
         /// 10, a resolution button resizes the game; leaving writes it all to Setting.config.
         /// </summary>
         [Fact]

@@ -81,7 +81,7 @@ namespace SanguoSeason.Tests
             game.Frames(1);
         }
 
-        /// <summary>J40-J43: the four pictures and the two panels of the Creators first screen open their screens when tapped.</summary>
+        /// <summary>The four pictures and the two panels of the Creators first screen open their screens when tapped.</summary>
         [Fact]
         public void CreatorsFirstScreenOpensItsScreensAndPanels()
         {
@@ -109,7 +109,7 @@ namespace SanguoSeason.Tests
             });
         }
 
-        /// <summary>J40: the hero entry opens the hero story; battles are listed only when owned, and the search filters them.</summary>
+        /// <summary>The hero entry opens the hero story; battles are listed only when owned, and the search filters them.</summary>
         [Fact]
         public void CreatorsStoryListsHeroAndOwnedBattles()
         {
@@ -141,7 +141,7 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J41, issue 16: 人物 opens the generals; 剧本 shows the map packs as owned, 继续 starts a
+        /// 人物 opens the generals; 剧本 shows the map packs as owned, 继续 starts a
         /// scenario; leaving it with a wrong year keeps it open with the year's message, and once
         /// the year is mended leaving it lists it in the story screen.
         /// </summary>
@@ -185,7 +185,7 @@ namespace SanguoSeason.Tests
             });
         }
 
-        /// <summary>J42: the learn screen's sort boxes act as one choice, and back leaves a list before the screen.</summary>
+        /// <summary>The learn screen's sort boxes act as one choice, and back leaves a list before the screen.</summary>
         [Fact]
         public void CreatorsLearnSortsAsOneChoice()
         {
@@ -208,7 +208,7 @@ namespace SanguoSeason.Tests
             });
         }
 
-        /// <summary>J43: a hero for sale in the market asks to log in before it is unlocked, and shows as unlocked once owned.</summary>
+        /// <summary>A hero for sale in the market asks to log in before it is unlocked, and shows as unlocked once owned.</summary>
         [Fact]
         public void CreatorsMarketUnlockNeedsLoginAndOwnership()
         {
@@ -243,7 +243,7 @@ namespace SanguoSeason.Tests
             }
         }
 
-        /// <summary>J39: ads are Android's; on the desktop a loading screen and a city visit show none.</summary>
+        /// <summary>Ads are Android's; on the desktop a loading screen and a city visit show none.</summary>
         [Fact]
         public void DesktopShowsNoAds()
         {
@@ -256,7 +256,7 @@ namespace SanguoSeason.Tests
             Assert.Null(AdPanel.LastAdTime);
         }
 
-        /// <summary>J44: nothing opens HowToPlayScreen; opened, a tap after its first half second shows the user's text.</summary>
+        /// <summary>Nothing opens HowToPlayScreen; opened, a tap after its first half second shows the user's text.</summary>
         [Fact]
         public void HowToPlayShowsTheUserText()
         {
@@ -280,8 +280,8 @@ namespace SanguoSeason.Tests
         }
 
         /// <summary>
-        /// J45: nothing opens AppointmentPanel or CitySelectPanel; put in their places of a city
-        /// view of a battle campaign, a court rank needs the merit of a general rank but not of a
+        /// Nothing opens CitySelectPanel; it and AppointmentPanel, put in their places of a city
+        /// view of a battle campaign, keep their rules: a court rank needs the merit of a general rank but not of a
         /// civil one, and a city choice outside its limits is refused with the reason.
         /// </summary>
         [Fact]
@@ -398,7 +398,7 @@ namespace SanguoSeason.Tests
             Assert.All(pixels, p => Assert.True(Math.Abs(p.R - 100) <= 1 && Math.Abs(p.G - 50) <= 1 && Math.Abs(p.B - 25) <= 1 && p.A == 128, p.ToString()));
         }
 
-        /// <summary>Issue 4: window pixels become layout coordinates; a press released in place is a tap, one moved away a drag; Escape is the back key once.</summary>
+        /// <summary>Window pixels become layout coordinates; a press released in place is a tap, one moved away a drag; Escape is the back key once.</summary>
         [Fact]
         public void MouseBecomesLayoutTapsAndDrags()
         {
@@ -438,7 +438,7 @@ namespace SanguoSeason.Tests
             });
         }
 
-        /// <summary>Issue 4: a texture named without extension is its .png, else its .jpg; sheet sprites are "Sheet#Sub" with all their frames, and one sheet's sprites are keyed by sub.</summary>
+        /// <summary>A texture named without extension is its .png, else its .jpg; sheet sprites are "Sheet#Sub" with all their frames, and one sheet's sprites are keyed by sub.</summary>
         [Fact]
         public void TexturesAreFoundAsTheirNamesSay()
         {
