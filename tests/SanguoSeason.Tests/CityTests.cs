@@ -264,7 +264,7 @@ namespace SanguoSeason.Tests
         /// <summary>
         /// The building panels of Xuzhou that have only the common commands, one after the
         /// other, reached from the city menu's "Entry": a tap on the building opens its panel;
-        /// "Chat" plays its talk line by line and comes back to the panel; a tap on an officer
+        /// "Chat" plays its talk line by line and comes back to the panel, which may be closed again; a tap on an officer
         /// shows him ("Employee" is off for one who already serves Liu Bei); "ViewInfo" opens his
         /// GeneralPanel and closing it returns to him; "GoBack" returns to the panel and
         /// "BackToStreet" closes it.
@@ -294,6 +294,8 @@ namespace SanguoSeason.Tests
                     }
                     Assert.Equal(talk, heard);
                     Assert.Equal(main, ViewType(panel));
+                    game.Frames(2);
+                    Assert.True(game.Run(() => GameFixture.Field<ButtonTexture>(panel, "btCloseView").Enable));
 
                     TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(panel, "arb")[0]));
                     Assert.Equal("ViewGeneral", ViewType(panel));
@@ -508,7 +510,8 @@ namespace SanguoSeason.Tests
 
         /// <summary>
         /// In the free battle, where a shop sells the city's own stock: buying takes one from
-        /// the city's store, selling puts it back, each against the country's budget.
+        /// the city's store, selling puts it back, each against the country's budget; a country
+        /// that holds no treasures has none to sell.
         /// </summary>
         [Fact]
         public void FreeBattleShopTradesTheCitysStock()
@@ -524,6 +527,12 @@ namespace SanguoSeason.Tests
                 int price = game.Run(() => Session.GameData.TreasureList.First(t => t.English == "Wine").Price);
                 var shop = Enter<TreasureShopPanel>(BuildingType.TreasureShop);
                 Assert.Equal("宝物店老板", game.Run(() => GameFixture.Field<Dialogue>(shop, "entryDialogue").SpeakerFull2.ConvertGeneralName()));
+                game.Run(() => Data.Country.TreasureOwnerList = null);
+                Command(shop, "BuyTreasure");
+                TapPager(shop, 1);
+                Command(shop, "SoldTreasure");
+                Assert.Empty(game.Run(() => GameFixture.Field<List<TreasureOwner>>(shop, "treasureOwnerList")));
+                TapPager(shop, 1);
                 Command(shop, "BuyTreasure");
                 TapButton(game.Run(() => GameFixture.Field<List<ButtonTexture>>(shop, "btTreasureList")[0]));
                 TapPager(shop, 3);
