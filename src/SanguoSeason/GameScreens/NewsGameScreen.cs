@@ -99,7 +99,8 @@ namespace SanguoSeason.GameScreens
                 }
                 ReViewTextPanel();
                 // The server request runs off the draw thread. The button stays disabled until the
-                // panel is rebuilt, and if any step throws, the exception is swallowed and the button re-enabled.
+                // panel is rebuilt, and if any step throws, the exception is swallowed and the
+                // button enabled again.
                 new SeasonTask((()=>
                 {
                     try

@@ -353,7 +353,8 @@ namespace SanguoSeason.GamePanels.ContentPanels
         }
         /// <summary>
         /// Gives raw bytes to the panel of whichever screen is current, checking AccountGameScreen
-        /// before GeneralGameScreen, then BattleGameScreen. Like the button paths, it calls SetPosExts.
+        /// before GeneralGameScreen, then BattleGameScreen. Like the button paths, it calls
+        /// SetPosExts.
         /// </summary>
         public static void ProcessAvatarBytes(byte[] bytes)
         {
