@@ -161,7 +161,8 @@ namespace SanguoSeason.Tests
         /// Act 2 of the hero story shows the purchase prompt and no start button while
         /// "HeroLiuBei" is not owned; act 1 starts its scenario at Pingyuan. Once a test's own
         /// purchase adds the product, act 2 starts its own scenario, and the title card of a new
-        /// chapter there raises the saved act progress, never lowering it.
+        /// chapter there raises the saved act progress, never lowering it; once Lu Bu's attack on
+        /// Xuchang is talked over, his army withdraws to Xiapi.
         /// </summary>
         [Fact]
         public void HeroCampaignStartsActOneAndGatesActTwo()
@@ -199,6 +200,14 @@ namespace SanguoSeason.Tests
                     game.Tap(400, 240);
                     game.Until(() => MainGameScreen.Current.SeasonActPanel == null && !Session.CurrentGameAI.HasSeasonEvent, 300);
                 }
+
+                game.Run(() => StoryManager.ActiveEvent("ShouJiangLaiBao", null));
+                Answer();
+                game.Until(() => Expand.TravelList.Any(t => t.TargetCity == "Xuchang"));
+                game.Run(() => Expand.TravelList.Single(t => t.TargetCity == "Xuchang").TravelState = TravelState.Residence);
+                Assert.Equal("来些粮食，救接抵挡刘辟兵马，符应下邳城兵！", Answer()[0]);
+                game.Until(() => Expand.TravelList.Any(t => t.TargetCity == "Xiapi" && t.GeneralDataList.Any(ge => ge.Name == "Lu Bu")));
+                game.Run(() => Expand.TravelList.Clear());
             }
             finally
             {
@@ -248,9 +257,10 @@ namespace SanguoSeason.Tests
         /// them and Zhang Jiao marches on Ye); the camp's play then starts the next chapter: on
         /// leaving the city its card shows, and Liu Bei's march on Ye, which the player cannot
         /// redirect, begins, with the task list showing both sections done and the new chapter's
-        /// first under way. Halfway the brothers meet the Yellow Turbans: their marches are called
-        /// off, Zhang Jiao retreats to Anding, and after the victory the march goes on to Ye and
-        /// back to Pingyuan, where the next two palace plays end the trial.
+        /// first under way. Halfway the brothers meet the Yellow Turbans (that scene's lines pass by
+        /// themselves): their marches are called off, Zhang Jiao retreats to Anding, and after the
+        /// victory the march goes on to Ye and back to Pingyuan, where the next two palace plays end
+        /// the trial.
         /// </summary>
         [Fact]
         public void ActOnePlaysFromItsOpeningToTheEndOfTheTrial()
@@ -297,7 +307,9 @@ namespace SanguoSeason.Tests
                 game.Press(tasks, "btBack");
                 game.Until(() => MainGameScreen.Current.seasonTaskPanel == null);
 
-                Assert.Equal("It's so cold....The air is freezing!", Answer()[0]);
+                game.Until(() => Popup() != null && string.Concat(GameFixture.Field<string[]>(Popup(), "Message")).Replace("\r\n", "").StartsWith("It's so cold....The air is freezing!"), 1500);
+                var cold = game.Run(Popup);
+                game.Until(() => Popup() != cold, 600);
                 Assert.Equal(TravelState.Residence, game.Run(() => liuBei.TravelState));
                 Assert.DoesNotContain(game.Run(() => Expand.TravelList), t => t.Owner == "Yellow Turbans");
                 Assert.Equal(4, Answer().Length);
@@ -422,7 +434,8 @@ namespace SanguoSeason.Tests
         /// A battle campaign opens with the guide, which holds the map until its six
         /// pages are tapped through, then Xu Shao's welcome. The tick then counts hours into days
         /// of 24 and months of 30, keeping parts of an hour; the AI runs once as a month begins:
-        /// in the eighth, Cao Cao's army leaves Chenliu for Liu Bei's Xuzhou and moves on the map.
+        /// in the second, Cao Cao appoints his officers to ranks by their credit; in the eighth,
+        /// Cao Cao's army leaves Chenliu for Liu Bei's Xuzhou and moves on the map.
         /// </summary>
         [Fact]
         public void BattleOpeningThenTheTickRunsMonthsAndTheAI()
@@ -454,6 +467,23 @@ namespace SanguoSeason.Tests
                 Assert.Equal("195-1-1 0", Date());
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 25));
                 Assert.Equal("195-1-2 1", Date());
+
+                var sun = game.Run(() => Expand.GeneralDataList.First(ge => ge.Name == "Sun Qian"));
+                string lord = sun.Emperor;
+                game.Run(() =>
+                {
+                    sun.Emperor = "Cao Cao";
+                    Expand.GeneralDataList.Where(ge => ge.Emperor == "Cao Cao" && ge.Name != "Cao Cao").ToList().ForEach(ge => { ge.Credit = 9000; ge.Degree = ""; });
+                    var d = Expand.SeasonDate; d.Month = 1; d.Day = 30; d.Hour = 23;
+                });
+                game.Run(() => Session.CurrentGameAI.Update(Hour * 1.5f));
+                Assert.Contains("新任命", Answer()[0]);
+                Assert.Contains("DaJiangJun", game.Run(() => Expand.GeneralDataList.Where(ge => ge.Emperor == "Cao Cao").Select(ge => ge.Degree).ToList()));
+                game.Run(() =>
+                {
+                    sun.Emperor = lord;
+                    typeof(GameAI).GetField("hourTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Session.CurrentGameAI, 0f);
+                });
 
                 game.Run(() => { var d = Expand.SeasonDate; d.Month = 7; d.Day = 30; d.Hour = 23; });
                 Assert.Empty(game.Run(() => Expand.TravelList));

@@ -298,13 +298,13 @@ namespace SanguoSeason.Tests
         /// <summary>
         /// "刷新" fetches the account's silver from the server; "管理" leads from the account
         /// screen to the shop and on to the amounts and ways to pay, which open the pay page for
-        /// this account.
+        /// this account, its password escaped in the link.
         /// </summary>
         [Fact]
         public void SilverRefreshAndTopUpRoute()
         {
             string name = Unique("silver");
-            var user = Register(name, name + "@mail", "pw");
+            var user = Register(name, name + "@mail", "p&w");
             game.Run(() => GameUserManager.SaveGameUser(user));
             try
             {
@@ -324,7 +324,7 @@ namespace SanguoSeason.Tests
                 var ways = game.Run(() => amounts.selectBannerPanel);
                 game.Frames(1);
                 game.Run(() => GameFixture.Field<List<ButtonTexture>>(ways, "btBannerList").Single().PressButton());
-                Assert.Equal("OpenLink " + WebTools.WebSiteView + "/Pay.aspx?platform=Desktop&pay=WebPay&u=" + user.UserIdentity.UserID + "&au=pw&payid=Silver600&type=WebPay", LastDeviceRequest());
+                Assert.Equal("OpenLink " + WebTools.WebSiteView + "/Pay.aspx?platform=Desktop&pay=WebPay&u=" + user.UserIdentity.UserID + "&au=p%26w&payid=Silver600&type=WebPay", LastDeviceRequest());
                 Assert.Equal("120", ServerUser(name).Credit);
             }
             finally

@@ -282,7 +282,8 @@ namespace SanguoSeason.Tests
         /// <summary>
         /// Nothing opens CitySelectPanel; it and AppointmentPanel, put in their places of a city
         /// view of a battle campaign, keep their rules: a court rank needs the merit of a general rank but not of a
-        /// civil one, and a city choice outside its limits is refused with the reason.
+        /// civil one, and a city choice outside its limits is refused with the reason; its pages
+        /// end at the last city in every display.
         /// </summary>
         [Fact]
         public void AppointmentAndCitySelectKeepTheirRules()
@@ -334,6 +335,15 @@ namespace SanguoSeason.Tests
                 }
                 game.Run(() => { choice.results = cities.Take(2).Select(c => c.Name).ToArray(); choice.Exit(); });
                 Assert.Null(game.Run(() => CityViewScreen.Current.citySelectPanel));
+
+                var pages = game.Run(() => new CitySelectPanel(Session.Singleton.GameDataExpand.CityDataList.Take(6).ToList()) { selectPanelDisplay = SelectPanelDisplay.Force });
+                game.Run(() => CityViewScreen.Current.citySelectPanel = pages);
+                game.Frames(2);
+                game.Press(pages, "btDown");
+                game.Frames(1);
+                Assert.Equal(2, CitySelectPanel.pageid);
+                Assert.False(game.Run(() => GameFixture.Field<ButtonTexture>(pages, "btDown").Enable));
+                game.Run(() => CityViewScreen.Current.citySelectPanel = null);
             }
             finally
             {

@@ -178,12 +178,13 @@ namespace SanguoSeason.GamePanels
 
             AutoCloseInSeconds = autoCloseInSeconds;
 
-            this.autoDispose = autoDispose;
+            this.autoDispose = autoDispose || autoCloseInSeconds != null;
 
 
 
             // A null auto-close means 8 seconds; it never stays null, so the auto-advance check in
-            // Update always runs, though elapsedTime only counts for an autoDispose panel.
+            // Update always runs, though elapsedTime only counts for a panel given a time or
+            // autoDispose.
             if (AutoCloseInSeconds == null)
 
                 AutoCloseInSeconds = 8;

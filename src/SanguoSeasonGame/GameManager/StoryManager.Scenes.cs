@@ -322,7 +322,7 @@ namespace SanguoSeasonGame.GameManager
                             // EntryNotOwnCity makes the withdrawal to Xiapi pass through without combat.
                             travel114.EntryNotOwnCity = true;
                             travel114.Speed = 45;
-                        }));
+                        })).Start();
 
                         // 1.8 here is the interval after the second scene of this event.
                         Session.CurrentGameAI.SeasonEventTime = 1.8f;

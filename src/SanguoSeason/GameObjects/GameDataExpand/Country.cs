@@ -392,7 +392,7 @@ namespace SanguoSeason.GameObjects.GameDataExpand
                     {
                         break;
                     }
-                    List<string> degList = new List<string>();
+                    List<string> degList = Session.GameData.DegreeList.Select(de => de.Name).ToList().GetRange(7, 15);
                     // Uses the 15 soldier numbers starting at DegreeList index 7; this throws if
                     // the list has fewer than 22 entries.
                     List<int> soldiersList = Session.GameData.DegreeList.Select(de => de.SoldierNumber).ToList().GetRange(7, 15);

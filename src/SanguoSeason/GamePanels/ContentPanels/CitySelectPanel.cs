@@ -190,7 +190,9 @@ namespace SanguoSeason.GamePanels.ContentPanels
                     }
                 });
             }
-            else
+            // Nothing fills the distribute list, and reading an empty one would set count to 0, so
+            // the arrows keep the cities' page count.
+            else if (btDistributes.Count > 0)
             {
                 btDistributesPaged.ForEach(bt => bt.Update());
             }

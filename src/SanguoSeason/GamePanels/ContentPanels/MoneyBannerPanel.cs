@@ -73,7 +73,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
             if(Session.GameUser!=null)
             {
                 uid = Session.GameUser.UserIdentity.UserID.ToString();
-                pword = Session.GameUser.PassWord;
+                pword = System.Net.WebUtility.UrlEncode(Session.GameUser.PassWord);
             }
 
             SeasonBase.Current.OpenLink(string.Format("{0}/{1}?platform={2}&pay={3}&u={4}&au={5}", Tools.WebTools.WebSiteView, pay.Link, Season.PlatForm,pay.ID,uid,pword));

@@ -92,7 +92,7 @@ namespace SanguoSeason.GamePanels.ContentPanels
             if(Session.GameUser!=null)
             {
                 uid = Session.GameUser.UserIdentity.UserID.ToString();
-                pword = Session.GameUser.PassWord;
+                pword = System.Net.WebUtility.UrlEncode(Session.GameUser.PassWord);
             }
 
             SeasonBase.Current.OpenLink(string.Format("{0}/{1}?platform={2}&pay={3}&u={4}&au={5}&payid={6}&type={7}", WebTools.WebSiteView, pay.Link, Season.PlatForm,pay.ID,uid,pword, PayID, pay.ID));
