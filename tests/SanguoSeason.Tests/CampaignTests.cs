@@ -454,11 +454,14 @@ namespace SanguoSeason.Tests
                 Assert.True(game.Run(() => Expand.HasTutorial));
 
                 string Date() => game.Run(() => Expand.SeasonDate.Year + "-" + Expand.SeasonDate.Month + "-" + Expand.SeasonDate.Day + " " + Expand.SeasonDate.Hour);
-                game.Run(() =>
+                // A date of the year, with the running hour back at its start.
+                void SetDate(int month, int day, int hour) => game.Run(() =>
                 {
-                    var d = Expand.SeasonDate; d.Year = 194; d.Month = 12; d.Day = 30; d.Hour = 22;
+                    var d = Expand.SeasonDate; d.Month = month; d.Day = day; d.Hour = hour;
                     typeof(GameAI).GetField("hourTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Session.CurrentGameAI, 0f);
                 });
+                game.Run(() => Expand.SeasonDate.Year = 194);
+                SetDate(12, 30, 22);
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 0.6f));
                 Assert.Equal("194-12-30 22", Date());
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 0.6f));
@@ -474,18 +477,14 @@ namespace SanguoSeason.Tests
                 {
                     sun.Emperor = "Cao Cao";
                     Expand.GeneralDataList.Where(ge => ge.Emperor == "Cao Cao" && ge.Name != "Cao Cao").ToList().ForEach(ge => { ge.Credit = 9000; ge.Degree = ""; });
-                    var d = Expand.SeasonDate; d.Month = 1; d.Day = 30; d.Hour = 23;
                 });
+                SetDate(1, 30, 23);
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 1.5f));
                 Assert.Contains("新任命", Answer()[0]);
                 Assert.Contains("DaJiangJun", game.Run(() => Expand.GeneralDataList.Where(ge => ge.Emperor == "Cao Cao").Select(ge => ge.Degree).ToList()));
-                game.Run(() =>
-                {
-                    sun.Emperor = lord;
-                    typeof(GameAI).GetField("hourTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Session.CurrentGameAI, 0f);
-                });
+                game.Run(() => sun.Emperor = lord);
 
-                game.Run(() => { var d = Expand.SeasonDate; d.Month = 7; d.Day = 30; d.Hour = 23; });
+                SetDate(7, 30, 23);
                 Assert.Empty(game.Run(() => Expand.TravelList));
                 game.Run(() => Session.CurrentGameAI.Update(Hour * 1.5f));
                 Assert.Equal("195-8-1 0", Date());
